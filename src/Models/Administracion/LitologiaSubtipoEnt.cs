@@ -1,0 +1,31 @@
+using SQLite;
+using System;
+
+namespace DrameVia.Models.Administracion
+{
+    /// <summary>
+    /// Row of the local LitologiaSubtipo table. It is the parent of the ambiente, forma and textura
+    /// rows through iIdLitologiaSubtipo.
+    /// </summary>
+    [TableAttribute("LitologiaSubtipo")]
+    public class LitologiaSubtipoEnt
+    {
+        [PrimaryKey]
+        public Guid? iIdLitologiaSubtipo { get; set; }
+        public long iIdSede { get; set; }
+        public Guid? iIdLitologia { get; set; }
+        public string vAbreviatura { get; set; }
+        public string vDescripcion { get; set; }
+        public double? fColorR { get; set; }
+        public double? fColorG { get; set; }
+        public double? fColorB { get; set; }
+        public Int32? iCodigoModelamiento { get; set; }
+        public string vDescripcionIdioma1 { get; set; }
+        public bool bExportado { get; set; }
+        public bool bActivo { get; set; }
+        public string vUsuarioCreacion { get; set; }
+        public DateTime dFechaCreacion { get; set; }
+        public string vUsuarioModificacion { get; set; }
+        public DateTime? dFechaModificacion { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using SQLite;
+using System;
+
+namespace DrameVia.Models.Seguridad
+{
+    /// <summary>
+    /// Maps a user to a value within an organisational structure, identified by the string
+    /// vIdEstructura.
+    /// </summary>
+    [Table("SistemaUsuarioValorOrganizacional")]
+    public class SistemaUsuarioValorOrganizacionalEnt
+    {
+        public string vUsuario { get; set; }
+        public string vIdEstructura { get; set; }
+        public string vValor { get; set; }
+        public bool bExportado { get; set; }
+        public bool bActivo { get; set; }
+
+        public string vUsuarioCreacion { get; set; }
+        public DateTime dFechaCreacion { get; set; }
+        public string vUsuarioModificacion { get; set; }
+        /// <summary>
+        /// This property is private, so SQLite-net and Newtonsoft.Json skip it by default. Without
+        /// extra configuration the modification date is never stored or serialised.
+        /// </summary>
+        private DateTime? dFechaModificacion { get; set; }
+    }
+}

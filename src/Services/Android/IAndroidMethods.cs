@@ -1,0 +1,10 @@
+namespace DrameVia.Services.Android
+{
+    /// <summary>
+    /// Android-only service for ending the application.
+    /// </summary>
+    public interface IAndroidMethods
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,43 @@
+using DrameVia.Constants;
+using DrameVia.Controls;
+using DrameVia.Models.Geologia;
+using DrameVia.ViewModels.Sondajes;
+using DrameVia.Views.Geologia;
+using DrameVia.Views.Topografia;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DrameVia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ListEnvioSondajesCaractPage : CommonToolbarPage
+    {
+        private ListEnvioSondajesCaractViewModel ListEnvioSondajesCaractViewModel;
+
+        public ListEnvioSondajesCaractPage(SondajeEnt sondaje)
+        {
+
+            // Hides the navigation bar back arrow as well, so neither back route is offered.
+            NavigationPage.SetHasBackButton(this, false);
+
+            InitializeComponent();
+
+            ListEnvioSondajesCaractViewModel = new ListEnvioSondajesCaractViewModel(this);
+            ListEnvioSondajesCaractViewModel.CurrentSondaje = sondaje;
+            BindingContext = ListEnvioSondajesCaractViewModel;
+        }
+
+        protected override void OnAppearing()
+        {
+            // A BindingContext of another type skips the refresh instead of throwing.
+            var ListEnvioSondajesCaractViewModel = BindingContext as ListEnvioSondajesCaractViewModel;
+            ListEnvioSondajesCaractViewModel?.OnAppearing(null);
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            // Returning true marks the device back press as handled, so it never pops this page.
+            return true;
+        }
+    }
+}

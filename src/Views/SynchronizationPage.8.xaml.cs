@@ -1,0 +1,27 @@
+using DrameVia.Model;
+using DrameVia.Services;
+using DrameVia.Settings;
+using DrameVia.ViewModels;
+using DrameVia.ViewModels.Interface;
+using Plugin.Media;
+using Plugin.Media.Abstractions;
+using Telerik.XamarinForms.Input;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DrameVia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SynchronizationPage
+    {
+        public SynchronizationPage()
+        {
+            // Must run first; it builds the XAML elements such as grid and Header.
+            InitializeComponent();
+
+            // The null-conditional call skips removal when Navigation is null.
+            Navigation?.RemovePage(this);
+        }
+    }
+}
