@@ -11,7 +11,7 @@ namespace DrameVia.Common
     /// Fills the static Idiomas text properties from the system message table, so that every screen
     /// can read its titles and messages from one place.
     /// </summary>
-    public class General
+    public partial class General
     {
         /// <summary>
         /// Run this once the language and the sede are set. Each property ends up in one language

@@ -1,6 +1,6 @@
 namespace DrameVia.Common
 {
-    public class General
+    public partial class General
     {
         public General()
         {

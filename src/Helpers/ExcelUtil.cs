@@ -1,4 +1,3 @@
-using DrameVia.Display;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using DrameVia.Services.Resources;
 using Xamarin.Forms;
 using DrameVia.Common;
-using Color = iTextSharp.text.Color;
+using Color = iTextSharp.text.BaseColor;
 
 namespace DrameVia.Helpers
 {
@@ -105,8 +105,8 @@ namespace DrameVia.Helpers
 
             // Family 0 and style 0 give plain Courier in iTextSharp's numbering. 9pt is used for
             // labels and values, and fontEtiquetas at 8pt is used for body cells.
-            var font11Normal = new iTextSharp.text.Font(0, 9, 0, Color.BLACK);
-            var fontEtiquetas = new iTextSharp.text.Font(0, 8, 0, Color.BLACK);
+            var font11Normal = new iTextSharp.text.Font(0, 9, 0, Color.Black);
+            var fontEtiquetas = new iTextSharp.text.Font(0, 8, 0, Color.Black);
 
             IDictionary<string, object> dictionaryExpan = new ExpandoObject();
 
@@ -1212,7 +1212,7 @@ namespace DrameVia.Helpers
                             {
                                 // Codes print in 6pt bold (style 1) so they fit the 3-width
                                 // columns.
-                                var valor = new Chunk(abrevElemento, new iTextSharp.text.Font(0, 6, 1, Color.BLACK));
+                                var valor = new Chunk(abrevElemento, new iTextSharp.text.Font(0, 6, 1, Color.Black));
 
                                 if (!string.IsNullOrEmpty(LeyesCodQam) || LeyesCodQam.Trim().Length != 0)
                                 {
@@ -1297,7 +1297,7 @@ namespace DrameVia.Helpers
             document.Add(table);
 
 
-            document.Add(Chunk.NEWLINE);
+            document.Add(Chunk.Newline);
 
             // Closing the document flushes the final page through the writer. The FileStream is
             // closed last, once nothing more is written to it.
@@ -1319,7 +1319,7 @@ namespace DrameVia.Helpers
         /// </summary>
         private void AgregarTablaDatos(List<Item> lista, ref Document document, string nombreLista)
         {
-            var font11Normal = new iTextSharp.text.Font(0, 9, 0, Color.BLACK);
+            var font11Normal = new iTextSharp.text.Font(0, 9, 0, Color.Black);
 
             // The same code repeats across many intervals. This keeps the first item for each
             // colour, description and abbreviation combination, then orders by iOrden. OrderBy is
@@ -1343,11 +1343,11 @@ namespace DrameVia.Helpers
 
                 for (int i = 0; i < lista.Count; i++)
                 {
-                    Phrase testParagraph2 = new Phrase(new Chunk(lista[i].vDescripcion, new iTextSharp.text.Font(0, 6, 0, Color.BLACK)));
+                    Phrase testParagraph2 = new Phrase(new Chunk(lista[i].vDescripcion, new iTextSharp.text.Font(0, 6, 0, Color.Black)));
 
                     table.AddCell(testParagraph2);
 
-                    var valor = new Chunk(lista[i].vValor, new iTextSharp.text.Font(0, 6, 1, Color.BLACK));
+                    var valor = new Chunk(lista[i].vValor, new iTextSharp.text.Font(0, 6, 1, Color.Black));
 
                     // Same "R,G,B" parsing as the interval table. The abbreviation cell takes the
                     // colour and the description cell stays plain.
@@ -1580,10 +1580,10 @@ namespace DrameVia.Helpers
             public override void OnEndPage(PdfWriter writer, Document document)
             {
                 // Style 4 is underline in iTextSharp. The title font is 14pt underlined.
-                var fontTitulo = new iTextSharp.text.Font(0, 14, 4, Color.BLACK);
-                var font11Normal = new iTextSharp.text.Font(0, 10, 0, Color.BLACK);
-                var fontEtiquetas = new iTextSharp.text.Font(0, 8, 0, Color.BLACK);
-                var fontNumeros = new iTextSharp.text.Font(0, 9, 0, Color.BLACK);
+                var fontTitulo = new iTextSharp.text.Font(0, 14, 4, Color.Black);
+                var font11Normal = new iTextSharp.text.Font(0, 10, 0, Color.Black);
+                var fontEtiquetas = new iTextSharp.text.Font(0, 8, 0, Color.Black);
+                var fontNumeros = new iTextSharp.text.Font(0, 9, 0, Color.Black);
 
                 int pageN = document.PageNumber;
 

@@ -6,7 +6,6 @@ using DrameVia.Models.Administracion;
 using DrameVia.Models.General;
 using Plugin.Geolocator;
 using DrameVia.ViewModels.Base;
-using DrameVia.Views.Tarjetas;
 using Plugin.FilePicker;
 using DrameVia.Helpers;
 

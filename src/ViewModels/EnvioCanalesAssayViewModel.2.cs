@@ -1,12 +1,7 @@
-using DrameVia.CalendarAssay;
 using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
-using DrameVia.Models.Interfaces;
-using DrameVia.Models.Security.Argentum;
-using DrameVia.Resources;
-using DrameVia.Services.Argentum;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
 using Newtonsoft.Json;

@@ -8,11 +8,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
-using Plugin.Media;
 using System.Linq;
-using DrameVia.ReportesPDF;
-using DrameVia.DependencyServices;
-using Plugin.Media.Abstractions;
 using Telerik.XamarinForms.Common.Imaging;
 using Xamarin.Essentials;
 

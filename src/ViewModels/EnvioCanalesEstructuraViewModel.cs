@@ -12,7 +12,6 @@ using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
 using DrameVia.Services;
-using DrameVia.Services.Service;
 using DrameVia.ViewModels.Base;
 using DrameVia.Services.Sqlite;
 using DrameVia.Models.Administracion;

@@ -1,5 +1,4 @@
 using DrameVia.Common;
-using DrameVia.Data;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;

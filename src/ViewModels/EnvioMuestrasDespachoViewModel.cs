@@ -2,7 +2,7 @@
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
-using DrameVia.Common.General;
+using static DrameVia.Common.General;
 using DrameVia.Services.Sqlite;
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,6 @@ using DrameVia.Models.General;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;
 using Xamarin.Essentials;
-using DrameVia.Models.Base;
 using DrameVia.Models.Seguridad;
 
 #endregion

@@ -14,7 +14,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Linq;
-using DrameVia.Common.Services;
 
 namespace DrameVia.ViewModels
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DrameVia.Common;
-using DrameVia.Converter;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;

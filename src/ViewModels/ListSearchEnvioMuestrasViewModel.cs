@@ -8,7 +8,6 @@ using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models.General;
 using DrameVia.Services.Sqlite;
-using DrameVia.Services.WebService;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;
 using Telerik.XamarinForms.Common;

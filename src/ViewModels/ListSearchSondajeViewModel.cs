@@ -2,7 +2,6 @@ using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models.General;
 using DrameVia.Models.Geologia;
-using DrameVia.Resources;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;

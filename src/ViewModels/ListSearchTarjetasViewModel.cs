@@ -14,7 +14,6 @@ using System.Windows.Input;
 using Telerik.XamarinForms.Common;
 using Telerik.XamarinForms.DataControls;
 using Xamarin.Forms;
-using ZXing.Net.Mobile.Forms;
 
 namespace DrameVia.ViewModels
 {

@@ -1,12 +1,8 @@
 using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models;
-using DrameVia.Models.DCV;
 using DrameVia.Models.General;
-using DrameVia.Models.Receta;
 using DrameVia.Models.Seguridad;
-using DrameVia.Models.Tolva;
-using DrameVia.Models.Topografia;
 using DrameVia.Services.Android;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;

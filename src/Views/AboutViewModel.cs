@@ -1,8 +1,4 @@
 using DrameVia.Helpers;
-using DrameVia.Services.Data;
-using DrameVia.Services.LeyMaestra;
-using DrameVia.Services.Tables;
-using DrameVia.Services.Variables;
 using DrameVia.ViewModels.Base;
 using System;
 using Telerik.XamarinForms.Chart;

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms.Xaml;
 using DrameVia.Models.Seguridad;
-using DrameVia.Services.WebServices;
 
 namespace DrameVia.Views
 {

@@ -4,7 +4,6 @@ using DrameVia.Views;
 using DrameVia.ViewModels;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
-using DrameVia.Service;
 using Telerik.XamarinForms.Primitives;
 
 using Xamarin.Forms.Xaml;

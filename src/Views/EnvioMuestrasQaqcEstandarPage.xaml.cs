@@ -1,7 +1,6 @@
 using DrameVia.Controls;
 using DrameVia.Helpers;
 using DrameVia.Models.Geologia;
-using DrameVia.Services.Navigation;
 using DrameVia.ViewModels;
 using DrameVia.Views.Templates;
 using Telerik.XamarinForms.Input;

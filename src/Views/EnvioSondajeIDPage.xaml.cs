@@ -9,15 +9,11 @@ using DrameVia.ViewModels;
 using DrameVia.Helpers;
 using DrameVia.Views.Templates;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
-using DrameVia.Services.ResponseHttp;
 using DrameVia.Models.Geologia;
 using DrameVia.Models.General;
 using DrameVia.Models.Administracion;
-using DrameVia.ViewModels.Helpers;
-using DrameVia.Renders.Behaviors;
 using DrameVia.Controls;
 using Telerik.XamarinForms.Input.Calendar;
-using ZXing.Net.Mobile.Forms;
 
 namespace DrameVia.Views
 {

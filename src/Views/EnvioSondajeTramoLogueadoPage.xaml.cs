@@ -8,7 +8,6 @@ using DrameVia.Controls;
 using Telerik.XamarinForms.Input.AutoComplete;
 using DrameVia.ViewModels.Sondajes;
 using static DrameVia.ViewModels.Sondajes.EnvioSondajeTramoLogueadoViewModel;
-using DrameVia.Views.Muestras;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
 

@@ -3,7 +3,6 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZXing.Mobile;
 using DrameVia.Controls;
 using DrameVia.Helpers;
 using DrameVia.Views.Templates;

@@ -1,6 +1,5 @@
 using DrameVia.Controls;
 using DrameVia.Helpers;
-using DrameVia.Logic;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
 using DrameVia.ViewModels.Sondajes;

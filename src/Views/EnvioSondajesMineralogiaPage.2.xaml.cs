@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Input.AutoComplete;
 using Telerik.XamarinForms.Primitives;
-using DrameVia.Utils.CommonData;
 
 namespace DrameVia.Views
 {

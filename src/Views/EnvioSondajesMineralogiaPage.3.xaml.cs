@@ -6,8 +6,6 @@ using Telerik.XamarinForms.Effects.Keyboard;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DrameVia_Negocio;
-using DrameVia_Entidades;
 
 namespace DrameVia.Views
 {

@@ -1,8 +1,4 @@
-using ZXing.Net.Mobile.Forms;
 using Xamarin.Forms;
-using DrameVia.ClasesGenericas.Metodos;
-using DrameVia.Repository;
-using FormsSpinnerBinding;
 using Telerik.XamarinForms.DataControls.ListView;
 using DrameVia.Helpers;
 using Telerik.XamarinForms.Input;

@@ -3,7 +3,6 @@ using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;
-using DrameVia.Models.MenuModels;
 using DrameVia.Services;
 using DrameVia.ViewModels.Sondajes;
 using Newtonsoft.Json;

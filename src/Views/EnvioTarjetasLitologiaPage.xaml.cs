@@ -1,6 +1,5 @@
 using DrameVia.Controls;
 using DrameVia.Helpers;
-using DrameVia.Helpers.DBGestion;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;

@@ -8,11 +8,7 @@ using DrameVia.Models.Administracion;
 using DrameVia.ViewModels;
 using DrameVia.Helpers;
 using Plugin.Geolocator;
-using Plugin.Media;
-using DrameVia.Models.Identificacion;
-using DrameVia.Models.Optimizaciones;
 using Xamarin.Essentials;
-using DrameVia.Models.In;
 
 namespace DrameVia.Views
 {

@@ -1,8 +1,6 @@
 using DrameVia.Controls;
 using DrameVia.Models.Geologia;
-using DrameVia.Models.Maestros;
 using DrameVia.Models.Utilitario;
-using DrameVia.Resources;
 using DrameVia.ViewModels.Sondajes;
 using Newtonsoft.Json;
 using System.Collections.Generic;

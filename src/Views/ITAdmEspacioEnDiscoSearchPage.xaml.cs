@@ -2,7 +2,6 @@ using DrameVia.Controls;
 using DrameVia.Helpers;
 using DrameVia.Services;
 using DrameVia.ViewModels.Administracion;
-using DrameVia.Views.Reportes;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

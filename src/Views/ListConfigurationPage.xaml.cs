@@ -1,6 +1,5 @@
 using System;
 using DrameVia.Controls;
-using DrameVia.MultiLanguage;
 using DrameVia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -15,8 +15,6 @@ using Xamarin.Forms.Xaml;
 
 using Color = Xamarin.Forms.Color;
 using Aspect = Xamarin.Forms.Aspect;
-using Android.Util;
-using Android.Text;
 using Android.Graphics;
 
 namespace DrameVia.Views

@@ -1,9 +1,6 @@
-using DrameVia.Constants;
 using DrameVia.Controls;
 using DrameVia.Models.Geologia;
 using DrameVia.ViewModels.Sondajes;
-using DrameVia.Views.Geologia;
-using DrameVia.Views.Topografia;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,13 +1,9 @@
 using DrameVia.ViewModels;
-using DrameVia.ViewModels.Actividades.Inspecciones;
 using DrameVia.Controls;
 using DrameVia.Models;
 using DrameVia.ViewModels.Sondajes;
 using Xamarin.Forms;
-using ZXing.Net.Mobile.Forms;
 using ZXing;
-using Telerik.XamarinForms.DataGridRuntime;
-using DrameVia.ViewModels.Actividades;
 using Xamarin.Forms.Xaml;
 using DrameVia.Models.Geologia;
 

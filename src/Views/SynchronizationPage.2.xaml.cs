@@ -1,9 +1,4 @@
-using DrameVia.ClassResources;
-using DrameVia.ClassResources.Common;
-using DrameVia.ClassResources.Resources;
 using DrameVia.Controls;
-using DrameVia.DataBase.Services;
-using DrameVia.Service;
 using DrameVia.Services;
 using Telerik.XamarinForms.Common.Data;
 using Xamarin.Forms;

@@ -1,20 +1,13 @@
 using System.Web;
-using DrameVia.BusinessLogic;
-using DrameVia.Context;
 using DrameVia.Controls;
-using DrameVia.DataAccess;
-using DrameVia.Entities;
 using DrameVia.Helper;
 using DrameVia.Models;
 using DrameVia.Services;
-using DrameVia.Utility;
 using DrameVia.ViewModels;
 using Newtonsoft.Json;
-using Telerik.XamarinForms.DataGridRenderers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Android.Resource;
 
 namespace DrameVia.Views
 {

@@ -2,12 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using DrameVia.Views.Templates;
-using DrameVia.Methods;
-using DrameVia.ClassHelper;
 using Telerik.XamarinForms.DataGrid;
 using DrameVia.Controls;
-using DrameVia.DependencyServices;
-using DrameVia.DataBase;
 
 namespace DrameVia.Views
 {

@@ -1,10 +1,5 @@
-using DrameVia.Model;
 using DrameVia.Services;
-using DrameVia.Settings;
 using DrameVia.ViewModels;
-using DrameVia.ViewModels.Interface;
-using Plugin.Media;
-using Plugin.Media.Abstractions;
 using Telerik.XamarinForms.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using System;
 using DrameVia.Helpers;
-using DrameVia.ViewModels.Geologia;
 using SQLite;
 
 namespace DrameVia.Models.Geologia

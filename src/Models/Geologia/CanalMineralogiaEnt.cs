@@ -1,7 +1,5 @@
 using System;
 using DrameVia.Helpers;
-using DrameVia.Resources;
-using DrameVia.ViewModels.Geologia;
 
 using Newtonsoft.Json;
 using SQLite;

@@ -15,8 +15,6 @@ using DrameVia.Models.Administracion;
 using DrameVia.Models.Seguridad;
 using DrameVia.Services;
 using DrameVia.ViewModels.Base;
-using DrameVia.Views.Administracion;
-using DrameVia.Views.Proyectos;
 using Telerik.Documents.SpreadsheetStreaming;
 using Telerik.XamarinForms.Common;
 using Telerik.XamarinForms.DataVisualization;

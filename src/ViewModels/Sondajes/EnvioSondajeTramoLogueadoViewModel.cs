@@ -1,6 +1,5 @@
 using DrameVia.Common;
 using DrameVia.Helpers;
-using DrameVia.Interface;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;

@@ -5,7 +5,6 @@ using DrameVia.Models;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.General;
 using DrameVia.Models.Geologia;
-using DrameVia.Services.Rest;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;

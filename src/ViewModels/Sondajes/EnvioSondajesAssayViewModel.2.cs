@@ -9,8 +9,6 @@ using DrameVia.Models.General;
 using DrameVia.Models.Geologia;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
-using DrameVia.Views.General;
-using DrameVia.Views.Sondajes;
 using Xamarin.Forms;
 
 namespace DrameVia.ViewModels.Sondajes

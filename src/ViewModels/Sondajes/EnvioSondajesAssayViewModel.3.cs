@@ -2,8 +2,6 @@ using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
-using DrameVia.Models.Assay;
-using DrameVia.Models.Campo;
 using DrameVia.Models.Geologia;
 using DrameVia.Models.General;
 using DrameVia.Services.Sqlite;

@@ -1,20 +1,15 @@
 using DrameVia.Common;
-using DrameVia.DataAccess.Geologia;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Geologia;
-using DrameVia.Resources;
 using DrameVia.Services;
-using DrameVia.Services.Apis.Geologia;
 using DrameVia.Services.Sqlite;
-using DrameVia.ViewModels.Tipos;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static DrameVia.Helpers.Commons;
 
 
 namespace DrameVia.ViewModels.Sondajes

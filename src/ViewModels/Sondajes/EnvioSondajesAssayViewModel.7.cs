@@ -7,11 +7,7 @@ using Xamarin.Forms;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using DrameVia.Helpers;
-using DrameVia.Dtos.Base;
 using DrameVia.ViewModels.Base;
-using DrameVia.Dtos.Sondajes;
-using DrameVia.Enums;
-using DrameVia.Dtos.ModelsItemSelection;
 
 namespace DrameVia.ViewModels.Sondajes
 {

@@ -3,7 +3,6 @@ using DrameVia.Controls;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
-using DrameVia.Models.Comun;
 using DrameVia.Models.General;
 using DrameVia.Models.Geologia;
 using DrameVia.Services.Sqlite;
@@ -19,7 +18,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
-using static DrameVia.Common.Extensions;
 
 namespace DrameVia.ViewModels.Sondajes
 {

@@ -1,7 +1,6 @@
 using DrameVia.Common;
 using DrameVia.Models.Administracion;
 using DrameVia.Services.Sqlite;
-using DrameVia.Validation;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;
 using System;
@@ -10,7 +9,6 @@ using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
-using DrameVia.Services.Sqlite.Sync;
 using DrameVia.Helpers;
 using System.Threading.Tasks;
 

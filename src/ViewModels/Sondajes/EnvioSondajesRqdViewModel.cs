@@ -6,7 +6,6 @@ using DrameVia.Models.General;
 using DrameVia.Models.Geologia;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
-using DrameVia.ViewModels.Geologia;
 using DrameVia.Views;
 using System;
 using System.Collections.Generic;

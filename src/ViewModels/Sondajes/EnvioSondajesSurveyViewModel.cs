@@ -1,6 +1,5 @@
 namespace DrameVia.ViewModels.Sondajes
 {
-    using DrameVia.CommandBuilder;
     using DrameVia.Common;
     using DrameVia.Helpers;
     using DrameVia.Models;

@@ -9,8 +9,6 @@ using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;
 
-using Plugin.Media;
-using Plugin.Media.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -8,7 +8,6 @@ using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;
-using DrameVia.Services.RestServices;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using DrameVia.Common;
 using DrameVia.Models.Administracion;
-using DrameVia.Data;
 using DrameVia.Models.Geologia;
 
 namespace DrameVia.ViewModels.Sondajes

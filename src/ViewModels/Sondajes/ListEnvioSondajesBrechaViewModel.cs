@@ -8,7 +8,6 @@ using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
-using DrameVia.Models.Base;
 using DrameVia.Models.General;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;

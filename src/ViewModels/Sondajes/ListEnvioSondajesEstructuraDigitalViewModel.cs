@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DrameVia.Core.Resources.Idiomas;
 using DrameVia.ViewModels.Base;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;
@@ -12,7 +11,6 @@ using Xamarin.Forms;
 using DrameVia.Models;
 using DrameVia.Common;
 using DrameVia.Helpers;
-using DrameVia.Models.Maestros;
 using DrameVia.Views;
 using System.Windows.Input;
 

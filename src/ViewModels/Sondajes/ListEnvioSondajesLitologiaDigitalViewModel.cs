@@ -3,7 +3,6 @@ using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;
-using DrameVia.Services.Rest;
 using DrameVia.Services.Sqlite;
 using DrameVia.ViewModels.Base;
 using DrameVia.Views;

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+using SQLite;
+using Xamarin.Forms;
+
+namespace DrameVia.ViewModels.Base
+{
+    /// <summary>
+    /// Base of the view models (and of the entities that are also view models): the page it serves,
+    /// busy flags, title and change notification.
+    /// </summary>
+    public class BaseViewModel : INotifyPropertyChanged
+    {
+        protected Page page;
+
+        public BaseViewModel()
+        {
+        }
+
+        public BaseViewModel(Page page)
+        {
+            this.page = page;
+        }
+
+        [Ignore, JsonIgnore]
+        public Page Page => page;
+
+        bool isBusy;
+        [Ignore, JsonIgnore]
+        public bool IsBusy
+        {
+            get => isBusy;
+            set => SetProperty(ref isBusy, value);
+        }
+
+        bool isBusyPopUp;
+        [Ignore, JsonIgnore]
+        public bool IsBusyPopUp
+        {
+            get => isBusyPopUp;
+            set => SetProperty(ref isBusyPopUp, value);
+        }
+
+        string isBusyMessage;
+        [Ignore, JsonIgnore]
+        public string IsBusyMessage
+        {
+            get => isBusyMessage;
+            set => SetProperty(ref isBusyMessage, value);
+        }
+
+        string title;
+        [Ignore, JsonIgnore]
+        public string Title
+        {
+            get => title;
+            set => SetProperty(ref title, value);
+        }
+
+        public virtual void OnAppearing(object navigationContext)
+        {
+        }
+
+        public void OnAppearing() => OnAppearing(null);
+
+        public virtual void OnDisappearing()
+        {
+        }
+
+        protected bool SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")
+        {
+            if (EqualityComparer<T>.Default.Equals(backingStore, value))
+                return false;
+            backingStore = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
