@@ -35,5 +35,16 @@ namespace DrameVia.Common
 
         public static string IpAddress;
         public static string DeviceName;
+
+        /// <summary>
+        /// SendTask values of a channel send. Both are -2: the channel is posted with its full
+        /// child lists, so a removed row is simply missing from the list (-3 would delete the
+        /// whole channel).
+        /// </summary>
+        public enum SendTask
+        {
+            Modify = -2,
+            PurgeRegister = -2,
+        }
     }
 }

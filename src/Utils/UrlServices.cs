@@ -6,7 +6,7 @@ namespace DrameVia.Utils
         {
         }
         //All services
-        private static string ipBase = "http://203.0.113.10:92/"; 
+        private static string ipBase = AppSettings.ApiBaseUrl;
 
         public static string uriTest = ipBase + "api/seguridad/user?username=demo_user&password=<password>&idsede=1&abreviatura=ARC&conn1=<conn1>&conn2=<conn2>&appname=APP PELBEFEN";
         public static string uriAccessSystem = ipBase + "api/seguridad/user?username={0}&password={1}&idsede={2}&abreviatura={3}&conn1={4}&conn2={5}&appname={6}";

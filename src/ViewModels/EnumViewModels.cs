@@ -20,6 +20,7 @@ namespace DrameVia.ViewModels
         Fecha,
         Proyecto,
         MuestraControl,
+        Despacho = NDespacho,
     }
 
     public enum TypeSearchCanales
@@ -42,6 +43,7 @@ namespace DrameVia.ViewModels
         Muestra,
         Fecha,
         Proyecto,
+        Nro_Tarjeta = Muestra,
     }
     /// <summary>
     /// Data sets that can be synchronized, plus sending samples.

@@ -60,6 +60,14 @@ namespace DrameVia.ViewModels
         public delegate void DelegateOptionMenu(int value);
         public event DelegateOptionMenu onOptionsMenu;
 
+        /// <summary>
+        /// onOptionsMenu values: 1 new record.
+        /// </summary>
+        public enum EnumValueOpcionesMenu
+        {
+            ModoNew = 1,
+        }
+
         public Models.Geologia.DespachoEnt currentDespacho { get; set; }
         public Models.DespachoTramoEnt currentDespachoTramo { get; set; }
 

@@ -19,5 +19,17 @@ namespace DrameVia.Models.Administracion
         DateTime dFechaCreacion { get; set; }
         string vUsuarioModificacion { get; set; }
         Nullable<System.DateTime> dFechaModificacion { get; set; }
+
+        /// <summary>
+        /// SistemaEntidad ids loaded by the drill-hole alteration screen: 59 record types,
+        /// 82 options, 10 magnetism, 8 fracture density (as the sibling screens).
+        /// </summary>
+        public enum EnumSistemaEntidad
+        {
+            DENSIDAD_FRACTURACION_LOGUEO_ALTERACION = 8,
+            MAGNETICO_LOGUEO_ALTERACION = 10,
+            CONTROL_CALIDAD_SONDAJE_PERFORACION = 59,
+            UNIDAD_LITHOLOGICA = 82,
+        }
     }
 }

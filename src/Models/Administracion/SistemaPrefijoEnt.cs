@@ -26,5 +26,45 @@ namespace DrameVia.Models.Administracion
         public DateTime dFechaCreacion { get; set; }
         public string vUsuarioModificacion { get; set; }
         public Nullable<System.DateTime> dFechaModificacion { get; set; }
+
+        /// <summary>
+        /// SistemaPrefijo ids of the drill-hole alteration screen: record type 263, option 2677,
+        /// and the scale forced before the graphic log opens (2710).
+        /// </summary>
+        public enum EnumSistemaPrefijo
+        {
+            SONDAJE_LOGUEO = 263,
+            SONDAJE_LOGUEO_ALTERACION = 2677,
+            SONDAJE_ESCALA_20_METROS = 2710,
+        }
+
+        /// <summary>
+        /// SistemaEntidad ids loaded by the collar screen: 59 record types, 82 options, 28
+        /// coordinate types (as ListEnvioSondajesCollarViewModel), and the survey methods (90,
+        /// chosen in src/Helpers/Enums.cs).
+        /// </summary>
+        public enum Entidad
+        {
+            TipoCoordenada = 28,
+            SistemaCoordenadas = 59,
+            TipoSondaje = 82,
+            Metodo = 90,
+        }
+
+        /// <summary>
+        /// SistemaPrefijo id of the collar option (2673).
+        /// </summary>
+        public enum OpcionSondaje
+        {
+            SondajeCollar = 2673,
+        }
+
+        /// <summary>
+        /// SistemaPrefijo id of the drill-hole record type (262).
+        /// </summary>
+        public enum TipoRegistroSondaje
+        {
+            CollarCoordenadas = 262,
+        }
     }
 }

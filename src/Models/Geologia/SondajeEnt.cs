@@ -108,5 +108,14 @@ namespace DrameVia.Models.Geologia
         public bool TemaR { get; set; }
         public bool TemaF { get; set; }
         public bool Assay { get; set; }
+
+        /// <summary>
+        /// SendTask value of a collar save or delete: the hole is posted with its full collar
+        /// list (-2).
+        /// </summary>
+        public enum CollarSendCollar
+        {
+            BySondajeCollar = -2,
+        }
     }
 }

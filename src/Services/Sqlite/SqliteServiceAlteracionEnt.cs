@@ -88,5 +88,12 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task Remove(AlteracionEnt item)
+        {
+            var existingItem = await _sqlCon.Table<AlteracionEnt>().Where(x => x.iIdAlteracion == item.iIdAlteracion).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

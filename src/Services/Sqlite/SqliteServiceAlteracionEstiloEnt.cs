@@ -86,5 +86,20 @@ namespace DrameVia.Services.Sqlite
         /// services open the same path with their own locks.
         /// </summary>
         private static readonly AsyncLock Mutex = new AsyncLock();
+
+        public async Task<DrameVia.Models.Administracion.AlteracionEstiloEnt> Get(DrameVia.Models.Administracion.AlteracionEstiloEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<DrameVia.Models.Administracion.AlteracionEstiloEnt>().Where(x => x.iIdAlteracionEstilo == item.iIdAlteracionEstilo).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task Remove(DrameVia.Models.Administracion.AlteracionEstiloEnt item)
+        {
+            var existingItem = await _sqlCon.Table<DrameVia.Models.Administracion.AlteracionEstiloEnt>().Where(x => x.iIdAlteracionEstilo == item.iIdAlteracionEstilo).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

@@ -89,5 +89,20 @@ namespace DrameVia.Services.Sqlite
         }
 
         private static readonly AsyncLock Mutex = new AsyncLock();
+
+        public async Task<DrameVia.Models.Administracion.AlteracionInterpretadaEnt> Get(DrameVia.Models.Administracion.AlteracionInterpretadaEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<DrameVia.Models.Administracion.AlteracionInterpretadaEnt>().Where(x => x.iIdAlteracionInterpretada == item.iIdAlteracionInterpretada).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task Remove(DrameVia.Models.Administracion.AlteracionInterpretadaEnt item)
+        {
+            var existingItem = await _sqlCon.Table<DrameVia.Models.Administracion.AlteracionInterpretadaEnt>().Where(x => x.iIdAlteracionInterpretada == item.iIdAlteracionInterpretada).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

@@ -153,5 +153,12 @@ namespace DrameVia.Services.Sqlite
 
         private static readonly AsyncLock Mutex = new AsyncLock();
 
+        public async Task<DrameVia.Models.Geologia.CanalAlteracionEnt> Get(DrameVia.Models.Geologia.CanalAlteracionEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<DrameVia.Models.Geologia.CanalAlteracionEnt>().Where(x => x.iIdCanalAlteracion == item.iIdCanalAlteracion).FirstOrDefaultAsync();
+            }
+        }
     }
 }

@@ -133,5 +133,13 @@ namespace DrameVia.Services.Sqlite
 
             if (registro != null)await _sqlCon.DeleteAsync(registro).ConfigureAwait(false);
         }
+
+        public async Task<CanalEstructuraEnt> Get(CanalEstructuraEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<CanalEstructuraEnt>().Where(x => x.iIdCanalEstructura == item.iIdCanalEstructura).FirstOrDefaultAsync();
+            }
+        }
     }
 }

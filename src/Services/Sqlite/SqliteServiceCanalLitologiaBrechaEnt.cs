@@ -132,5 +132,13 @@ namespace DrameVia.Services.Sqlite
 
             if (registro != null)await _sqlCon.DeleteAsync(registro).ConfigureAwait(false);
         }
+
+        public async Task<CanalLitologiaBrechaEnt> Get(CanalLitologiaBrechaEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<CanalLitologiaBrechaEnt>().Where(x => x.iIdCanalLitologiaBrecha == item.iIdCanalLitologiaBrecha).FirstOrDefaultAsync();
+            }
+        }
     }
 }

@@ -140,5 +140,12 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task Remove(DatumEnt item)
+        {
+            var existingItem = await _sqlCon.Table<DatumEnt>().Where(x => x.iIdDatum == item.iIdDatum).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

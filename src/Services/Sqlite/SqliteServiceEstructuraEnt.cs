@@ -95,5 +95,12 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task Remove(EstructuraEnt item)
+        {
+            var existingItem = await _sqlCon.Table<EstructuraEnt>().Where(x => x.iIdEstructura == item.iIdEstructura).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

@@ -175,5 +175,13 @@ namespace DrameVia.Services.Sqlite
                 }
             }
         }
+
+        public async Task<LogueoMineralogiaEnt> Get(LogueoMineralogiaEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<LogueoMineralogiaEnt>().Where(x => x.iIdLogueoMineralogia == item.iIdLogueoMineralogia).FirstOrDefaultAsync();
+            }
+        }
     }
 }

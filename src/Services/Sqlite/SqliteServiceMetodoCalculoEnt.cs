@@ -98,5 +98,20 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task<Models.Geologia.MetodoCalculoEnt> Get(Models.Geologia.MetodoCalculoEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<Models.Geologia.MetodoCalculoEnt>().Where(x => x.iIdMetodoCalculo == item.iIdMetodoCalculo).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task Remove(Models.Geologia.MetodoCalculoEnt item)
+        {
+            var existingItem = await _sqlCon.Table<Models.Geologia.MetodoCalculoEnt>().Where(x => x.iIdMetodoCalculo == item.iIdMetodoCalculo).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

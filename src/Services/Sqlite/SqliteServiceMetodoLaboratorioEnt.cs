@@ -101,5 +101,20 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task<Models.Administracion.MetodoLaboratorioEnt> Get(Models.Administracion.MetodoLaboratorioEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<Models.Administracion.MetodoLaboratorioEnt>().Where(x => x.iIdMetodoLaboratorio == item.iIdMetodoLaboratorio).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task Remove(Models.Administracion.MetodoLaboratorioEnt item)
+        {
+            var existingItem = await _sqlCon.Table<Models.Administracion.MetodoLaboratorioEnt>().Where(x => x.iIdMetodoLaboratorio == item.iIdMetodoLaboratorio).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

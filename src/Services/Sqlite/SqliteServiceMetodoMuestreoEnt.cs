@@ -99,5 +99,20 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task<Models.Geologia.MetodoMuestreoEnt> Get(Models.Geologia.MetodoMuestreoEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<Models.Geologia.MetodoMuestreoEnt>().Where(x => x.iIdMetodoMuestreo == item.iIdMetodoMuestreo).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task Remove(Models.Geologia.MetodoMuestreoEnt item)
+        {
+            var existingItem = await _sqlCon.Table<Models.Geologia.MetodoMuestreoEnt>().Where(x => x.iIdMetodoMuestreo == item.iIdMetodoMuestreo).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

@@ -99,5 +99,20 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task<Models.Administracion.MetodoPreparacionEnt> Get(Models.Administracion.MetodoPreparacionEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<Models.Administracion.MetodoPreparacionEnt>().Where(x => x.iIdMetodoPreparacion == item.iIdMetodoPreparacion).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task Remove(Models.Administracion.MetodoPreparacionEnt item)
+        {
+            var existingItem = await _sqlCon.Table<Models.Administracion.MetodoPreparacionEnt>().Where(x => x.iIdMetodoPreparacion == item.iIdMetodoPreparacion).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

@@ -113,5 +113,12 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task Remove(MineralEnt item)
+        {
+            var existingItem = await _sqlCon.Table<MineralEnt>().Where(x => x.iIdMineral == item.iIdMineral).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
     }
 }

@@ -103,6 +103,26 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task Insert(SistemaUsuarioOpcionesAccionesEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                await _sqlCon.InsertAsync(item).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// The entity has no primary key, so the rows with the same user, option and action are
+        /// deleted by predicate.
+        /// </summary>
+        public async Task Remove(SistemaUsuarioOpcionesAccionesEnt item)
+        {
+            string vUsuario = item.vUsuario;
+            long iIdOpcion = item.iIdOpcion;
+            string vAccion = item.vAccion;
+            await _sqlCon.Table<SistemaUsuarioOpcionesAccionesEnt>().DeleteAsync(x => x.vUsuario == vUsuario && x.iIdOpcion == iIdOpcion && x.vAccion == vAccion).ConfigureAwait(false);
+        }
     }
 
     #endregion

@@ -156,5 +156,12 @@ namespace DrameVia.Services.Sqlite
         }
 
 
+        public async Task<SondajeRqdEnt> Get(SondajeRqdEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<SondajeRqdEnt>().Where(x => x.iIdSondajeRqd == item.iIdSondajeRqd).FirstOrDefaultAsync();
+            }
+        }
     }
 }

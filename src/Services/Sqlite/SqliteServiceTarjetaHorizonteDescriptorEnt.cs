@@ -141,5 +141,13 @@ namespace DrameVia.Services.Sqlite
                 await _sqlCon.ExecuteAsync("DELETE FROM TarjetaHorizonteDescriptor");
             }
         }
+
+        public async Task<TarjetaHorizonteDescriptorEnt> Get(TarjetaHorizonteDescriptorEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<TarjetaHorizonteDescriptorEnt>().Where(x => x.iIdTarjetaHorizonteDescriptor == item.iIdTarjetaHorizonteDescriptor).FirstOrDefaultAsync();
+            }
+        }
     }
 }

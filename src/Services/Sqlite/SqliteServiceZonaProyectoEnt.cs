@@ -120,6 +120,14 @@ namespace DrameVia.Services.Sqlite
                 throw;
             }
         }
+
+        public async Task Remove(ZonaProyectoEnt item)
+        {
+            var existingItem = await _sqlCon.Table<ZonaProyectoEnt>().Where(x => x.iIdZonaProyecto == item.iIdZonaProyecto).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
+
         #endregion
     }
 }

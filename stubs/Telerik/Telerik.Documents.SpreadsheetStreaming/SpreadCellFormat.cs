@@ -51,11 +51,11 @@ namespace Telerik.Documents.SpreadsheetStreaming
             B = b;
         }
 
-        public byte R { get; }
+        internal byte R { get; }
 
-        public byte G { get; }
+        internal byte G { get; }
 
-        public byte B { get; }
+        internal byte B { get; }
 
         internal XLColor ToXLColor()
         {

@@ -1,0 +1,110 @@
+using DrameVia.Helpers;
+using DrameVia.Models;
+using SQLite;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace DrameVia.Services.Sqlite
+{
+    public class SqliteServiceSondajeSurveyEnt : ISqliteService<SondajeSurveyEnt>
+    {
+        private SQLiteAsyncConnection _sqlCon;
+        private static readonly AsyncLock Mutex = new AsyncLock();
+
+        public SqliteServiceSondajeSurveyEnt()
+        {
+            var dbPath = DependencyService.Get<IPathService>().GetDatabasePath();
+            _sqlCon = new SQLiteAsyncConnection(dbPath);
+        }
+
+        public async void CreateDatabaseAsync()
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                await _sqlCon.CreateTableAsync<SondajeSurveyEnt>().ConfigureAwait(false);
+            }
+        }
+
+        public async Task<SondajeSurveyEnt> Get(SondajeSurveyEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<SondajeSurveyEnt>().Where(x => x.iIdSondajeSurvey == item.iIdSondajeSurvey).FirstOrDefaultAsync();
+            }
+        }
+
+        public async Task<IList<SondajeSurveyEnt>> GetAll()
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<SondajeSurveyEnt>().ToListAsync().ConfigureAwait(false);
+            }
+        }
+
+        public async Task Insert(SondajeSurveyEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                var itemExist = await _sqlCon.Table<SondajeSurveyEnt>().Where(x => x.iIdSondajeSurvey == item.iIdSondajeSurvey).FirstOrDefaultAsync();
+                if (itemExist == null)
+                    await _sqlCon.InsertAsync(item).ConfigureAwait(false);
+                else
+                    await _sqlCon.UpdateAsync(item).ConfigureAwait(false);
+            }
+        }
+
+        public async Task InsertAll(List<SondajeSurveyEnt> items)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                await _sqlCon.InsertAllAsync(items).ConfigureAwait(false);
+            }
+        }
+
+        public async Task Remove(SondajeSurveyEnt item)
+        {
+            var existingItem = await _sqlCon.Table<SondajeSurveyEnt>().Where(x => x.iIdSondajeSurvey == item.iIdSondajeSurvey).FirstOrDefaultAsync();
+            if (existingItem != null)
+                await _sqlCon.DeleteAsync(existingItem).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Writes only when a row with this iIdSondajeSurvey already exists; an unknown id is ignored.
+        /// </summary>
+        public async Task Update(SondajeSurveyEnt item)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                var existingItem = await _sqlCon.Table<SondajeSurveyEnt>().Where(x => x.iIdSondajeSurvey == item.iIdSondajeSurvey).FirstOrDefaultAsync();
+                if (existingItem != null)
+                    await _sqlCon.UpdateAsync(item).ConfigureAwait(false);
+            }
+        }
+
+        public async Task<List<SondajeSurveyEnt>> GetBySondaje(Guid iIdSondaje)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                return await _sqlCon.Table<SondajeSurveyEnt>().Where(x => x.iIdSondaje == iIdSondaje).OrderBy(x => x.fProfundidad).ToListAsync().ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// Removes every row of the hole (all versions), one at a time and without a transaction.
+        /// </summary>
+        public async Task DeleteBySondaje(Guid iIdSondaje)
+        {
+            using (await Mutex.LockAsync().ConfigureAwait(false))
+            {
+                var items = await _sqlCon.Table<SondajeSurveyEnt>().Where(x => x.iIdSondaje == iIdSondaje).ToListAsync().ConfigureAwait(false);
+                foreach (var item in items)
+                {
+                    await Remove(item);
+                }
+            }
+        }
+    }
+}
