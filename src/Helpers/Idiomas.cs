@@ -7,7 +7,7 @@ namespace DrameVia.Helpers
     /// Holds the interface texts and date formats as static fields. Creating an instance fills them
     /// for the selected language, and all readers share them.
     /// </summary>
-    public class Idiomas
+    public partial class Idiomas
     {
         /// <summary>
         /// Each construction overwrites the static texts for the whole app. Create a new instance

@@ -16,7 +16,6 @@ using Telerik.XamarinForms.Common.Data;
 
 namespace DrameVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EnvioSondajeIDPage : CommonToolbarPage
     {
         public EnvioSondajeIDPage()

@@ -5,6 +5,7 @@ using DrameVia.Models.Geologia;
 using DrameVia.ViewModels.Sondajes;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using static DrameVia.Controls.CommonToolbarPage;
 
 namespace DrameVia.Views

@@ -9,7 +9,6 @@ using Telerik.XamarinForms.Primitives;
 
 namespace DrameVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EnvioTarjetasCollarPage : CommonToolbarPage
     {
         /// <summary>

@@ -310,12 +310,22 @@ namespace Xamarin.Forms.Platform.Console
 
 		static string Q(string s) => s == null ? "\"\"" : "\"" + s.Replace("\r", "").Replace("\n", "\\n") + "\"";
 
+		int _controlsOnly;
+
 		void Walk(Element e, int indent)
 		{
 			if (e == null || !_visited.Add(e))
 				return;
 			if (e is VisualElement ve && !ve.IsVisible)
 				return;
+			if (_controlsOnly > 0 && !(e is Button) && !(e is ImageButton) && !(e is View tv && HasTap(tv)))
+			{
+				// inside a list-like control drawn from XF parts: only its extra buttons (load more, tokens...)
+				if (e is Layout && !(e is ListView))
+					foreach (var child in ChildrenOf(e))
+						Walk(child, indent);
+				return;
+			}
 			if (!(e is Page) && e.GetType().Assembly != FormsAssembly)
 				AddNames(e);
 			string dis = e is VisualElement v2 && !v2.IsEnabled ? " (disabled)" : "";
@@ -416,6 +426,9 @@ namespace Xamarin.Forms.Platform.Console
 				case ProgressBar pb:
 					Line(indent, $"progress {Math.Round(pb.Progress * 100)}%");
 					return;
+				case WebView web:
+					Line(indent, "(web page: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource html ? "html, " + (html.Html?.Length ?? 0) + " chars" : "none") + ")");
+					return;
 				case ListView lv:
 					RenderListView(lv, indent, dis);
 					return;
@@ -453,8 +466,10 @@ namespace Xamarin.Forms.Platform.Console
 			var text = textProp?.GetValue(e) as string;
 			var source = type.GetProperty("ItemsSource")?.GetValue(e) as IEnumerable;
 			var hasItems = type.GetProperty("ItemsSource") != null;
-			if (type.GetEvent("Clicked") != null || (type.GetProperty("Command")?.PropertyType == typeof(System.Windows.Input.ICommand) && !hasItems))
+			if (type.GetEvent("Clicked") != null || (type.GetProperty("Command")?.PropertyType == typeof(System.Windows.Input.ICommand) && !hasItems && !(e is Layout)))
 			{
+				if (string.IsNullOrEmpty(text))
+					text = Summary(e);
 				Line(indent, $"{Head(Target("button", e, text))}: {Q(text)}{dis}");
 				return true;
 			}
@@ -471,6 +486,16 @@ namespace Xamarin.Forms.Platform.Console
 				}
 				else
 					RenderItems(e, source, type.GetProperty("Columns") != null ? "grid" : "list", indent, dis);
+				_controlsOnly++;
+				try
+				{
+					foreach (var child in ChildrenOf(e))
+						Walk(child, indent + 1);
+				}
+				finally
+				{
+					_controlsOnly--;
+				}
 				return true;
 			}
 			if (textProp != null && textProp.CanWrite)
@@ -505,17 +530,28 @@ namespace Xamarin.Forms.Platform.Console
 			var placeholder = (type.GetProperty("Watermark") ?? type.GetProperty("Placeholder"))?.GetValue(e) as string;
 			var items = Items(source);
 			Line(indent, $"{Head(Target("autocomplete", e, text))}: {Q(text)}{Placeholder(placeholder, text)}{dis} ({items.Count} suggestions)");
-			if (string.IsNullOrEmpty(text))
-				return;
 			var matches = new List<(int, object, string)>();
-			for (int i = 0; i < items.Count && matches.Count < 10; i++)
+			var dropDown = Descendants(e).OfType<ListView>().FirstOrDefault();
+			if (dropDown != null)
 			{
-				var rowText = RowText(e, items[i]);
-				if (rowText.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
-					matches.Add((i, items[i], rowText));
+				// the control's own suggestion list: what it shows is what the user can pick
+				if (dropDown.IsVisible)
+					foreach (var item in Items(dropDown.ItemsSource).Take(10))
+						matches.Add((items.IndexOf(item), item, RowText(e, item)));
 			}
-			if (matches.Count == 1 && string.Equals(matches[0].Item3, text, StringComparison.OrdinalIgnoreCase))
-				return; // chosen
+			else
+			{
+				if (string.IsNullOrEmpty(text))
+					return;
+				for (int i = 0; i < items.Count && matches.Count < 10; i++)
+				{
+					var rowText = RowText(e, items[i]);
+					if (rowText.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+						matches.Add((i, items[i], rowText));
+				}
+				if (matches.Count == 1 && string.Equals(matches[0].Item3, text, StringComparison.OrdinalIgnoreCase))
+					return; // chosen
+			}
 			foreach (var (i, item, rowText) in matches)
 			{
 				var t = Target("suggestion", e, rowText, item, i);
@@ -621,6 +657,16 @@ namespace Xamarin.Forms.Platform.Console
 			if (e.GetType().GetProperty("Content")?.GetValue(e) is Element content)
 				return new[] { content };
 			return Array.Empty<Element>();
+		}
+
+		internal static IEnumerable<Element> Descendants(Element e)
+		{
+			foreach (var child in ChildrenOf(e))
+			{
+				yield return child;
+				foreach (var d in Descendants(child))
+					yield return d;
+			}
 		}
 
 		internal static bool? GetBool(object o, string name)

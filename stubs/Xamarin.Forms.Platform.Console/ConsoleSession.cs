@@ -389,7 +389,12 @@ namespace Xamarin.Forms.Platform.Console
 					}
 					if (e is InputView input && input.MaxLength >= 0 && value.Length > input.MaxLength)
 						value = value.Substring(0, input.MaxLength);
-					e.GetType().GetProperty("Text", typeof(string)).SetValue(e, value);
+					// a control drawn from XF parts is typed into through its own text box, as on the phone
+					var box = e is InputView ? null : ConsoleRenderer.Descendants((Element)e).OfType<InputView>().FirstOrDefault(v => v.IsVisible && v.IsEnabled);
+					if (box != null)
+						box.GetType().GetProperty("Text", typeof(string)).SetValue(box, value);
+					else
+						e.GetType().GetProperty("Text", typeof(string)).SetValue(e, value);
 					break;
 				case "picker":
 				{

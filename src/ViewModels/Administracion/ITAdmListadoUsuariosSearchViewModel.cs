@@ -18,7 +18,6 @@ using Telerik.Documents.SpreadsheetStreaming;
 using Telerik.XamarinForms.Common;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static DrameVia.Helpers.Enums;
 
 namespace DrameVia.ViewModels.Administracion
 {

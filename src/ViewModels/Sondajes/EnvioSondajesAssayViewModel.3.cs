@@ -1,4 +1,4 @@
-using DrameVia.Common;
+﻿using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models;
 using DrameVia.Models.Administracion;
@@ -296,11 +296,6 @@ _finishCommand ?? (_finishCommand = new Command(async () => await page.Navigatio
 
         #region Props
 
-        public string Muestra
-        {
-            get => muestra;
-            set => SetProperty(ref muestra, value);
-        }
 
         public string Desde
         {
@@ -428,35 +423,10 @@ _finishCommand ?? (_finishCommand = new Command(async () => await page.Navigatio
             set => SetProperty(ref observacion, value);
         }
 
-        public bool IsVisibleSondaje
-        {
-            get => isVisibleSondaje;
-            set => SetProperty(ref isVisibleSondaje, value);
-        }
 
-        public bool IsVisibleDuplicado
-        {
-            get => isVisibleDuplicado;
-            set => SetProperty(ref isVisibleDuplicado, value);
-        }
 
-        public bool IsVisibleQaqcBlanco
-        {
-            get => isVisibleQaqcBlanco;
-            set => SetProperty(ref isVisibleQaqcBlanco, value);
-        }
 
-        public string MuestraPrecedente
-        {
-            get => muestraPrecedente;
-            set => SetProperty(ref muestraPrecedente, value);
-        }
 
-        public string Original
-        {
-            get => original;
-            set => SetProperty(ref original, value);
-        }
 
         public string Comentario
         {

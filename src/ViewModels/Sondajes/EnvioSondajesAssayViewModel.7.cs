@@ -11,7 +11,7 @@ using DrameVia.ViewModels.Base;
 
 namespace DrameVia.ViewModels.Sondajes
 {
-    public class EnvioSondajesAssayViewModel : BaseViewModel
+    public partial class EnvioSondajesAssayViewModel : BaseViewModel
     {
         #region Delegados
         /// <summary>

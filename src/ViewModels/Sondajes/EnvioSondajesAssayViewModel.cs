@@ -1,4 +1,4 @@
-using DrameVia.Common;
+﻿using DrameVia.Common;
 using DrameVia.Controls;
 using DrameVia.Helpers;
 using DrameVia.Models;
@@ -83,13 +83,10 @@ namespace DrameVia.ViewModels.Sondajes
         public string vetaText = String.Empty;
 
         #region Command
-        public ICommand SaveCommand => _saveCommand ?? (_saveCommand = new Command(async () => await SaveCommandExecute()));
         ICommand _saveCommand;
 
-        public ICommand DeleteCommand => _deleteCommand ?? (_deleteCommand = new Command(async () => await DeleteCommandExecute()));
         ICommand _deleteCommand;
 
-        public ICommand FinishCommand => _finishCommand ?? (_finishCommand = new Command(async () => await FinishCommandExecute()));
         ICommand _finishCommand;
 
         #endregion
