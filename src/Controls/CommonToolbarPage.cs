@@ -500,7 +500,7 @@ namespace DrameVia.Controls
         void Help_Clicked(object sender, EventArgs e)
         {
             Common.Variables.CurrentPage = string.Empty;
-            Navigation.PushAsync(new Views.UserManualPageTelerik());
+            Navigation.PushAsync(new Views.UserManualPage());
         }
 
         void Init_Clicked(object sender, EventArgs e)

@@ -20,7 +20,7 @@ namespace DrameVia.ViewModels
         /// when a save is already running, validation fails, the referenced sample is not found, or
         /// an exception is caught.
         /// </summary>
-        public async Task<bool> SaveAsync()
+        public async Task<bool> SaveCommandExecute()
         {
             // Re-entry guard: a second tap while a save is in progress falls straight through to
             // return false instead of sending or writing the sample twice.

@@ -340,7 +340,7 @@ namespace DrameVia.ViewModels
                             // After an offline save, the channel is flagged for the next export.
                             // This happens after the alert has been closed.
                             SqliteServiceCanalEnt sCanal = new SqliteServiceCanalEnt();
-                            await sCanal.UpdateExportado((long)CurrentCanal.iIdCanal); //Marca el canal como pendiente de Exportar a BD HOST
+                            await sCanal.UpdateExportado(CurrentCanal.iIdCanal.Value); //Marca el canal como pendiente de Exportar a BD HOST
                             
                             await page.Navigation.PopAsync();
                             return true;

@@ -566,7 +566,7 @@ namespace DrameVia.ViewModels
                     // also changed on currentDespacho.
                     var xDespacho = currentDespacho;
                     xDespacho.Status = true;
-                    xDespacho.SendTask = (long)EnumsRegisterTask.Delete;
+                    xDespacho.SendTask = (int)EnumsRegisterTask.Delete;
                     sendEnviar.Despacho = xDespacho;
 
                     sendEnviar.Despacho.vUsuarioModificacion = Common.Variables.CurrentUsuario.vUsuario;
@@ -932,7 +932,7 @@ namespace DrameVia.ViewModels
                             {
                                 var xDespacho = FillDespacho(Guid.NewGuid(), Common.Variables.CurrentUsuario.vUsuario, new DrameVia.Common.General().GetCurrentDate(), null, null);
                                 xDespacho.Status = true;
-                                xDespacho.SendTask =(long)EnumsRegisterTask.New;
+                                xDespacho.SendTask =(int)EnumsRegisterTask.New;
                                 currentDespacho = xDespacho;
 
                                 sendEnviar.Despacho = xDespacho;
@@ -954,7 +954,7 @@ namespace DrameVia.ViewModels
                                 // casts.
                                 var xDespacho = FillDespacho((Guid)currentDespacho.iIdDespacho, currentDespacho.vUsuarioCreacion, (DateTime)currentDespacho.dFechaCreacion, Common.Variables.CurrentUsuario.vUsuario, new DrameVia.Common.General().GetCurrentDate());
                                 xDespacho.Status = true;
-                                xDespacho.SendTask = (long)EnumsRegisterTask.Modifiy;
+                                xDespacho.SendTask = (int)EnumsRegisterTask.Modifiy;
                                 // currentDespacho is replaced before sending, so after this point
                                 // the view model treats the shipment as existing even if the send
                                 // fails.

@@ -110,7 +110,7 @@ namespace DrameVia.ViewModels
                     // Must run before GetAllByDespacho so control samples newly matched to this
                     // shipment's ranges appear in the same load.
                     await AsociarMuestraControlByDespacho();
-                    var listMuestrasControl = await _sqliteServiceMuestraControlEnt.GetAllByDespacho((long)currentDespacho.iIdDespacho);
+                    var listMuestrasControl = await _sqliteServiceMuestraControlEnt.GetAllByDespacho(currentDespacho.iIdDespacho.Value);
                     foreach (var item in listMuestrasControl)
                     {
                         var muestraContro = await _SqliteServiceTipoMuestraEnt.Get(new TipoMuestraEnt { iIdTipoMuestra = item.iIdTipoMuestraControl });

@@ -1,3 +1,4 @@
+using DrameVia.Helpers;
 using DrameVia.Models.Administracion;
 using DrameVia.Models.Geologia;
 using DrameVia.Services.Sqlite;

@@ -161,7 +161,7 @@ namespace DrameVia.Views
                 }
                 else if (item.Title == Idiomas.TitMenuAyuda)
                 {
-                    this.Navigation.PushAsync(new UserManualPageTelerik());
+                    this.Navigation.PushAsync(new UserManualPage());
                 }
                 else if (item.Title == Idiomas.TitMenuAcercaDe)
                 {

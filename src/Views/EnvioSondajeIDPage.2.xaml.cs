@@ -18,9 +18,8 @@ namespace DrameVia.Views
 {
     public partial class EnvioSondajeIDPage : CommonToolbarPage
     {
-        public EnvioSondajeIDPage()
+        public EnvioSondajeIDPage() : this(null)
         {
-            InitializeComponent();
         }
 
         /// <summary>

@@ -5,6 +5,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DrameVia.Controls;
 using DrameVia.Helpers;
+using DrameVia.Models;
+using DrameVia.Models.Administracion;
+using DrameVia.Models.Geologia;
+using DrameVia.ViewModels.Sondajes;
 using DrameVia.Views.Templates;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Primitives;
@@ -36,10 +40,28 @@ namespace DrameVia.Views
         private RadAutoCompleteView ddlDensidad;
         private RadAutoCompleteView ddlMeteorizacion;
         private RadAutoCompleteView ddlAlteracionInterpretada;
+        EnvioSondajesAlteracionViewModel EnvioSondajesAlteracionViewModel;
 
         public EnvioSondajesAlteracionPage()
         {
             InitializeComponent();
+        }
+
+        public EnvioSondajesAlteracionPage(SondajeEnt sondaje, LogueoAlteracionEnt logueoAlteracion, EnviarSondajesEnt envioSondaje)
+        {
+            // With the navigation back button hidden, the page is left only through toolbar option
+            // 1 or the device back button.
+            NavigationPage.SetHasBackButton(this, false);
+            InitializeComponent();
+            onNewAndEditModeMenu += ResultonNewAndEditModeMenu;
+            EnvioSondajesAlteracionViewModel = new EnvioSondajesAlteracionViewModel(this);
+            EnvioSondajesAlteracionViewModel.onOptionsMenu += ViewModel_onOptionsMenu;
+            EnvioSondajesAlteracionViewModel.CurrentSondaje = sondaje;
+            EnvioSondajesAlteracionViewModel.CurrentLogueoAlteracion = logueoAlteracion;
+            EnvioSondajesAlteracionViewModel.CurrentEnvioSondaje = envioSondaje;
+            // The context is assigned after the current records are set, so the first binding pass
+            // sees them.
+            BindingContext = EnvioSondajesAlteracionViewModel;
         }
 
         /// <summary>
@@ -50,7 +72,7 @@ namespace DrameVia.Views
         private void InitializeComponent()
         {
             EnvioSondajesAlteracion = this;
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             var mensaje = new Label { TextColor = Color.Blue, HorizontalTextAlignment = TextAlignment.Center };
             mensaje.SetBinding(Label.TextProperty, "IsBusyMessage");
@@ -111,58 +133,58 @@ namespace DrameVia.Views
 
             formulario.Children.Add(CrearEtiqueta("TitAlteracion", "{0} 1 (*)"));
             ddlAlteracion1 = CrearAutoComplete("ddlAlteracion1", "Alteraciones", "TitSelAlteracion", "{0} 1", "Alteracion1Text",
-                new dr { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlAlteracion1);
             formulario.Children.Add(CrearEtiqueta("TitIntensidad", "{0} 1"));
             ddlIntensidad1 = CrearAutoComplete("ddlIntensidad1", "Intensidades", "TitSelIntensidad", "{0} 1", "Intensidad1Text",
-                new ds { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlIntensidad1);
             formulario.Children.Add(CrearEtiqueta("TitEstilon", "{0} 1"));
             ddlEstilo1 = CrearAutoComplete("ddlEstilo1", "Estilos", "TitSelEstilo", "{0} 1", "Estilo1Text",
-                new dt { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlEstilo1);
             formulario.Children.Add(CrearEtiqueta("TitMineral", "{0} 1"));
             ddlMineral1 = CrearAutoComplete("ddlMineral1", "Minerales", "TitSelMineral", "{0} 1", "Mineral1Text",
-                new du { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlMineral1);
 
             formulario.Children.Add(CrearEtiqueta("TitAlteracion", "{0} 2"));
             ddlAlteracion2 = CrearAutoComplete("ddlAlteracion2", "AlteracionesAux", "TitSelAlteracion", "{0} 2", "Alteracion2Text",
-                new dv { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlAlteracion2);
             formulario.Children.Add(CrearEtiqueta("TitIntensidad", "{0} 2"));
             ddlIntensidad2 = CrearAutoComplete("ddlIntensidad2", "IntensidadesAux", "TitSelIntensidad", "{0} 2", "Intensidad2Text",
-                new dw { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlIntensidad2);
             formulario.Children.Add(CrearEtiqueta("TitEstilon", "{0} 2"));
             ddlEstilo2 = CrearAutoComplete("ddlEstilo2", "EstilosAux", "TitSelEstilo", "{0} 2", "Estilo2Text",
-                new dx { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlEstilo2);
             formulario.Children.Add(CrearEtiqueta("TitMineral", "{0} 2"));
             ddlMineral2 = CrearAutoComplete("ddlMineral2", "MineralesAux", "TitSelMineral", "{0} 2", "Mineral2Text",
-                new dy { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlMineral2);
 
             formulario.Children.Add(CrearEtiqueta("TitAlteracion", "{0} 3"));
             ddlAlteracion3 = CrearAutoComplete("ddlAlteracion3", "AlteracionesAux", "TitSelAlteracion", "{0} 3", "Alteracion3Text",
-                new dz { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlAlteracion3);
             formulario.Children.Add(CrearEtiqueta("TitIntensidad", "{0} 3"));
             ddlIntensidad3 = CrearAutoComplete("ddlIntensidad3", "IntensidadesAux", "TitSelIntensidad", "{0} 3", "Intensidad3Text",
-                new ea { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlIntensidad3);
             formulario.Children.Add(CrearEtiqueta("TitEstilon", "{0} 3"));
             ddlEstilo3 = CrearAutoComplete("ddlEstilo3", "EstilosAux", "TitSelEstilo", "{0} 3", "Estilo3Text",
-                new eb { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlEstilo3);
             formulario.Children.Add(CrearEtiqueta("TitMineral", "{0} 3"));
             ddlMineral3 = CrearAutoComplete("ddlMineral3", "MineralesAux", "TitSelMineral", "{0} 3", "Mineral3Text",
-                new ec { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlMineral3);
 
             formulario.Children.Add(CrearEtiqueta("TitMagnetico"));
             ddlMagnetico = CrearAutoComplete("ddlMagnetico", "Magneticos", "TitSelMagnetico", null, "MagneticoText",
-                new ed { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlMagnetico);
 
             formulario.Children.Add(CrearEtiqueta("TitSusceptibilidadMagnetica"));
@@ -170,12 +192,12 @@ namespace DrameVia.Views
 
             formulario.Children.Add(CrearEtiqueta("TitDensidadFracturacion"));
             ddlDensidad = CrearAutoComplete("ddlDensidad", "DensidadesF", "TitSelDensidadFracturacion", null, "DensidadText",
-                new ee { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlDensidad);
 
             formulario.Children.Add(CrearEtiqueta("TitMeteorizacion"));
             ddlMeteorizacion = CrearAutoComplete("ddlMeteorizacion", "Meteorizaciones", "TitSelMeteorizacion", null, "MeteorizacionText",
-                new ef { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlMeteorizacion);
 
             formulario.Children.Add(CrearEtiqueta("TitVenilla", "% {0}"));
@@ -188,7 +210,7 @@ namespace DrameVia.Views
 
             formulario.Children.Add(CrearEtiqueta("TitAlteracionInterpretada"));
             ddlAlteracionInterpretada = CrearAutoComplete("ddlAlteracionInterpretada", "AlteracionesInterpretadas", "TitSelAlteracionInterpretada", null, "AlteracionInterpretadaText",
-                new eg { root = this, parentValues = new object[] { this } }.LoadDataTemplate);
+                CrearPlantillaSugerencia);
             formulario.Children.Add(ddlAlteracionInterpretada);
 
             var contenido = new StackLayout();
@@ -238,16 +260,38 @@ namespace DrameVia.Views
             // model's *Text property.
             autoComplete.SetBinding(RadAutoCompleteView.TextProperty, new Binding(texto, BindingMode.TwoWay));
             autoComplete.SuggestionItemSelected += ddlAutoCompleteView_ItemSelected;
-            // A new template instance is built per suggestion row by calling the given factory;
-            // each factory carries this page as root so item bindings can reach it.
+            autoComplete.Focused += ddlAutoCompleteView_Focused;
+            // A new template instance is built per suggestion row by calling the given factory.
             autoComplete.SuggestionItemTemplate = new DataTemplate(plantilla);
             return autoComplete;
         }
 
+        /// <summary>
+        /// One suggestion row, shared by every catalogue picker on this page: the item's
+        /// vDescripcion in black, size 14, with a 5-unit margin.
+        /// </summary>
+        private object CrearPlantillaSugerencia()
+        {
+            var fila = new Grid();
+            fila.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            var descripcion = new Label { Margin = new Thickness(5), FontSize = 14, TextColor = Color.Black };
+            descripcion.SetBinding(Label.TextProperty, "vDescripcion");
+            fila.Children.Add(descripcion);
+            return new ViewCell { View = fila };
+        }
+
+        /// <summary>
+        /// Opening the suggestions on focus shows the list before anything is typed.
+        /// </summary>
+        private void ddlAutoCompleteView_Focused(object sender, FocusEventArgs e)
+        {
+            ((RadAutoCompleteView)sender).ShowSuggestions();
+        }
+
         private void ddlAutoCompleteView_ItemSelected(object sender, Telerik.XamarinForms.Input.AutoComplete.SuggestionItemSelectedEventArgs e)
         {
-            // BindingContext is cast to CatalogoViewModel in every case, so the page only works
-            // with that view model type bound.
+            // BindingContext is cast to EnvioSondajesAlteracionViewModel in every case, so the page
+            // only works with that view model type bound.
             RadAutoCompleteView view = ((RadAutoCompleteView)sender);
             // The branch is chosen by AutomationId, so each id given to CrearAutoComplete must
             // match a case here exactly; an unmatched id makes a selection store nothing in the
@@ -255,100 +299,184 @@ namespace DrameVia.Views
             switch (view.AutomationId)
             {
                 case "ddlAlteracion1":
-                    Alteraciones alteracion;
-                    // The cast assumes the control's ItemsSource holds Alteraciones; a different
+                    AlteracionEnt alteracion;
+                    // The cast assumes the control's ItemsSource holds AlteracionEnt; a different
                     // item type in that collection throws InvalidCastException.
-                    alteracion = (Alteraciones)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Alteracion1 = alteracion;
+                    alteracion = (AlteracionEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedAlteracion1 = alteracion;
                     // Text is also bound two-way to Alteracion1Text, so this assignment flows back
                     // to the view model as well as showing the chosen description.
                     ddlAlteracion1.Text = alteracion.vDescripcion;
                     break;
                 case "ddlIntensidad1":
-                    Intensidades intensidad;
-                    intensidad = (Intensidades)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Intensidad1 = intensidad;
+                    AlteracionIntensidadEnt intensidad;
+                    intensidad = (AlteracionIntensidadEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedIntensidad1 = intensidad;
                     ddlIntensidad1.Text = intensidad.vDescripcion;
                     break;
                 case "ddlEstilo1":
-                    Estilos estilo;
-                    estilo = (Estilos)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Estilo1 = estilo;
+                    AlteracionEstiloEnt estilo;
+                    estilo = (AlteracionEstiloEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedEstilo1 = estilo;
                     ddlEstilo1.Text = estilo.vDescripcion;
                     break;
                 case "ddlMineral1":
-                    Minerales mineral;
-                    mineral = (Minerales)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Mineral1 = mineral;
+                    MineralEnt mineral;
+                    mineral = (MineralEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedMineral1 = mineral;
                     ddlMineral1.Text = mineral.vDescripcion;
                     break;
                 case "ddlAlteracion2":
-                    alteracion = (Alteraciones)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Alteracion2 = alteracion;
+                    alteracion = (AlteracionEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedAlteracion2 = alteracion;
                     ddlAlteracion2.Text = alteracion.vDescripcion;
                     break;
                 case "ddlIntensidad2":
-                    intensidad = (Intensidades)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Intensidad2 = intensidad;
+                    intensidad = (AlteracionIntensidadEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedIntensidad2 = intensidad;
                     ddlIntensidad2.Text = intensidad.vDescripcion;
                     break;
                 case "ddlEstilo2":
-                    estilo = (Estilos)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Estilo2 = estilo;
+                    estilo = (AlteracionEstiloEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedEstilo2 = estilo;
                     ddlEstilo2.Text = estilo.vDescripcion;
                     break;
                 case "ddlMineral2":
-                    mineral = (Minerales)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Mineral2 = mineral;
+                    mineral = (MineralEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedMineral2 = mineral;
                     ddlMineral2.Text = mineral.vDescripcion;
                     break;
                 case "ddlAlteracion3":
-                    alteracion = (Alteraciones)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Alteracion3 = alteracion;
+                    alteracion = (AlteracionEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedAlteracion3 = alteracion;
                     ddlAlteracion3.Text = alteracion.vDescripcion;
                     break;
                 case "ddlIntensidad3":
-                    intensidad = (Intensidades)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Intensidad3 = intensidad;
+                    intensidad = (AlteracionIntensidadEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedIntensidad3 = intensidad;
                     ddlIntensidad3.Text = intensidad.vDescripcion;
                     break;
                 case "ddlEstilo3":
-                    estilo = (Estilos)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Estilo3 = estilo;
+                    estilo = (AlteracionEstiloEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedEstilo3 = estilo;
                     ddlEstilo3.Text = estilo.vDescripcion;
                     break;
                 case "ddlMineral3":
-                    mineral = (Minerales)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Mineral3 = mineral;
+                    mineral = (MineralEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedMineral3 = mineral;
                     ddlMineral3.Text = mineral.vDescripcion;
                     break;
                 case "ddlMagnetico":
-                    Magneticos magponsondeo;
-                    magponsondeo = (Magneticos)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Magnetico = magponsondeo;
+                    SistemaPrefijoEnt magponsondeo;
+                    magponsondeo = (SistemaPrefijoEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedMagnetico = magponsondeo;
                     ddlMagnetico.Text = magponsondeo.vDescripcion;
                     break;
                 case "ddlDensidad":
-                    Densidades densidadesMG;
-                    densidadesMG = (Densidades)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Densidad = densidadesMG;
+                    SistemaPrefijoEnt densidadesMG;
+                    densidadesMG = (SistemaPrefijoEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedDensidadFractu = densidadesMG;
                     ddlDensidad.Text = densidadesMG.vDescripcion;
                     break;
                 case "ddlMeteorizacion":
-                    Meteorizaciones meteorizaciones;
-                    meteorizaciones = (Meteorizaciones)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).Meteorizacion = meteorizaciones;
+                    SistemaPrefijoEnt meteorizaciones;
+                    meteorizaciones = (SistemaPrefijoEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedMeteorizacion = meteorizaciones;
                     ddlMeteorizacion.Text = meteorizaciones.vDescripcion;
                     break;
                 case "ddlAlteracionInterpretada":
-                    // The interpreted alteration is written to ResultadoRevision, not to the
-                    // catalogue view model itself, so ResultadoRevision must be non-null before a
-                    // suggestion is picked here.
-                    alteracion = (Alteraciones)e.DataItem;
-                    ((CatalogoViewModel)this.BindingContext).ResultadoRevision.AlteracionInterpretada = alteracion;
-                    ddlAlteracionInterpretada.Text = alteracion.vDescripcion;
+                    // The interpreted alteration list holds AlteracionInterpretadaEnt, not
+                    // AlteracionEnt.
+                    var interpretada = (AlteracionInterpretadaEnt)e.DataItem;
+                    ((EnvioSondajesAlteracionViewModel)this.BindingContext).SelectedInterpretada = interpretada;
+                    ddlAlteracionInterpretada.Text = interpretada.vDescripcion;
                     break;
             }
+        }
+
+        /// <summary>
+        /// Option 1 is back, 2 is delete and 3 is save. On back, navigation after "yes" happens
+        /// only when saving succeeds. Answering "no" leaves without saving.
+        /// </summary>
+        private async void ResultonNewAndEditModeMenu(int opcion)
+        {
+            if (opcion == 1) // regresar
+            {
+                if (await DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.MsgGuardarAntesDeCerrar, Idiomas.MsgSi, Idiomas.MsgNo))
+                {
+                    if (await EnvioSondajesAlteracionViewModel.SaveCommandExecute())
+                    {
+                        await Navigation.PushAsync(new ListSearchSondajePage());
+                    }
+                }
+                else
+                {
+                    await Navigation.PushAsync(new ListSearchSondajePage());
+                }
+            }
+            else if (opcion == 2) // eliminar
+            {
+                await EnvioSondajesAlteracionViewModel.DeleteCommandExecute();
+            }
+            else if (opcion == 3) // guardar
+            {
+                await EnvioSondajesAlteracionViewModel.SaveCommandExecute();
+            }
+        }
+
+        /// <summary>
+        /// The toolbar is cleared first so items from the previous mode do not pile up. Value 1
+        /// gives the new-record menu, and any other value gives the edit menu.
+        /// </summary>
+        void ViewModel_onOptionsMenu(int value)
+        {
+            ClearToolBar();
+            if (value == 1)
+            {
+                NewModeMenu();
+            }
+            else
+            {
+                EditModeMenu();
+            }
+            SecondaryMenu();
+        }
+
+        protected override void OnAppearing()
+        {
+            var viewModel = BindingContext as EnvioSondajesAlteracionViewModel;
+            if (viewModel != null)
+                viewModel.OnAppearing();
+        }
+
+        /// <summary>
+        /// The override cannot await, so it always returns true to consume the system back press.
+        /// The prompt, save and navigation then run later on the main thread.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (await DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.MsgGuardarAntesDeCerrar, Idiomas.MsgSi, Idiomas.MsgNo))
+                {
+                    await EnvioSondajesAlteracionViewModel.SaveCommandExecute();
+                }
+                else
+                {
+                    EnvioSondajesAlteracionViewModel.CurrentSondaje.iIdEscala = 2710L;
+                    // PreviusPage decides which list to return to. Any value other than this name
+                    // goes to the digital list page.
+                    if (EnvioSondajesAlteracionViewModel.CurrentSondaje.PreviusPage == nameof(ListEnvioSondajesAlteracionPage))
+                        await Navigation.PushAsync(new ListEnvioSondajesAlteracionPage(EnvioSondajesAlteracionViewModel.CurrentSondaje));
+                    else
+                    {
+                        if (EnvioSondajesAlteracionViewModel.CurrentSondaje.EscalaText <= 0)
+                            EnvioSondajesAlteracionViewModel.CurrentSondaje.EscalaText = 200;
+                        await Navigation.PushAsync(new ListEnvioSondajesAlteracionDigitalPage(EnvioSondajesAlteracionViewModel.CurrentSondaje, EnvioSondajesAlteracionViewModel.CurrentEnvioSondaje, EnvioSondajesAlteracionViewModel.CurrentSondaje.EscalaText));
+                    }
+                }
+            });
+            return true;
         }
     }
 }

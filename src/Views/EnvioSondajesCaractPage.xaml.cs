@@ -77,7 +77,7 @@ namespace DrameVia.Views
             }
             else if (opcion == 2)
             {
-                var result = await EnvioSondajesCaractViewModel.DeleteCommandExecute();
+                await EnvioSondajesCaractViewModel.DeleteCommandExecute();
             }
             else if (opcion == 3)
             {

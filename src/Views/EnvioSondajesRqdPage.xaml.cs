@@ -19,7 +19,7 @@ namespace DrameVia.Views
     {
         private EnvioSondajesRqdViewModel EnvioSondajesRqdViewModel;
 
-        public EnvioSondajesRqdPage(SondajeEnt sondaje, SondajeRqdEnt sondajeRqd)
+        public EnvioSondajesRqdPage(SondajeEnt sondaje, SondajeRqdEnt sondajeRqd = null)
         {
             // With the back button hidden, leaving goes through the toolbar Cancel option and its
             // save prompt.

@@ -120,7 +120,7 @@ namespace DrameVia.ViewModels.Canales
                     {
                         VCanal = CurrentCanal.vCanal;
 
-                        var canal_Alteracion = await _sqliteServiceCanalAlteracionEnt.GetByCanal((long)CurrentCanal.iIdCanal);
+                        var canal_Alteracion = await _sqliteServiceCanalAlteracionEnt.GetByCanal(CurrentCanal.iIdCanal.Value);
 
                         foreach (var item in canal_Alteracion)
                         {

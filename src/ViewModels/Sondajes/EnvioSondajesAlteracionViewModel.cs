@@ -668,7 +668,7 @@ namespace DrameVia.ViewModels.Sondajes
                             sendEnviarSondaje.Sede = Variables.CurrentSede;
                             sondaje = (await processDataServer.GetSondaje(Variables.CurrentSede, CurrentSondaje.vSondaje, "es-PE")).FirstOrDefault();
                             sondaje.Status = true;
-                            sondaje.SendTask = (long)SynchronizationViewModel.SendValueSondaje.LOGUEO_ALTERACION;
+                            sondaje.SendTask = (int)SynchronizationViewModel.SendValueSondaje.LOGUEO_ALTERACION;
                             sondaje.fVersion = CurrentSondaje.fVersion;
                             sondaje.bEsRelogueo = CurrentSondaje.bEsRelogueo;
                             sendEnviarSondaje.Sondaje = sondaje;
@@ -984,7 +984,7 @@ namespace DrameVia.ViewModels.Sondajes
                             sendEnviarSondaje.Sede = Variables.CurrentSede;
                             sondaje = (await processDataServer.GetSondaje(Variables.CurrentSede, CurrentSondaje.vSondaje, "es-PE")).FirstOrDefault();
                             sondaje.Status = true;
-                            sondaje.SendTask = (long)SynchronizationViewModel.SendValueSondaje.LOGUEO_ALTERACION;
+                            sondaje.SendTask = (int)SynchronizationViewModel.SendValueSondaje.LOGUEO_ALTERACION;
                             sondaje.fVersion = CurrentSondaje.fVersion;
                             sondaje.bEsRelogueo = CurrentSondaje.bEsRelogueo;
                             sendEnviarSondaje.Sondaje = sondaje;

@@ -213,7 +213,7 @@ namespace DrameVia.ViewModels.Sondajes
                         versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
 
-                        var result = await _sqliteServiceLogueoLitologiaEnt.GetBySondaje((long)CurrentSondaje.iIdSondaje);
+                        var result = await _sqliteServiceLogueoLitologiaEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
                         // Only intervals of the selected log version are shown.
                         result = result.FindAll(x => x.fVersion == CurrentSondaje.fVersion);
 
@@ -285,8 +285,8 @@ namespace DrameVia.ViewModels.Sondajes
                         }
 
                         CurrentEnvioSondaje = new EnviarSondajesEnt();
-                        var resultFoto = await _sqliteServiceSondajeFotoEnt.GetBySondaje((long)CurrentSondaje.iIdSondaje);
-                        var p = await _sqliteServiceSondajeFotoParticionEnt.GetBySondaje((long)CurrentSondaje.iIdSondaje);
+                        var resultFoto = await _sqliteServiceSondajeFotoEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
+                        var p = await _sqliteServiceSondajeFotoParticionEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
 
                         CurrentEnvioSondaje.SondajeFoto = resultFoto;
                         CurrentEnvioSondaje.SondajeFotoParticion = p;
@@ -699,7 +699,7 @@ namespace DrameVia.ViewModels.Sondajes
             else
             {
 
-                var result = await _sqliteServiceLogueoLitologiaEnt.GetBySondaje((long)CurrentSondaje.iIdSondaje);
+                var result = await _sqliteServiceLogueoLitologiaEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
                 result = result.FindAll(x => x.fVersion == CurrentSondaje.fVersion);
 
                 int R = 0;

@@ -112,6 +112,7 @@ namespace Telerik.XamarinForms.Primitives
                     page = null;
                     if (navigation.ModalStack.LastOrDefault() == shown)
                         await navigation.PopModalAsync(false);
+                    ((Grid)shown.Content).Children.Clear(); // frees the presenter for the next opening
                     shown.Content = null;
                 }
             }
