@@ -43,6 +43,15 @@ namespace DrameVia.Tests
         }
 
         [Fact]
+        public void DataLoaderReadsTheEmbeddedSites()
+        {
+            var sedes = new DrameVia.Common.DataLoader().LoadXmlSedes();
+            Assert.Equal(new[] { "NOR", "SUR" }, sedes.Select(s => s.vAbreviatura));
+            Assert.Equal("SEDE_SUR_SEG", sedes[1].vCadenaSeguridad);
+            Assert.Equal(2, sedes[1].iIdSede);
+        }
+
+        [Fact]
         public void StoredPasswordOfTheSeedDecrypts()
         {
             var seed = JObject.Parse(File.ReadAllText(AppHost.SeedPath));

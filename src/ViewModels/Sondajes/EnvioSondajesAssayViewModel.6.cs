@@ -263,7 +263,7 @@ namespace DrameVia.ViewModels.Sondajes
         /// happens. Returns false when already running, when no mode applies, on a blocking check,
         /// or on an exception.
         /// </summary>
-        public async Task<bool> GuardarMuestraAssay()
+        public async Task<bool> SaveCommandExecute()
         {
             // Reentrancy guard against double taps: a second call while the first is still
             // awaiting returns false at once, and the finally block is the only place that clears
