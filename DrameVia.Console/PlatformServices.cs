@@ -28,6 +28,9 @@ namespace DrameVia.Console
             Plugin.Settings.CrossSettings.FilePath = Path.Combine(dataFolder, "settings.json");
             global::Android.OS.Environment.ExternalStoragePath = Path.Combine(dataFolder, "storage");
             Directory.CreateDirectory(global::Android.OS.Environment.ExternalStoragePath);
+            // The device's name and address, which the phone would give through Xamarin.Essentials.
+            Common.Variables.DeviceName = Environment.MachineName;
+            Common.Variables.IpAddress = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName()).First().ToString();
             DependencyService.RegisterSingleton<IPathService>(new PathService());
             DependencyService.RegisterSingleton<IAppVersion>(new AppVersion());
             DependencyService.RegisterSingleton<IAndroidMethods>(new AndroidMethods());

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using DrameVia.Common;
+using DrameVia.Helpers;
+using DrameVia.Models.General;
+using DrameVia.Services.Sqlite;
+using Xamarin.Forms.Platform.Console;
+using Xunit;
+
+namespace DrameVia.Tests
+{
+    /// <summary>The sign-in page as App shows it: language, master tables, online and offline sign-in.</summary>
+    public class LoginTests : IDisposable
+    {
+        readonly StringWriter output = new StringWriter();
+        readonly ConsoleSession session;
+
+        public LoginTests()
+        {
+            AppHost.Init();
+            session = ConsoleSession.Start(() => new App(), output);
+        }
+
+        public void Dispose() => session.Dispose();
+
+        /// <summary>Runs the commands and returns what they printed (screens and alerts).</summary>
+        string Do(params string[] commands)
+        {
+            output.GetStringBuilder().Clear();
+            foreach (var command in commands)
+                session.Execute(command);
+            return output.ToString();
+        }
+
+        void Fill(string user, string password, bool online, bool masterTables = false)
+        {
+            Do("picker = Sede Norte", "3 = " + user, "4 = " + password, "ToggledOnOfOnline = " + (online ? "on" : "off"));
+            if (online)
+                Do("ToggledMasterTables = " + (masterTables ? "on" : "off"));
+        }
+
+        [Fact]
+        public void ChoosingALanguageRelabelsTheSignInPage()
+        {
+            var english = Do("pickerLanguage = Inglés");
+            Assert.Contains("\"Log in\"", english);
+            Assert.Contains("Welcome", english);
+            var spanish = Do("pickerLanguage = Español");
+            Assert.Contains("\"Iniciar sesión\"", spanish);
+        }
+
+        [Fact]
+        public void MasterTablesAreDownloadedFromTheSignInPage()
+        {
+            Fill("geologo1", "Geologo2024", online: true, masterTables: true);
+            var shown = Do("tap Iniciar sesión", "si");
+            Assert.Contains(Idiomas.MsgDescargaTablasOk, shown);
+            Do("OK");
+            Assert.IsType<DrameVia.Views.LoginPage>(session.CurrentPage);
+            var users = ConsolePlatform.Run(() => new SqliteServiceSistemaUsuarioEnt().GetAll());
+            Assert.Contains(users, u => u.vUsuario == "consulta1");
+        }
+
+        [Fact]
+        public void OnlineSignInOpensTheHomePageAndRefusesAWrongPassword()
+        {
+            Fill("geologo1", "otra", online: true);
+            Assert.Contains(Idiomas.MsgCredencialesInvalidas, Do("tap Iniciar sesión"));
+            Do("Ok");
+            Fill("geologo1", "Geologo2024", online: true);
+            var home = Do("tap Iniciar sesión");
+            Assert.Contains("btnITAdmin", home);
+            Assert.Contains("Conectado", home);
+            Assert.True(Variables.OnLine);
+        }
+
+        [Fact]
+        public void OfflineSignInChecksTheDownloadedUsers()
+        {
+            ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
+            Fill("", "x", online: false);
+            Assert.Contains(Idiomas.MsgIngresarUsuario, Do("tap Iniciar sesión"));
+            Do("Ok");
+            Fill("geologo1", "", online: false);
+            Assert.Contains(Idiomas.MsgIngresarClave, Do("tap Iniciar sesión"));
+            Do("Ok");
+            Fill("geologo1", "otra", online: false);
+            Assert.Contains(Idiomas.MsgUsuarioClaveIncorrectos, Do("tap Iniciar sesión"));
+            Do("Ok");
+            Fill("nadie", "otra", online: false);
+            Assert.Contains(Idiomas.MsgUsuarioNoExiste, Do("tap Iniciar sesión"));
+            Do("Ok");
+            Fill("geologo1", "Geologo2024", online: false);
+            var home = Do("tap Iniciar sesión");
+            Assert.Contains("btnSync", home);
+            Assert.Contains("Desconectado", home);
+        }
+    }
+}
