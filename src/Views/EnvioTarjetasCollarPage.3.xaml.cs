@@ -6,7 +6,6 @@ using DrameVia.Controls;
 namespace DrameVia.Views
 {
     
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EnvioTarjetasCollarPage : CommonToolbarPage
     {
         /// <summary>

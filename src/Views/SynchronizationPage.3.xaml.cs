@@ -1,4 +1,4 @@
-namespace DrameVia.Views {
+﻿namespace DrameVia.Views {
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using Plugin.Geolocator;
@@ -53,6 +53,7 @@ namespace DrameVia.Views {
         }
         
         private sealed partial class SendMessageTemplate {
+            internal object[] parentValues;
             
             /// <summary>
             /// Uses parentValues declared in the other part of this partial class; it must be set
