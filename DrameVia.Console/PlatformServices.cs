@@ -28,6 +28,8 @@ namespace DrameVia.Console
             Plugin.Settings.CrossSettings.FilePath = Path.Combine(dataFolder, "settings.json");
             global::Android.OS.Environment.ExternalStoragePath = Path.Combine(dataFolder, "storage");
             Directory.CreateDirectory(global::Android.OS.Environment.ExternalStoragePath);
+            // The device's shared storage, where the database export (DataLoader) writes; made when the user may.
+            try { Directory.CreateDirectory("/sdcard"); } catch (Exception) { }
             // The device's name and address, which the phone would give through Xamarin.Essentials.
             Common.Variables.DeviceName = Environment.MachineName;
             Common.Variables.IpAddress = System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName()).First().ToString();
@@ -59,16 +61,17 @@ namespace DrameVia.Console
 
         class FileViewerService : IFileViewerService
         {
-            /// <summary>Saves the file in the storage folder and prints its path, which is how it is opened here.</summary>
-            public async Task<bool> View(Stream stream, string filename)
+            /// <summary>Saves the file in the storage folder and prints its path, which is how it is opened here.
+            /// It ends before returning: the IT-admin exports call it from async void and read the result right after.</summary>
+            public Task<bool> View(Stream stream, string filename)
             {
                 var path = Path.Combine(global::Android.OS.Environment.ExternalStoragePath, filename);
                 if (stream.CanSeek)
                     stream.Position = 0;
                 using (var file = File.Create(path))
-                    await stream.CopyToAsync(file);
+                    stream.CopyTo(file);
                 System.Console.WriteLine("Archivo: " + path);
-                return true;
+                return Task.FromResult(true);
             }
         }
 

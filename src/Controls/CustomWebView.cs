@@ -18,10 +18,11 @@ namespace DrameVia.Controls
             returnType: typeof(string),
             declaringType: typeof(CustomWebView),
             defaultValue: default(string),
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((CustomWebView)bindable).Source = new System.Uri(System.IO.Path.Combine(AppContext.BaseDirectory, (string)newValue)).AbsoluteUri);
 
         /// <summary>
-        /// Stored only as a bindable value; nothing shown here loads it into Source.
+        /// A file shipped with the app (beside it); setting it loads the file into Source.
         /// </summary>
         public string Uri
         {

@@ -35,11 +35,12 @@ namespace DrameVia.Helpers
     }
 
     /// <summary>
-    /// TipoMuestra id of an ordinary sample (type 5, as EnvioCanalesAssayViewModel.5.cs).
+    /// TipoMuestra id of a channel sample (type 2, as FillMuestra saves it); type 5 is a dispatch
+    /// number not yet taken (EnvioCanalesAssayViewModel.5.cs).
     /// </summary>
     public enum SampleTypeEnt
     {
-        Muestra = 5,
+        Muestra = 2,
     }
 
     /// <summary>

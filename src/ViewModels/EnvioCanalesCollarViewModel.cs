@@ -1139,14 +1139,14 @@ namespace DrameVia.ViewModels
                         // Worked example: for ...SPHEROID["X",a,b]... the 40 characters after
                         // "SPHEROID[" are cut at the first ']' to give "X",a,b. Splitting on
                         // commas yields "X", a and b, and the second and third fields are read
-                        // next. The block must close within those 40 characters, and the text must
-                        // hold at least 40 characters after the bracket.
-                        WideFormat = WideFormat.Substring(indice1 + @"SPHEROID[".Length, 40);
+                        // next. The block ends at the first ']' after the bracket (that of AUTHORITY
+                        // when the spheroid has one); WKT numbers always use a decimal point.
+                        WideFormat = WideFormat.Substring(indice1 + @"SPHEROID[".Length);
                         var indice2 = WideFormat.IndexOf("]");
                         WideFormat = WideFormat.Substring(0, indice2);
                         var datos = WideFormat.Trim().Split(',');
-                        semiMajorAxis = Convert.ToDouble(datos[1]);
-                        semiMinorAxis = Convert.ToDouble(datos[2]);
+                        semiMajorAxis = Convert.ToDouble(datos[1], System.Globalization.CultureInfo.InvariantCulture);
+                        semiMinorAxis = Convert.ToDouble(datos[2], System.Globalization.CultureInfo.InvariantCulture);
                         // The name passed here is fixed; only the two numbers taken from the datum
                         // text change between datums.
                         var geo = new Helpers.LatLngUTMConverterDatum("WGS 84", semiMajorAxis, semiMinorAxis);

@@ -441,7 +441,7 @@ namespace DrameVia.ViewModels
                                      .Where(x => x.iIdProyecto == CurrentSondaje.iIdProyecto)
                                      .FirstOrDefault();
                     VSondaje = CurrentSondaje.vSondaje;
-                    sondaje = CurrentSondaje.vSondaje;
+                    Sondaje = CurrentSondaje.vSondaje;
 
                     await Task.Delay(500);
 
@@ -453,9 +453,9 @@ namespace DrameVia.ViewModels
                     // SelectedCiaPerforadora get no change notice. CiaPerforadoraText below
                     // carries the label instead.
                     selectedciaperforadora = ciaperforadora.Where(x => x.iIdCompaniaPerforadora == CurrentSondaje.iIdCompaniaPerforadora).FirstOrDefault();
-                    // Also written to the field without notice. The plan bar below converts this
-                    // string back to a double in the same culture it was formatted in.
-                    profundidadplaneada = CurrentSondaje.fProfundidadPlaneada.ToString();
+                    // The plan bar below converts this string back to a double in the same
+                    // culture it was formatted in.
+                    ProfundidadPlaneada = CurrentSondaje.fProfundidadPlaneada.ToString();
                     // Both dates of a stored hole must have values. Each setter also parses the
                     // text back into its DateTime field.
                     TextDateInit = CurrentSondaje.dFechaInicio.Value.ToString(Idiomas.FormatoFecha);
@@ -1301,16 +1301,19 @@ namespace DrameVia.ViewModels
             set { SetProperty(ref isVisibleByGrafico, value); }
         }
 
-        public ObservableCollection<DataItem> SeriesDataResumen { get; set; }
-        public ObservableCollection<DataItem> SecondSeriesDataResumen { get; set; }
+        ObservableCollection<DataItem> seriesDataResumen, secondSeriesDataResumen, seriesDataCaracteristica, secondSeriesDataCaracteristica;
+        ObservableCollection<DataItem> seriesDataLogueo, secondSeriesDataLogueo, tercerSeriesDataLogueo, cuarterSeriesDataLogueo;
 
-        public ObservableCollection<DataItem> SeriesDataCaracteristica { get; set; }
-        public ObservableCollection<DataItem> SecondSeriesDataCaracteristica { get; set; }
+        public ObservableCollection<DataItem> SeriesDataResumen { get { return seriesDataResumen; } set { SetProperty(ref seriesDataResumen, value); } }
+        public ObservableCollection<DataItem> SecondSeriesDataResumen { get { return secondSeriesDataResumen; } set { SetProperty(ref secondSeriesDataResumen, value); } }
 
-        public ObservableCollection<DataItem> SeriesDataLogueo { get; set; }
-        public ObservableCollection<DataItem> SecondSeriesDataLogueo { get; set; }
-        public ObservableCollection<DataItem> TercerSeriesDataLogueo { get; set; }
-        public ObservableCollection<DataItem> CuarterSeriesDataLogueo { get; set; }
+        public ObservableCollection<DataItem> SeriesDataCaracteristica { get { return seriesDataCaracteristica; } set { SetProperty(ref seriesDataCaracteristica, value); } }
+        public ObservableCollection<DataItem> SecondSeriesDataCaracteristica { get { return secondSeriesDataCaracteristica; } set { SetProperty(ref secondSeriesDataCaracteristica, value); } }
+
+        public ObservableCollection<DataItem> SeriesDataLogueo { get { return seriesDataLogueo; } set { SetProperty(ref seriesDataLogueo, value); } }
+        public ObservableCollection<DataItem> SecondSeriesDataLogueo { get { return secondSeriesDataLogueo; } set { SetProperty(ref secondSeriesDataLogueo, value); } }
+        public ObservableCollection<DataItem> TercerSeriesDataLogueo { get { return tercerSeriesDataLogueo; } set { SetProperty(ref tercerSeriesDataLogueo, value); } }
+        public ObservableCollection<DataItem> CuarterSeriesDataLogueo { get { return cuarterSeriesDataLogueo; } set { SetProperty(ref cuarterSeriesDataLogueo, value); } }
         public ObservableCollection<DataItem> SeriesDataMuestraSondaje
         {
             get { return seriesDataMuestraSondaje; }

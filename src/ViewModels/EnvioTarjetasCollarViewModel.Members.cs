@@ -838,12 +838,12 @@ namespace DrameVia.ViewModels
 
                 // For ...SPHEROID["X",a,b]... the block after "SPHEROID[" is cut at the first ']'
                 // and split on commas: a is the semi-major and b the semi-minor axis.
-                WideFormat = WideFormat.Substring(indice1 + @"SPHEROID[".Length, 40);
+                WideFormat = WideFormat.Substring(indice1 + @"SPHEROID[".Length);
                 var indice2 = WideFormat.IndexOf("]");
                 WideFormat = WideFormat.Substring(0, indice2);
                 var datos = WideFormat.Trim().Split(',');
-                var semiMajorAxis = Convert.ToDouble(datos[1]);
-                var semiMinorAxis = Convert.ToDouble(datos[2]);
+                var semiMajorAxis = Convert.ToDouble(datos[1], System.Globalization.CultureInfo.InvariantCulture);
+                var semiMinorAxis = Convert.ToDouble(datos[2], System.Globalization.CultureInfo.InvariantCulture);
                 var geo = new Helpers.LatLngUTMConverterDatum("WGS 84", semiMajorAxis, semiMinorAxis);
                 var result = geo.convertLatLngToUtm(position.Latitude, position.Longitude);
 

@@ -165,7 +165,7 @@ namespace DrameVia.ViewModels
                         // comes back with no rows and the chart and total stay at zero.
                         var resumen = await _sqliteServiceMuestraControlEnt.GetAllByDespachoPie(IsVisibleByGrafico ? currentDespacho.iIdDespacho.Value : Guid.NewGuid());
 
-                        seriesData = new ObservableCollection<DataItem>();
+                        SeriesData = new ObservableCollection<DataItem>();
                         DataItem data = null;
                         double cantPerUnit = 0;
                        
@@ -246,7 +246,7 @@ namespace DrameVia.ViewModels
 
 
 
-                        seriesData = new ObservableCollection<DataItem>();
+                        SeriesData = new ObservableCollection<DataItem>();
                         DataItem data = null;
                         double cantPerUnit = 0;
 

@@ -319,13 +319,13 @@ namespace DrameVia.ViewModels
                         {
                             var resultMuestra = await _sqliteServiceMuestraEnt.GetAll();
                             // Only the first sample in the current project whose number contains
-                            // the text is used, and the list is then narrowed to its sample type,
-                            // not to that sample. CurrentProyecto must be set or this throws.
+                            // the text is used, and the list is then narrowed to that card.
+                            // CurrentProyecto must be set or this throws.
                             MuestraEnt m = resultMuestra.Where(x => x.iIdProyecto == Variables.CurrentProyecto.iIdProyecto && x.vMuestra.ToUpper().Contains(TextSearchMuestra.ToUpper())).FirstOrDefault();
                             Items.Clear();
                             if (m != null)
                             {
-                                result = result.Where(x => x.iIdTipoMuestra == m.iIdTipoMuestra).ToList();
+                                result = result.Where(x => x.iIdMuestra == m.iIdMuestra).ToList();
                             }
                             else
                             {

@@ -44,8 +44,9 @@ namespace DrameVia.Views
 
             onMenuOpciones += SynchronizationPage_onMenuOpciones;
 
-            // Starts as true, so the first toggle in Button_Clicked turns it to false.
-            statusSelected = true;
+            // Starts as false, so the first toggle in Button_Clicked turns it to true: the first
+            // tap of "Seleccionar todo" selects every row, the next one clears them.
+            statusSelected = false;
 
             // The busy content pulses its opacity between 0.1 and 1 every 800 ms, reversing
             // direction each time, for as long as the indicator runs.

@@ -1,4 +1,4 @@
-// Stand-in for the device input of Plugin.Geolocator and Plugin.FilePicker: one shared reader of answer lines from Console.In, so a prompt that timed out leaves its pending read to the next prompt instead of losing a line.
+// Stand-in for the device input of Plugin.Geolocator: one shared reader of answer lines from Console.In, so a prompt that timed out leaves its pending read to the next prompt instead of losing a line.
 using System;
 using System.Threading.Tasks;
 

@@ -70,6 +70,9 @@ public static partial class Api
         }
         Stamp(s, unit);
         var version = JsonValue.Create(J.D(s, "fVersion") ?? 0);
+        // a posted collar list gives the hole the position of its highest coordinate type, as the app does offline
+        if (List(unit, "SondajesCollar").OrderByDescending(c => J.D(c, "iIdTipoCoordenada") ?? 0).FirstOrDefault() is { } collar)
+            foreach (var p in new[] { "fEste", "fNorte", "fCota" }) s[p] = collar[p]?.DeepClone();
         db.Upsert("Sondaje", s);
         db.Upsert("SondajeVersion", J.Clone(s));
         foreach (var (list, table) in SondajeLists)

@@ -157,7 +157,13 @@ public static partial class Api
             var q = rq.Query;
             var site = Site(q);
             var withSample = SampleOwners(site, Q(q, "vMuestra"), "iIdSondaje");
-            return Json(Rows("Sondaje", site).Where(r => ParentMatch(r, q, "vSondaje", "vSondaje") && (withSample == null || withSample.Contains(J.S(r, "iIdSondaje")?.ToLowerInvariant()))));
+            var projects = db.All("Proyecto");
+            return Json(Rows("Sondaje", site).Where(r => ParentMatch(r, q, "vSondaje", "vSondaje") && (withSample == null || withSample.Contains(J.S(r, "iIdSondaje")?.ToLowerInvariant()))).Select(r =>
+            {
+                // the list's project column
+                r["vNameProject"] = J.S(projects.FirstOrDefault(p => J.Eq(p["iIdProyecto"], J.S(r, "iIdProyecto"))), "vDescripcion");
+                return r;
+            }));
         });
         app.MapGet("/api/Canal/SearchCanal", (HttpRequest rq) =>
         {
@@ -168,7 +174,13 @@ public static partial class Api
                 .OrderBy(r => J.Eq(r["vCanal"], Q(q, "vCanal")) ? 0 : 1)); // an exact code first: the collar screen's "exists" check
         });
         app.MapGet("/api/Tarjeta/SearchTarjeta", (HttpRequest rq) =>
-            Json(Rows("Muestra", Site(rq.Query)).Where(r => J.Eq(r["iIdTipoMuestra"], "1") && ParentMatch(r, rq.Query, "vMuestra", "vMuestra"))));
+            Json(Rows("Muestra", Site(rq.Query)).Where(r => J.Eq(r["iIdTipoMuestra"], "1") && ParentMatch(r, rq.Query, "vMuestra", "vMuestra")).Select(r =>
+            {
+                // the list's project and veta columns, named as the app's offline search names them
+                r["vNameProject"] = J.S(db.All("Proyecto").FirstOrDefault(p => J.Eq(p["iIdProyecto"], J.S(r, "iIdProyecto"))), "vDescripcion");
+                r["vNameProspecto"] = J.S(db.All("Prospecto").FirstOrDefault(p => J.Eq(p["iIdProspecto"], J.S(r, "iIdProspecto"))), "vAbreviatura");
+                return r;
+            })));
         app.MapGet("/api/Despacho/SearchDespacho", (HttpRequest rq) =>
         {
             var q = rq.Query;
@@ -176,16 +188,27 @@ public static partial class Api
             var code = Q(q, "vMuestraControl");
             HashSet<string> owners = code == "" ? null : Rows("MuestraControl", site).Where(m => J.Contains(m, "vMuestraControl", code))
                 .Select(m => J.S(m, "iIdDespacho")?.ToLowerInvariant()).ToHashSet();
-            return Json(Rows("Despacho", site).Where(r => ParentMatch(r, q, "vDespacho", "vDespacho") && (owners == null || owners.Contains(J.S(r, "iIdDespacho")?.ToLowerInvariant()))));
+            var labs = db.All("Laboratorio"); var projects = db.All("Proyecto");
+            return Json(Rows("Despacho", site).Where(r => ParentMatch(r, q, "vDespacho", "vDespacho") && (owners == null || owners.Contains(J.S(r, "iIdDespacho")?.ToLowerInvariant()))).Select(r =>
+            {
+                // the list's laboratory and project columns
+                r["vDescripcionLaboratory"] = J.S(labs.FirstOrDefault(l => J.Eq(l["iIdLaboratorio"], J.S(r, "iIdLaboratorio"))), "vDescripcion");
+                r["vNameProject"] = J.S(projects.FirstOrDefault(p => J.Eq(p["iIdProyecto"], J.S(r, "iIdProyecto"))), "vDescripcion");
+                return r;
+            }));
         });
 
         app.MapGet("/api/MuestraControl/MuestraControlByDespacho", (HttpRequest rq) =>
         {
             var samples = db.All("Muestra");
+            var types = db.All("TipoMuestra"); var subtypes = db.All("SubTipoMuestra");
             return Json(Filter("MuestraControl", rq.Query, "iIdDespacho").Select(mc =>
             {
                 var m = samples.FirstOrDefault(s => J.Eq(s["iIdMuestra"], J.S(mc, "iIdMuestra")));
                 mc["Muestra"] = J.S(m, "vMuestra") ?? "";
+                // the lists' and reports' type columns
+                mc["TipoMuestra"] = J.S(types.FirstOrDefault(t => J.Eq(t["iIdTipoMuestra"], J.S(mc, "iIdTipoMuestraControl"))), "vDescripcion");
+                mc["TipoQAQC"] = J.S(subtypes.FirstOrDefault(t => J.Eq(t["iIdSubTipoMuestra"], J.S(mc, "iIdSubTipoMuestraControl"))), "vDescripcion");
                 return mc;
             }));
         });

@@ -246,8 +246,9 @@ namespace Xamarin.Forms.Platform.Console
 			}
 			finally
 			{
-				SynchronizationContext.SetSynchronizationContext(previous);
+				// WorkDone first: the pages it shows start their async OnAppearing on the main loop.
 				RaiseWorkDone();
+				SynchronizationContext.SetSynchronizationContext(previous);
 			}
 		}
 

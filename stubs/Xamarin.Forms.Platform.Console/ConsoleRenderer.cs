@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Console
@@ -208,6 +209,7 @@ namespace Xamarin.Forms.Platform.Console
 				if (leaf.IsBusy)
 					Line(0, "(busy)");
 				Walk(leaf, 0);
+				HookDatePickers(leaf);
 				// open popups kept in the page's named fields (e.g. attached popups) but not in its tree
 				foreach (var pair in _names.ToList())
 					if (pair.Key is Element e && !_visited.Contains(e) && GetBool(e, "IsOpen") == true && !(e is Page))
@@ -218,6 +220,27 @@ namespace Xamarin.Forms.Platform.Console
 					_sb.AppendLine(line.TrimEnd('\n'));
 			LastScreen = new ConsoleScreen { Text = _sb.ToString(), Targets = _targets, Page = leaf };
 			return LastScreen;
+		}
+
+		// A hidden DatePicker that the page focuses (a tapped label opens it, as on the phone) asks for the date in a prompt.
+		readonly HashSet<DatePicker> _datePickers = new HashSet<DatePicker>();
+
+		void HookDatePickers(Page page)
+		{
+			foreach (var dp in Descendants(page).OfType<DatePicker>().Where(d => !d.IsVisible && _datePickers.Add(d)))
+				dp.FocusChangeRequested += (s, e) =>
+				{
+					if (!e.Focus)
+						return;
+					e.Result = true;
+					var args = new PromptArguments("Fecha", "yyyy-MM-dd", "OK", "Cancelar", initialValue: dp.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+					args.Result.Task.ContinueWith(t =>
+					{
+						if (DateTime.TryParseExact(t.Result?.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+							dp.Date = date;
+					}, TaskContinuationOptions.ExecuteSynchronously);
+					MessagingCenter.Send(page, Page.PromptSignalName, args);
+				};
 		}
 
 		void RenderHeader(List<Page> chain)
@@ -748,7 +771,7 @@ namespace Xamarin.Forms.Platform.Console
 					return null;
 				var p = item.GetType().GetProperty(part);
 				if (p == null)
-					return item is IDictionary d ? d[part] : null;
+					return item is IDictionary d ? d[part] : item is IDictionary<string, object> g && g.TryGetValue(part, out var v) ? v : null;
 				item = p.GetValue(item);
 			}
 			return item;

@@ -119,6 +119,14 @@ namespace Xamarin.Forms.Platform.Console
 
 		public void Dispose()
 		{
+			// Dialogs left open are cancelled, so the app's work awaiting them ends with this session.
+			for (int i = 0; i < 10 && _pending.Count > 0; i++)
+			{
+				foreach (var dialog in _pending.ToList())
+					dialog.Answer("");
+				_pending.Clear();
+				ConsolePlatform.RunUntilIdle(TimeSpan.FromSeconds(5));
+			}
 			MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
 			MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
 			MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
@@ -347,6 +355,14 @@ namespace Xamarin.Forms.Platform.Console
 				case "grid":
 					Output.WriteLine($"(choose a row: select {t.Number} <row>, or tap the row's number)");
 					break;
+				case "entry":
+				{
+					// a tapped entry gets the focus and loses it again, as on the phone: Focused, then Unfocused
+					var focus = (IVisualElementController)t.Element;
+					focus.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+					focus.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+					break;
+				}
 				default:
 					Output.WriteLine($"(type into it: {t.Number} = text)");
 					break;

@@ -32,6 +32,11 @@ namespace DrameVia.Services.Sqlite
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
+                if (item.iIdSondaje == null)
+                {
+                    string vSondaje = item.vSondaje;
+                    return await _sqlCon.Table<SondajeEnt>().Where(x => x.vSondaje == vSondaje).FirstOrDefaultAsync();
+                }
                 return await _sqlCon.Table<SondajeEnt>().Where(x => x.iIdSondaje == item.iIdSondaje).FirstOrDefaultAsync();
             }
         }

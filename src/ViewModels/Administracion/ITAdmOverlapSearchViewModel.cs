@@ -197,7 +197,7 @@ namespace DrameVia.ViewModels.Administracion
                     //CODIGO PARA OBTENER PROYECTOS
                     List<ProyectoEnt> lProyecto = await processDataServer.GetAllProyecto(Variables.CurrentSede);
                     if (lProyecto != null)
-                        proyectos = lProyecto.Where(x => x.bActivo == true).OrderBy(x => x.vDescripcion).ToObservableCollection();
+                        Proyectos = lProyecto.Where(x => x.bActivo == true).OrderBy(x => x.vDescripcion).ToObservableCollection();
                     // The "all" entry is inserted at index 0 with no vAbreviatura, so choosing it
                     // sends a null project filter to the search. This line relies on proyectos
                     // already holding a collection when lProyecto is null.

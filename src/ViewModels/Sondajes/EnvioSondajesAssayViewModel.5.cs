@@ -84,8 +84,8 @@ namespace DrameVia.ViewModels.Sondajes
                         if (listMuestraPrecedente[0].IIdTipoMuestra != 5)
                         {
                             // On the server, a preceding sample is refused only when its match
-                            // comes from the "Muestra" table and its type is not 5.
-                            if (listMuestraPrecedente[0].VTabla == "Muestra")
+                            // comes from another table than "Muestra" and its type is not 5.
+                            if (listMuestraPrecedente[0].VTabla != "Muestra")
                             {
                                 var mensajerroprecedente = Idiomas.MsgMuestraYaExisteTramo;
                                 switch (listMuestraPrecedente[0].IIdTipoMuestra)

@@ -294,7 +294,7 @@ namespace DrameVia.ViewModels.Sondajes
                 CurrentSondaje.bEsRelogueo = false;
                 CurrentLogueoBrecha = logueoBrecha;
                 await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgGuardarSondajeRegistroOk, Idiomas.TitBrecha), Idiomas.MsgOk);
-                await page.Navigation.PopAsync();
+                await page.Navigation.PushAsync(new Views.ListEnvioSondajesBrechaPage(CurrentSondaje));
                 return true;
             }
             catch (Exception ex)

@@ -10,6 +10,7 @@ using Plugin.FilePicker;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -18,8 +19,9 @@ using Xamarin.Forms;
 namespace DrameVia.ViewModels.Sondajes
 {
     /// <summary>
-    /// View model of the core-photo screen of one drill hole: one photo with its interval. It is
-    /// saved to the server when Variables.OnLine is set, or to SQLite otherwise.
+    /// View model of the core-photo screen of one drill hole: one photo with its interval and its
+    /// per-core-row partitions. It is saved to the server when Variables.OnLine is set, or to
+    /// SQLite otherwise.
     /// </summary>
     public class EnvioSondajesFotoViewModel : BaseViewModel
     {
@@ -49,6 +51,7 @@ namespace DrameVia.ViewModels.Sondajes
 
         ProcessAllDataServer processDataServer = new ProcessAllDataServer();
         SqliteServiceSondajeFotoEnt _sqliteServiceSondajeFotoEnt;
+        SqliteServiceSondajeFotoParticionEnt _sqliteServiceSondajeFotoParticionEnt;
         SqliteServiceSistemaPrefijoEnt _sqliteServiceSistemaPrefijoEnt;
         List<SistemaPrefijoEnt> Prefijos;
 
@@ -63,6 +66,7 @@ namespace DrameVia.ViewModels.Sondajes
         string hasta = string.Empty;
         string observacion = string.Empty;
         string nombreFoto = string.Empty;
+        string particiones = string.Empty;
         byte[] foto;
         string vSondaje = string.Empty;
         ObservableCollection<SistemaPrefijoEnt> tiposRegistro;
@@ -78,6 +82,7 @@ namespace DrameVia.ViewModels.Sondajes
             IsBusyMessage = Idiomas.MsgEspereUnMomento;
 
             _sqliteServiceSondajeFotoEnt = new SqliteServiceSondajeFotoEnt();
+            _sqliteServiceSondajeFotoParticionEnt = new SqliteServiceSondajeFotoParticionEnt();
             _sqliteServiceSistemaPrefijoEnt = new SqliteServiceSistemaPrefijoEnt();
             Prefijos = new List<SistemaPrefijoEnt>();
         }
@@ -142,6 +147,11 @@ namespace DrameVia.ViewModels.Sondajes
                     Observacion = CurrentSondajeFoto.vObservacion;
                     Foto = CurrentSondajeFoto.vbFoto;
                     NombreFoto = CurrentSondajeFoto.vRutaFoto;
+                    // One core row's coordinates per partition, in iTestigo order.
+                    var particionesFoto = Variables.OnLine
+                        ? await processDataServer.GetAllSondajeFotoParticion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), CurrentSondajeFoto.iIdSondajeFoto.ToString(), "es-PE")
+                        : await _sqliteServiceSondajeFotoParticionEnt.GetBySondajeFoto(CurrentSondajeFoto.iIdSondajeFoto);
+                    Particiones = string.Join(";", particionesFoto.OrderBy(x => x.iTestigo).Select(x => x.vCoordenadas));
                 }
                 else
                 {
@@ -242,6 +252,12 @@ namespace DrameVia.ViewModels.Sondajes
                             fotos.Add(sondajeFoto);
                             sendEnviarSondaje.SondajeFoto = fotos;
 
+                            // The partitions go the same way: the hole's list with this photo's replaced.
+                            var particionesSondaje = await processDataServer.GetAllSondajeFotoParticion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), null, "es-PE");
+                            particionesSondaje.RemoveAll(x => x.iIdSondajeFoto == sondajeFoto.iIdSondajeFoto);
+                            particionesSondaje.AddRange(await NuevasParticiones(sondajeFoto));
+                            sendEnviarSondaje.SondajeFotoParticion = particionesSondaje;
+
                             SynchronizationViewModel sync = new SynchronizationViewModel(null);
                             bool response = await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje);
 
@@ -271,10 +287,17 @@ namespace DrameVia.ViewModels.Sondajes
                                 return false;
                             }
 
+                            var sondajeFoto = NuevaSondajeFoto();
+                            var particionesFoto = await NuevasParticiones(sondajeFoto);
                             if (CurrentSondajeFoto == null)
-                                await _sqliteServiceSondajeFotoEnt.Insert(NuevaSondajeFoto());
+                                await _sqliteServiceSondajeFotoEnt.Insert(sondajeFoto);
                             else
-                                await _sqliteServiceSondajeFotoEnt.Update(NuevaSondajeFoto());
+                                await _sqliteServiceSondajeFotoEnt.Update(sondajeFoto);
+
+                            // The photo's partitions are replaced by the ones cut now.
+                            foreach (var particion in await _sqliteServiceSondajeFotoParticionEnt.GetBySondajeFoto(sondajeFoto.iIdSondajeFoto))
+                                await _sqliteServiceSondajeFotoParticionEnt.Remove(particion);
+                            await _sqliteServiceSondajeFotoParticionEnt.InsertAll(particionesFoto);
 
                             // Marks the hole so the offline change is uploaded with the next sync.
                             await new SqliteServiceSondajeEnt().UpdateExportado(CurrentSondaje.iIdSondaje.Value);
@@ -330,6 +353,52 @@ namespace DrameVia.ViewModels.Sondajes
         }
 
         /// <summary>
+        /// One partition per core row given in Particiones ("x,y,width,height" in pixels of the
+        /// photo, rows separated by ';' or a new line): iTestigo is the row's number from 1, its
+        /// image is cut from the photo by IXCrossCropImage, and the photo's interval is shared
+        /// equally among the rows, top row first.
+        /// </summary>
+        async Task<List<SondajeFotoParticionEnt>> NuevasParticiones(SondajeFotoEnt sondajeFoto)
+        {
+            var lista = new List<SondajeFotoParticionEnt>();
+            var filas = (Particiones ?? string.Empty).Split(new[] { ';', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
+            if (filas.Count == 0)
+                return lista;
+
+            // The crop reads the photo from a file.
+            var rutaFoto = Path.GetTempFileName();
+            File.WriteAllBytes(rutaFoto, sondajeFoto.vbFoto);
+            try
+            {
+                double largo = (sondajeFoto.fHasta - sondajeFoto.fDesde) / filas.Count;
+                for (int i = 0; i < filas.Count; i++)
+                {
+                    lista.Add(new SondajeFotoParticionEnt
+                    {
+                        iIdSondajeFotoParticion = Guid.NewGuid(),
+                        iIdSondajeFoto = sondajeFoto.iIdSondajeFoto,
+                        iIdSondaje = sondajeFoto.iIdSondaje,
+                        iTestigo = i + 1,
+                        vCoordenadas = filas[i],
+                        vbFotoTestigo = (byte[])await CrossXMethod.Current.CropImageFromOriginalToBytes(rutaFoto, filas[i]),
+                        fDesde = Math.Round(sondajeFoto.fDesde + largo * i, 3),
+                        fHasta = Math.Round(sondajeFoto.fDesde + largo * (i + 1), 3),
+                        fVersion = sondajeFoto.fVersion,
+                        bExportado = false,
+                        bActivo = true,
+                        vUsuarioCreacion = Variables.CurrentUsuario.vUsuario,
+                        dFechaCreacion = new General().GetCurrentDate()
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(rutaFoto);
+            }
+            return lista;
+        }
+
+        /// <summary>
         /// Asks for confirmation, then deletes CurrentSondajeFoto and opens the photo list. Does
         /// nothing for a photo not yet saved.
         /// </summary>
@@ -368,6 +437,11 @@ namespace DrameVia.ViewModels.Sondajes
                             sendEnviarSondaje.Sondaje.bDeleteFoto = true;
                             sendEnviarSondaje.SondajeFoto = fotos;
 
+                            var particionesSondaje = await processDataServer.GetAllSondajeFotoParticion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), null, "es-PE");
+                            particionesSondaje.RemoveAll(x => x.iIdSondajeFoto == CurrentSondajeFoto.iIdSondajeFoto);
+                            sendEnviarSondaje.Sondaje.bDeleteFotoParticion = true;
+                            sendEnviarSondaje.SondajeFotoParticion = particionesSondaje;
+
                             SynchronizationViewModel sync = new SynchronizationViewModel(null);
 
                             if (await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje))
@@ -378,6 +452,8 @@ namespace DrameVia.ViewModels.Sondajes
                         else
                         {
                             await _sqliteServiceSondajeFotoEnt.Remove(CurrentSondajeFoto);
+                            foreach (var particion in await _sqliteServiceSondajeFotoParticionEnt.GetBySondajeFoto(CurrentSondajeFoto.iIdSondajeFoto))
+                                await _sqliteServiceSondajeFotoParticionEnt.Remove(particion);
                             await new SqliteServiceSondajeEnt().UpdateExportado(CurrentSondaje.iIdSondaje.Value);
 
                             await page.Navigation.PushAsync(new ListEnvioSondajesFotoPage(CurrentSondaje));
@@ -505,6 +581,15 @@ namespace DrameVia.ViewModels.Sondajes
         }
 
         /// <summary>
+        /// The core rows' coordinates, "x,y,width,height" each, separated by ';' or a new line.
+        /// </summary>
+        public string Particiones
+        {
+            get => particiones;
+            set => SetProperty(ref particiones, value);
+        }
+
+        /// <summary>
         /// The name of the picked file, stored in vRutaFoto.
         /// </summary>
         public string NombreFoto
@@ -574,6 +659,7 @@ namespace DrameVia.ViewModels.Sondajes
         public string TitDesde => $"{Idiomas.TitDesde} (*)";
         public string TitHasta => $"{Idiomas.TitHasta} (*)";
         public string TitObservacion => Idiomas.TitObservacion;
+        public string TitParticiones => Idiomas.TitParticionesFoto;
         public bool IsVisibleVersion => false;
         public bool IsEnabledVersion => false;
     }

@@ -263,8 +263,7 @@ namespace DrameVia.ViewModels.Sondajes
                     }
 
                     respuestaSQL = await processDataServer.GetDatosHojaLogueo(Variables.CurrentSede, vSonsaje, fVersion, selection.ToString(), "es-PE");
-                    // Only a null response or null XML shows the no-data alert. Valid XML with no
-                    // rows produces no PDF and no message.
+                    // A null response, null XML or XML with no rows shows the no-data alert.
                     if (respuestaSQL != null && respuestaSQL.vResultadoXML != null)
                     {
                         IDictionary<string, object> objecto = new ExpandoObject();
@@ -298,6 +297,8 @@ namespace DrameVia.ViewModels.Sondajes
                             FilePath = await objiTextSharp.GetFilePath(string.Empty, vFileName);
 
                         }
+                        else
+                            await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.MsgNoHayRegistrosMostrar, Idiomas.MsgOk);
                     }
                     else
                     {
@@ -466,7 +467,8 @@ namespace DrameVia.ViewModels.Sondajes
             }
         }
 
-        public bool IsVisibleListaElementos { get; set; }
+        bool isVisibleListaElementos;
+        public bool IsVisibleListaElementos { get => isVisibleListaElementos; set => SetProperty(ref isVisibleListaElementos, value); }
 
         ObservableCollection<ReporteCampoEnt> listaElementos;
         public ObservableCollection<ReporteCampoEnt> ListaElementos

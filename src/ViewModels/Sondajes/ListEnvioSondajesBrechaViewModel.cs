@@ -109,7 +109,7 @@ namespace DrameVia.ViewModels.Sondajes
                     if (CurrentSondaje != null)
                     {
                         VSondaje = CurrentSondaje.vSondaje;
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
                         // Server intervals are sorted by fDesde. Offline ones keep the order
                         // GetBySondaje returns.
@@ -134,7 +134,7 @@ namespace DrameVia.ViewModels.Sondajes
                     if (CurrentSondaje != null)
                     {
                         VSondaje = CurrentSondaje.vSondaje;
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
                         // Local rows cover every version of the hole, so only the current fVersion
                         // is kept. iIdSondaje must have a value here.
@@ -304,7 +304,7 @@ namespace DrameVia.ViewModels.Sondajes
 
                 // A different version changes CurrentSondaje in place and opens a new list page
                 // for it. The marker lets that page's OnAppearing run its load.
-                if (CurrentSondaje.fVersion != selectedVersion.fVersion)
+                if (selectedVersion != null && CurrentSondaje.fVersion != selectedVersion.fVersion)
                 {
                     CurrentSondaje.fVersion = selectedVersion.fVersion;
                     CurrentSondaje.bEsRelogueo = selectedVersion.bEsRelogueo;

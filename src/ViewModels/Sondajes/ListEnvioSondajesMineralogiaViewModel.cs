@@ -93,7 +93,7 @@ namespace DrameVia.ViewModels.Sondajes
                 if (CurrentSondaje != null)
                 {
                     VSondaje = CurrentSondaje.vSondaje;
-                    versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                    VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                     SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
                     await LoadItems();
                 }

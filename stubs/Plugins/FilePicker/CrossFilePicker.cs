@@ -1,4 +1,4 @@
-// Stand-in for Plugin.FilePicker: CrossFilePicker.Current on a console machine, where the file is picked by typing its path; an empty line, the end of input or a path that is not an existing file is no file (null).
+// Stand-in for Plugin.FilePicker: CrossFilePicker.Current on a console machine, where the file is picked by typing its path in a prompt of the app's page (the console session answers it with the next line, as it reads every line); an empty line, the end of input or a path that is not an existing file is no file (null).
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -16,7 +16,7 @@ namespace Plugin.FilePicker
         {
             public async Task<FileData> PickFile()
             {
-                var line = await ConsoleLines.AskAsync("Archivo: escriba la ruta del archivo (línea vacía = cancelar):").ConfigureAwait(false);
+                var line = await Xamarin.Forms.Application.Current.MainPage.DisplayPromptAsync("Archivo", "escriba la ruta del archivo (línea vacía = cancelar):").ConfigureAwait(false);
                 if (string.IsNullOrWhiteSpace(line))
                     return null;
 

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.Geolocator: CrossGeolocator.Current on a machine with no GPS device, where the position is typed on the console as "lat lon [alt]"; an empty or invalid line, or no answer within the timeout, is no fix (null).
+// Stand-in for Plugin.Geolocator: CrossGeolocator.Current on a machine with no GPS device, where the position is typed on the console as "lat lon [alt]" in a prompt of the app; an empty or invalid line, or no answer within the timeout, is no fix (null).
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -16,9 +16,10 @@ namespace Plugin.Geolocator
         {
             public async Task<Position> GetPositionAsync(TimeSpan timeout)
             {
-                var line = await ConsoleLines.AskAsync(
-                    "GPS: escriba la posición \"latitud longitud [altitud]\" en grados decimales y metros (línea vacía = sin señal):",
-                    timeout).ConfigureAwait(false);
+                // A prompt of the app's page, which the console session answers with the next line (it reads every line of the input).
+                var prompt = Xamarin.Forms.Application.Current.MainPage.DisplayPromptAsync(
+                    "GPS", "escriba la posición \"latitud longitud [altitud]\" en grados decimales y metros (línea vacía = sin señal):");
+                var line = await Task.WhenAny(prompt, Task.Delay(timeout)).ConfigureAwait(false) == prompt ? prompt.Result : null;
                 var position = Parse(line);
                 if (position == null && !string.IsNullOrWhiteSpace(line))
                     Console.Out.WriteLine($"GPS: posición no válida: {line.Trim()}");

@@ -112,6 +112,9 @@ namespace Telerik.XamarinForms.Primitives
                     page = null;
                     if (navigation.ModalStack.LastOrDefault() == shown)
                         await navigation.PopModalAsync(false);
+                    // unparented, the content would lose its view model and a two-way picker would
+                    // write null back into it (Telerik's popup keeps its content's bindings)
+                    presenter.BindingContext = BindingContext;
                     ((Grid)shown.Content).Children.Clear(); // frees the presenter for the next opening
                     shown.Content = null;
                 }

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DrameVia.Common;
+using DrameVia.Helpers;
+using DrameVia.Models;
+using DrameVia.Models.Geologia;
+using DrameVia.Services.Sqlite;
+using DrameVia.ViewModels;
+using DrameVia.ViewModels.Sondajes;
+using DrameVia.Views;
+using iTextSharp.text.pdf;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Console;
+using Xunit;
+
+namespace DrameVia.Tests
+{
+    /// <summary>Drill holes IV: the log sheet PDF (job 31), online and offline.</summary>
+    public class Sondajes4Tests : IDisposable
+    {
+        static readonly Guid Proyecto = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");
+        static readonly Guid Andesita = Guid.Parse("73344473-5366-5ca6-8c6c-12b07e21c7c0");
+        static readonly Guid BrechaHidrotermal = Guid.Parse("9c1d6e2a-4b7f-4e3a-8d15-6f2a0b9c7e31");
+        static bool maestras;
+
+        readonly StringWriter output = new StringWriter();
+        readonly ConsoleSession session;
+
+        public Sondajes4Tests()
+        {
+            AppHost.Init();
+            session = ConsoleSession.Start(() => new App(), output);
+        }
+
+        public void Dispose() => session.Dispose();
+
+        string Do(params string[] commands)
+        {
+            output.GetStringBuilder().Clear();
+            foreach (var command in commands)
+                session.Execute(command);
+            return output.ToString();
+        }
+
+        void SignIn(bool online)
+        {
+            if (!maestras)
+                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
+            maestras = true;
+            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
+            if (online)
+                Do("ToggledMasterTables = off");
+            Assert.Contains("btnSondaje", Do("tap Iniciar sesión"));
+            Variables.CurrentProyecto = ConsolePlatform.Run(() => new SqliteServiceProyectoEnt().GetAll()).First(p => p.iIdProyecto == Proyecto);
+        }
+
+        /// <summary>A new hole with collar, survey and the given lithology intervals (desde, hasta, litología), on the server or locally.</summary>
+        SondajeEnt NewHole(bool online, params (double desde, double hasta, Guid litologia)[] tramos)
+        {
+            var id = Guid.NewGuid();
+            var hole = new SondajeEnt { iIdSondaje = id, iIdSede = 1, iIdProyecto = Proyecto, vSondaje = "DDH-S4-" + id.ToString("N").Substring(0, 8), fProfundidadPlaneada = 100, dFechaInicio = DateTime.Today, fVersion = 1, bIsActual = true, bActivo = true, vUsuarioCreacion = "geologo1", dFechaCreacion = DateTime.Now, SendTask = 1, Status = true };
+            var collar = new SondajeCollarEnt { iIdSondajeCollar = Guid.NewGuid(), iIdSondaje = id, fEste = 812000, fNorte = 8654000, fCota = 3400, fAzimuth = 90, fDip = -60, fVersion = 1, bActivo = true };
+            var survey = new SondajeSurveyEnt { iIdSondajeSurvey = Guid.NewGuid(), iIdSondaje = id, fProfundidad = 0, fAzimuth = 90, fDip = -60, fVersion = 1, bActivo = true };
+            var logs = tramos.Select(t => new LogueoLitologiaEnt { iIdLogueoLitologia = Guid.NewGuid(), iIdSondaje = id, fDesde = t.desde, fHasta = t.hasta, iIdLitologia = t.litologia, fVersion = 1, bActivo = true, vUsuarioCreacion = "geologo1", dFechaCreacion = DateTime.Now }).ToList();
+            if (online)
+                Assert.True(ConsolePlatform.Run(() => new SynchronizationViewModel(null).ServiceSendDataSondajeVersion(new EnviarSondajesEnt
+                {
+                    Sede = Variables.CurrentSede, Sondaje = hole,
+                    SondajesCollar = new List<SondajeCollarEnt> { collar }, SondajesSurvey = new List<SondajeSurveyEnt> { survey },
+                    SondajesLogueoLitologia = logs,
+                })));
+            else
+                ConsolePlatform.Run(async () =>
+                {
+                    await new SqliteServiceSondajeEnt().Insert(hole);
+                    await new SqliteServiceSondajeCollarEnt().Insert(collar);
+                    await new SqliteServiceSondajeSurveyEnt().Insert(survey);
+                    foreach (var l in logs)
+                        await new SqliteServiceLogueoLitologiaEnt().Insert(l);
+                });
+            return hole;
+        }
+
+        string Open(Func<Page> page)
+        {
+            ConsolePlatform.Invoke(() => session.CurrentPage.Navigation.PushAsync(page()));
+            return Do("wait 2");
+        }
+
+        static string PdfText(string path)
+        {
+            var reader = new PdfReader(path);
+            try
+            {
+                // The sheet uses the standard fonts, so its text is in the pages' content as literal strings.
+                var content = string.Concat(Enumerable.Range(1, reader.NumberOfPages).Select(p => System.Text.Encoding.GetEncoding(28591).GetString(reader.GetPageContent(p))));
+                return string.Join("|", System.Text.RegularExpressions.Regex.Matches(content, @"\(((?:\\.|[^\\)])*)\)\s*Tj").Select(m => m.Groups[1].Value));
+            }
+            finally { reader.Close(); }
+        }
+
+        string GeneratedPdf(SondajeEnt hole)
+        {
+            var vm = (HojaLogueoSondajeViewModel)session.CurrentPage.BindingContext;
+            Assert.False(string.IsNullOrEmpty(vm.FilePath), session.Screen);
+            Assert.True(File.Exists(vm.FilePath));
+            Assert.Contains("HojaLogueo_" + hole.vSondaje + "_v1_", Path.GetFileName(vm.FilePath));
+            var viewer = ConsolePlatform.Run(() => System.Threading.Tasks.Task.FromResult(((HojaLogueoSondajePage)session.CurrentPage).FindByName<Telerik.XamarinForms.PdfViewer.RadPdfViewer>("pdfViewer").Source));
+            Assert.Equal(vm.FilePath, viewer);
+            return PdfText(vm.FilePath);
+        }
+
+        [Fact]
+        public void LogSheetPdfOnlineHoldsTheIntervalsAndChecksTheElementCount()
+        {
+            SignIn(online: true);
+            var hole = NewHole(true, (0, 12.5, Andesita), (12.5, 30, BrechaHidrotermal));
+            var empty = NewHole(true);
+
+            var screen = Open(() => new HojaLogueoSondajePage(hole));
+            foreach (var e in new[] { "Au", "Ag", "Cu", "Mo", "Pb", "Zn", "As", "Sb" })
+                screen = Do("select ddlElemento " + e);
+            Assert.Contains(string.Format(Idiomas.MsgValidaCantidadElementosSel, 7), Do("tap " + Idiomas.TitGenerar));
+            Do(Idiomas.MsgOk);
+            var vm = (HojaLogueoSondajeViewModel)session.CurrentPage.BindingContext;
+            ConsolePlatform.Invoke(() => vm.SelectedTokens.RemoveAt(7));
+            Do("tap " + Idiomas.TitGenerar, "wait 5");
+            var text = GeneratedPdf(hole);
+            Assert.Contains(hole.vSondaje, text);
+            Assert.Contains("12.5", text);
+            Assert.Contains("AND", text);
+            Assert.Contains("BXH", text);
+
+            Variables.CurrentPage = null; // as the page the option picker leaves sets it
+            Open(() => new HojaLogueoSondajePage(empty));
+            Assert.Contains(Idiomas.MsgNoHayRegistrosMostrar, Do("tap " + Idiomas.TitGenerar));
+            Do(Idiomas.MsgOk);
+        }
+
+        [Fact]
+        public void LogSheetPdfOfflineIsBuiltFromTheLocalIntervals()
+        {
+            SignIn(online: false);
+            var hole = NewHole(false, (0, 7.25, Andesita), (7.25, 20, BrechaHidrotermal));
+            var empty = NewHole(false);
+
+            Variables.CurrentPage = null;
+            Open(() => new HojaLogueoSondajePage(hole));
+            Do("tap " + Idiomas.TitGenerar, "wait 5");
+            var text = GeneratedPdf(hole);
+            Assert.Contains(hole.vSondaje, text);
+            Assert.Contains("7.25", text);
+            Assert.Contains("AND", text);
+            Assert.Contains("BXH", text);
+
+            Variables.CurrentPage = null;
+            Open(() => new HojaLogueoSondajePage(empty));
+            Assert.Contains(Idiomas.MsgNoHayRegistrosMostrar, Do("tap " + Idiomas.TitGenerar));
+            // offline the segment step and the sheet query each tell it
+            Assert.Contains(Idiomas.MsgNoHayRegistrosMostrar, Do(Idiomas.MsgOk));
+            Do(Idiomas.MsgOk);
+        }
+    }
+}
