@@ -345,56 +345,115 @@ namespace DrameVia.ViewModels
             public object Unidad;
         }
 
+        /// <summary>
+        /// One group of the upload panel with its selected parents: the busy messages and endpoints
+        /// of its validation and send, how its units are built from the local tables and how a
+        /// parent the server accepted is marked exported.
+        /// </summary>
+        class GrupoEnvio
+        {
+            public string Titulo;
+            public string MensajeValidando;
+            public string MensajeSincronizando;
+            public string UriValidar;
+            public string UriEnviar;
+            public List<Guid?> Ids;
+            public Func<Task<List<UnidadEnvio>>> Unidades;
+            public Func<Guid, Task> MarcarExportado;
+        }
+
         #endregion
 
         #region Local → Servidor
 
         /// <summary>
-        /// Posts the selected local records, built as full units from the local tables, to the
-        /// Validate endpoints (nothing is written) and lists the outcome per group.
+        /// The groups with selected records, in the order they are validated and sent: sondajes,
+        /// canales, tarjetas (the rows marked to send) and envíos.
         /// </summary>
-        public async Task ValidateCommandExecute()
+        List<GrupoEnvio> GruposSeleccionados()
         {
-            if (IsBusy)
-                return;
-
             var sondajes = Seleccionados<SondajeEnt>(SelectedItemsSondaje);
             var canales = Seleccionados<CanalEnt>(SelectedItemsCanal);
             var despachos = Seleccionados<DespachoEnt>(SelectedItemsDespacho);
             var tarjetas = ItemsTarjeta.Where(x => x.Status).ToList();
 
-            if (sondajes.Count + canales.Count + despachos.Count + tarjetas.Count == 0)
+            var grupos = new List<GrupoEnvio>
             {
-                await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgNoHayRegistroAValidarSync, Idiomas.MsgOk);
-                return;
-            }
+                new GrupoEnvio
+                {
+                    Titulo = Idiomas.TitMenuSondajes,
+                    MensajeValidando = Idiomas.MsgValidandoSondajeSync,
+                    MensajeSincronizando = Idiomas.MsgSincronizandoSondajeSync,
+                    UriValidar = UrlServices.uriPostValidateSondaje,
+                    UriEnviar = UrlServices.uriPostSendSondaje,
+                    Ids = sondajes.Select(x => x.iIdSondaje).ToList(),
+                    Unidades = () => UnidadesSondaje(sondajes),
+                    MarcarExportado = MarcarGuardadoExportado(id => _sqliteServiceSondajeEnt.Get(new SondajeEnt { iIdSondaje = id }), x => x.bExportado = true, x => _sqliteServiceSondajeEnt.Update(x)),
+                },
+                new GrupoEnvio
+                {
+                    Titulo = Idiomas.TitMenuCanales,
+                    MensajeValidando = Idiomas.MsgValidandoCanalSync,
+                    MensajeSincronizando = Idiomas.MsgSincronizandoCanalSync,
+                    UriValidar = UrlServices.uriPostValidateCanal,
+                    UriEnviar = UrlServices.uriPostSendCanal,
+                    Ids = canales.Select(x => x.iIdCanal).ToList(),
+                    Unidades = () => UnidadesCanal(canales),
+                    MarcarExportado = MarcarGuardadoExportado(id => _sqliteServiceCanalEnt.Get(new CanalEnt { iIdCanal = id }), x => x.bExportado = true, x => _sqliteServiceCanalEnt.Update(x)),
+                },
+                new GrupoEnvio
+                {
+                    Titulo = Idiomas.TitMenuTarjetas,
+                    MensajeValidando = Idiomas.MsgValidandoTarjetaSync,
+                    MensajeSincronizando = Idiomas.MsgSincronizandoTarjetaSync,
+                    UriValidar = UrlServices.uriPostValidateTarjeta,
+                    UriEnviar = UrlServices.uriPostSendTarjeta,
+                    Ids = tarjetas.Select(x => x.iIdMuestra).ToList(),
+                    Unidades = () => UnidadesTarjeta(tarjetas),
+                    MarcarExportado = MarcarGuardadoExportado(id => _sqliteServiceMuestraEnt.Get(new MuestraEnt { iIdMuestra = id }), x => x.bExportado = true, x => _sqliteServiceMuestraEnt.Insert(x)),
+                },
+                new GrupoEnvio
+                {
+                    Titulo = Idiomas.TitEnvios,
+                    MensajeValidando = Idiomas.MsgValidandoEnvioSync,
+                    MensajeSincronizando = Idiomas.MsgSincronizandoEnvioSync,
+                    UriValidar = UrlServices.uriPostValidateDespacho,
+                    UriEnviar = UrlServices.uriPostSendDespacho,
+                    Ids = despachos.Select(x => x.iIdDespacho).ToList(),
+                    Unidades = () => UnidadesDespacho(despachos),
+                    MarcarExportado = MarcarGuardadoExportado(id => _sqliteServiceDespachoEnt.Get(new DespachoEnt { iIdDespacho = id }), x => x.bExportado = true, x => _sqliteServiceDespachoEnt.Update(x)),
+                },
+            };
+            return grupos.Where(x => x.Ids.Count > 0).ToList();
+        }
 
+        /// <summary>
+        /// Marks exported the stored parent of an accepted id, when it is still stored: obtener
+        /// reads it, marcar sets the flag and guardar writes it back.
+        /// </summary>
+        static Func<Guid, Task> MarcarGuardadoExportado<T>(Func<Guid, Task<T>> obtener, Action<T> marcar, Func<T, Task> guardar) where T : class
+            => async id =>
+            {
+                var guardado = await obtener(id);
+                if (guardado != null)
+                {
+                    marcar(guardado);
+                    await guardar(guardado);
+                }
+            };
+
+        /// <summary>
+        /// Runs an upload or download with the screen busy; an error stops it with an alert. The
+        /// groups it finished are shown in the result grid, then the closing alert: mensajeOk when
+        /// every group was correct, mensajeConErrores otherwise.
+        /// </summary>
+        async Task EjecutarProceso(Func<List<ResumenProcesoEnt>, Task> proceso, string mensajeOk, string mensajeConErrores)
+        {
             IsBusy = true;
             var resumen = new List<ResumenProcesoEnt>();
             try
             {
-                validados.Clear();
-
-                if (sondajes.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgValidandoSondajeSync;
-                    resumen.Add(await ValidarGrupo(Idiomas.TitMenuSondajes, UrlServices.uriPostValidateSondaje, await UnidadesSondaje(sondajes)));
-                }
-                if (canales.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgValidandoCanalSync;
-                    resumen.Add(await ValidarGrupo(Idiomas.TitMenuCanales, UrlServices.uriPostValidateCanal, await UnidadesCanal(canales)));
-                }
-                if (tarjetas.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgValidandoTarjetaSync;
-                    resumen.Add(await ValidarGrupo(Idiomas.TitMenuTarjetas, UrlServices.uriPostValidateTarjeta, await UnidadesTarjeta(tarjetas)));
-                }
-                if (despachos.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgValidandoEnvioSync;
-                    resumen.Add(await ValidarGrupo(Idiomas.TitEnvios, UrlServices.uriPostValidateDespacho, await UnidadesDespacho(despachos)));
-                }
+                await proceso(resumen);
             }
             catch (Exception ex)
             {
@@ -409,9 +468,36 @@ namespace DrameVia.ViewModels
 
             if (resumen.Count > 0)
             {
-                string mensaje = resumen.All(x => x.bEstado) ? Idiomas.MsgValidacionOKSync : Idiomas.MsgValidacionConErroresSync;
+                string mensaje = resumen.All(x => x.bEstado) ? mensajeOk : mensajeConErrores;
                 await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, mensaje, Idiomas.MsgOk);
             }
+        }
+
+        /// <summary>
+        /// Posts the selected local records, built as full units from the local tables, to the
+        /// Validate endpoints (nothing is written) and lists the outcome per group.
+        /// </summary>
+        public async Task ValidateCommandExecute()
+        {
+            if (IsBusy)
+                return;
+
+            var grupos = GruposSeleccionados();
+            if (grupos.Count == 0)
+            {
+                await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgNoHayRegistroAValidarSync, Idiomas.MsgOk);
+                return;
+            }
+
+            await EjecutarProceso(async resumen =>
+            {
+                validados.Clear();
+                foreach (var grupo in grupos)
+                {
+                    IsBusyMessage = grupo.MensajeValidando;
+                    resumen.Add(await ValidarGrupo(grupo.Titulo, grupo.UriValidar, await grupo.Unidades()));
+                }
+            }, Idiomas.MsgValidacionOKSync, Idiomas.MsgValidacionConErroresSync);
         }
 
         /// <summary>
@@ -462,20 +548,14 @@ namespace DrameVia.ViewModels
             if (IsBusy)
                 return;
 
-            var sondajes = Seleccionados<SondajeEnt>(SelectedItemsSondaje);
-            var canales = Seleccionados<CanalEnt>(SelectedItemsCanal);
-            var despachos = Seleccionados<DespachoEnt>(SelectedItemsDespacho);
-            var tarjetas = ItemsTarjeta.Where(x => x.Status).ToList();
-
-            if (sondajes.Count + canales.Count + despachos.Count + tarjetas.Count == 0)
+            var grupos = GruposSeleccionados();
+            if (grupos.Count == 0)
             {
                 await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgNoHayRegistroASincronizarSync, Idiomas.MsgOk);
                 return;
             }
 
-            var ids = sondajes.Select(x => x.iIdSondaje).Concat(canales.Select(x => x.iIdCanal))
-                              .Concat(despachos.Select(x => x.iIdDespacho)).Concat(tarjetas.Select(x => x.iIdMuestra));
-            if (ids.Any(x => !x.HasValue || !validados.Contains(x.Value)))
+            if (grupos.SelectMany(x => x.Ids).Any(x => !x.HasValue || !validados.Contains(x.Value)))
             {
                 await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgValidarAntesSincronizarSync, Idiomas.MsgOk);
                 return;
@@ -484,82 +564,17 @@ namespace DrameVia.ViewModels
             if (!await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgConfirmaSincronizacionAServidorSync, Idiomas.MsgSi, Idiomas.MsgNo))
                 return;
 
-            IsBusy = true;
-            var resumen = new List<ResumenProcesoEnt>();
-            try
+            await EjecutarProceso(async resumen =>
             {
-                if (sondajes.Count > 0)
+                foreach (var grupo in grupos)
                 {
-                    IsBusyMessage = Idiomas.MsgSincronizandoSondajeSync;
-                    resumen.Add(await EnviarGrupo(Idiomas.TitMenuSondajes, UrlServices.uriPostSendSondaje, await UnidadesSondaje(sondajes), async id =>
-                    {
-                        var guardado = await _sqliteServiceSondajeEnt.Get(new SondajeEnt { iIdSondaje = id });
-                        if (guardado != null)
-                        {
-                            guardado.bExportado = true;
-                            await _sqliteServiceSondajeEnt.Update(guardado);
-                        }
-                    }));
-                }
-                if (canales.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgSincronizandoCanalSync;
-                    resumen.Add(await EnviarGrupo(Idiomas.TitMenuCanales, UrlServices.uriPostSendCanal, await UnidadesCanal(canales), async id =>
-                    {
-                        var guardado = await _sqliteServiceCanalEnt.Get(new CanalEnt { iIdCanal = id });
-                        if (guardado != null)
-                        {
-                            guardado.bExportado = true;
-                            await _sqliteServiceCanalEnt.Update(guardado);
-                        }
-                    }));
-                }
-                if (tarjetas.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgSincronizandoTarjetaSync;
-                    resumen.Add(await EnviarGrupo(Idiomas.TitMenuTarjetas, UrlServices.uriPostSendTarjeta, await UnidadesTarjeta(tarjetas), async id =>
-                    {
-                        var guardado = await _sqliteServiceMuestraEnt.Get(new MuestraEnt { iIdMuestra = id });
-                        if (guardado != null)
-                        {
-                            guardado.bExportado = true;
-                            await _sqliteServiceMuestraEnt.Insert(guardado);
-                        }
-                    }));
-                }
-                if (despachos.Count > 0)
-                {
-                    IsBusyMessage = Idiomas.MsgSincronizandoEnvioSync;
-                    resumen.Add(await EnviarGrupo(Idiomas.TitEnvios, UrlServices.uriPostSendDespacho, await UnidadesDespacho(despachos), async id =>
-                    {
-                        var guardado = await _sqliteServiceDespachoEnt.Get(new DespachoEnt { iIdDespacho = id });
-                        if (guardado != null)
-                        {
-                            guardado.bExportado = true;
-                            await _sqliteServiceDespachoEnt.Update(guardado);
-                        }
-                    }));
+                    IsBusyMessage = grupo.MensajeSincronizando;
+                    resumen.Add(await EnviarGrupo(grupo.Titulo, grupo.UriEnviar, await grupo.Unidades(), grupo.MarcarExportado));
                 }
 
                 validados.Clear();
                 await LoadLocalData();
-            }
-            catch (Exception ex)
-            {
-                await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
-            }
-            finally
-            {
-                IsBusy = false;
-                IsBusyMessage = string.Empty;
-                MostrarResumen(resumen);
-            }
-
-            if (resumen.Count > 0)
-            {
-                string mensaje = resumen.All(x => x.bEstado) ? Idiomas.MsgSincronizacionOKSync : Idiomas.MsgSincronizacionErrorSync;
-                await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, mensaje, Idiomas.MsgOk);
-            }
+            }, Idiomas.MsgSincronizacionOKSync, Idiomas.MsgSincronizacionErrorSync);
         }
 
         /// <summary>
@@ -688,91 +703,75 @@ namespace DrameVia.ViewModels
             return unidades;
         }
 
-        async Task<List<UnidadEnvio>> UnidadesCanal(List<CanalEnt> canales)
+        /// <summary>One unit per parent, in order; construir builds it from the local tables with the parent's id.</summary>
+        static async Task<List<UnidadEnvio>> UnidadesPorRegistro<T>(List<T> registros, Func<T, Guid?> leerId, Func<T, string> leerCodigo, Func<T, Guid, Task<object>> construir)
         {
             var unidades = new List<UnidadEnvio>();
-            var litologias = await _sqliteServiceCanalLitologiaEnt.GetAll();
-            foreach (var canal in canales)
+            foreach (var registro in registros)
             {
-                Guid id = canal.iIdCanal.Value;
-                canal.SendTask = (int)EnumsRegisterTask.Modifiy;
-                canal.Status = true;
-                unidades.Add(new UnidadEnvio
-                {
-                    Id = id,
-                    Codigo = canal.vCanal,
-                    Unidad = new EnviarCanalesEnt
-                    {
-                        Sede = Variables.CurrentSede,
-                        Canal = canal,
-                        CanalesSurvey = await _sqliteServiceCanalSurveyEnt.GetByCanal(id),
-                        CanalesLitologia = litologias.Where(x => x.iIdCanal == id).ToList(),
-                        CanalesAssay = await _sqliteServiceMuestraEnt.GetByCanal(id),
-                        CanalesAlteracion = await _sqliteServiceCanalAlteracionEnt.GetByCanal(id),
-                        CanalesMineralogia = await _sqliteServiceCanalMineralogiaEnt.GetByCanal(id),
-                        CanalesEstructura = await _sqliteServiceCanalEstructuraEnt.GetByCanal(id),
-                        CanalesLitologiaBrecha = await _sqliteServiceCanalLitologiaBrechaEnt.GetByCanal(id),
-                    }
-                });
+                Guid id = leerId(registro).Value;
+                unidades.Add(new UnidadEnvio { Id = id, Codigo = leerCodigo(registro), Unidad = await construir(registro, id) });
             }
             return unidades;
+        }
+
+        async Task<List<UnidadEnvio>> UnidadesCanal(List<CanalEnt> canales)
+        {
+            var litologias = await _sqliteServiceCanalLitologiaEnt.GetAll();
+            return await UnidadesPorRegistro(canales, x => x.iIdCanal, x => x.vCanal, async (canal, id) =>
+            {
+                canal.SendTask = (int)EnumsRegisterTask.Modifiy;
+                canal.Status = true;
+                return new EnviarCanalesEnt
+                {
+                    Sede = Variables.CurrentSede,
+                    Canal = canal,
+                    CanalesSurvey = await _sqliteServiceCanalSurveyEnt.GetByCanal(id),
+                    CanalesLitologia = litologias.Where(x => x.iIdCanal == id).ToList(),
+                    CanalesAssay = await _sqliteServiceMuestraEnt.GetByCanal(id),
+                    CanalesAlteracion = await _sqliteServiceCanalAlteracionEnt.GetByCanal(id),
+                    CanalesMineralogia = await _sqliteServiceCanalMineralogiaEnt.GetByCanal(id),
+                    CanalesEstructura = await _sqliteServiceCanalEstructuraEnt.GetByCanal(id),
+                    CanalesLitologiaBrecha = await _sqliteServiceCanalLitologiaBrechaEnt.GetByCanal(id),
+                };
+            });
         }
 
         /// <summary>The whole card: a section missing locally goes as null, which clears it on the server.</summary>
-        async Task<List<UnidadEnvio>> UnidadesTarjeta(List<MuestraEnt> tarjetas)
-        {
-            var unidades = new List<UnidadEnvio>();
-            foreach (var tarjeta in tarjetas)
+        Task<List<UnidadEnvio>> UnidadesTarjeta(List<MuestraEnt> tarjetas)
+            => UnidadesPorRegistro(tarjetas, x => x.iIdMuestra, x => x.vMuestra, async (tarjeta, id) =>
             {
-                Guid id = tarjeta.iIdMuestra.Value;
                 tarjeta.SendTask = (int)EnumsRegisterTask.Modifiy;
-                unidades.Add(new UnidadEnvio
+                return new EnviarTarjetasEnt
                 {
-                    Id = id,
-                    Codigo = tarjeta.vMuestra,
-                    Unidad = new EnviarTarjetasEnt
-                    {
-                        Sede = Variables.CurrentSede,
-                        Tarjeta = tarjeta,
-                        TarjetaAlteracion = await _sqliteServiceTarjetaAlteracionEnt.GetByMuestra(id),
-                        TarjetaEstructura = await _sqliteServiceTarjetaEstructuraEnt.GetByMuestra(id),
-                        TarjetaLitologia = await _sqliteServiceTarjetaLitologiaEnt.GetByMuestra(id),
-                        TarjetaMineralogia = await _sqliteServiceTarjetaMineralogiaEnt.GetByMuestra(id),
-                        TarjetaDescriptor = await _sqliteServiceTarjetaHorizonteDescriptorEnt.GetByMuestra(id),
-                        TarjetaLitologiaBrecha = await _sqliteServiceTarjetaLitologiaBrechaEnt.GetByTarjeta(id),
-                    }
-                });
-            }
-            return unidades;
-        }
+                    Sede = Variables.CurrentSede,
+                    Tarjeta = tarjeta,
+                    TarjetaAlteracion = await _sqliteServiceTarjetaAlteracionEnt.GetByMuestra(id),
+                    TarjetaEstructura = await _sqliteServiceTarjetaEstructuraEnt.GetByMuestra(id),
+                    TarjetaLitologia = await _sqliteServiceTarjetaLitologiaEnt.GetByMuestra(id),
+                    TarjetaMineralogia = await _sqliteServiceTarjetaMineralogiaEnt.GetByMuestra(id),
+                    TarjetaDescriptor = await _sqliteServiceTarjetaHorizonteDescriptorEnt.GetByMuestra(id),
+                    TarjetaLitologiaBrecha = await _sqliteServiceTarjetaLitologiaBrechaEnt.GetByTarjeta(id),
+                };
+            });
 
         /// <summary>Control samples with a subtype are standards, the others duplicates (as the QAQC screens split them).</summary>
-        async Task<List<UnidadEnvio>> UnidadesDespacho(List<DespachoEnt> despachos)
-        {
-            var unidades = new List<UnidadEnvio>();
-            foreach (var despacho in despachos)
+        Task<List<UnidadEnvio>> UnidadesDespacho(List<DespachoEnt> despachos)
+            => UnidadesPorRegistro(despachos, x => x.iIdDespacho, x => x.vDespacho, async (despacho, id) =>
             {
-                Guid id = despacho.iIdDespacho.Value;
                 var controles = await _sqliteServiceMuestraControlEnt.GetAllByDespacho(id);
                 despacho.SendTask = (int)EnumsRegisterTask.Modifiy;
                 despacho.Status = true;
-                unidades.Add(new UnidadEnvio
+                return new EnviarMuestrasEnt
                 {
-                    Id = id,
-                    Codigo = despacho.vDespacho,
-                    Unidad = new EnviarMuestrasEnt
-                    {
-                        Sede = Variables.CurrentSede,
-                        Despacho = despacho,
-                        DespachoTramos = await _sqliteServiceDespachoTramoEnt.GetByDespacho(id),
-                        Muestras = await _sqliteServiceMuestraEnt.GetByIdDespacho(id),
-                        MuestrasControlEstandar = controles.Where(x => x.iIdSubTipoMuestraControl.HasValue).ToList(),
-                        MuestrasControlDuplicadas = controles.Where(x => !x.iIdSubTipoMuestraControl.HasValue).ToList(),
-                    }
-                });
-            }
-            return unidades;
-        }
+                    Sede = Variables.CurrentSede,
+                    Despacho = despacho,
+                    DespachoTramos = await _sqliteServiceDespachoTramoEnt.GetByDespacho(id),
+                    Muestras = await _sqliteServiceMuestraEnt.GetByIdDespacho(id),
+                    MuestrasControlEstandar = controles.Where(x => x.iIdSubTipoMuestraControl.HasValue).ToList(),
+                    MuestrasControlDuplicadas = controles.Where(x => !x.iIdSubTipoMuestraControl.HasValue).ToList(),
+                };
+            });
 
         #endregion
 
@@ -886,11 +885,11 @@ namespace DrameVia.ViewModels
             if (!await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgConfirmaCargaEnBDLocalSync, Idiomas.MsgSi, Idiomas.MsgNo))
                 return;
 
-            IsBusy = true;
-            IsBusyMessage = Idiomas.MsgConsultandoDatosServidorSync;
-            var resumen = new List<ResumenProcesoEnt>();
-            try
+            // The download closes with the same message whatever its groups' state; the grid
+            // lists the records left pending.
+            await EjecutarProceso(async resumen =>
             {
+                IsBusyMessage = Idiomas.MsgConsultandoDatosServidorSync;
                 var sede = Variables.CurrentSede;
                 var data = await GetDataServer(UrlServices.uriGetAllDataServer, sede.vCadena, sede.vCadenaSeguridad, filtroServidor[0], filtroServidor[1], filtroServidor[2], string.Empty);
 
@@ -902,41 +901,43 @@ namespace DrameVia.ViewModels
                 resumen.Add(await GuardarTarjetas(data));
 
                 await LoadLocalData();
-            }
-            catch (Exception ex)
-            {
-                await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
-            }
-            finally
-            {
-                IsBusy = false;
-                IsBusyMessage = string.Empty;
-                MostrarResumen(resumen);
-            }
-
-            if (resumen.Count > 0)
-                await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgDescargaDatosOkSync, Idiomas.MsgOk);
+            }, Idiomas.MsgDescargaDatosOkSync, Idiomas.MsgDescargaDatosOkSync);
         }
 
         static List<T> De<T>(List<T> lista, Func<T, bool> filtro) => (lista ?? new List<T>()).Where(filtro).ToList();
 
-        async Task<ResumenProcesoEnt> GuardarSondajes(DataServer data)
+        /// <summary>
+        /// Stores the downloaded parents of one group. A parent still pending upload (stored and
+        /// not exported) is left untouched and listed; guardar stores each of the others with its
+        /// children.
+        /// </summary>
+        async Task<ResumenProcesoEnt> GuardarGrupo<T>(string titulo, List<T> descargados, ISqliteService<T> servicio, Func<T, Guid?> leerId, Func<T, string> leerCodigo, Func<T, bool> exportado, Func<T, Guid, Task> guardar)
         {
-            var resumen = new ResumenProcesoEnt { dHoraInicio = DateTime.Now, vDescripcion = Idiomas.TitMenuSondajes };
+            var resumen = new ResumenProcesoEnt { dHoraInicio = DateTime.Now, vDescripcion = titulo };
             var correctos = new List<string>();
             var pendientes = new List<string>();
-            var sondajes = data.Sondaje ?? new List<SondajeEnt>();
+            var registros = descargados ?? new List<T>();
 
-            foreach (var sondaje in sondajes)
+            foreach (var registro in registros)
             {
-                Guid id = sondaje.iIdSondaje.Value;
-                var local = await _sqliteServiceSondajeEnt.Get(sondaje);
-                if (local != null && !local.bExportado)
+                Guid id = leerId(registro).Value;
+                var local = await servicio.Get(registro);
+                if (local != null && !exportado(local))
                 {
-                    pendientes.Add(sondaje.vSondaje);
+                    pendientes.Add(leerCodigo(registro));
                     continue;
                 }
 
+                await guardar(registro, id);
+                correctos.Add(leerCodigo(registro));
+            }
+
+            return CerrarResumen(resumen, correctos, Pendientes(pendientes), registros.Count);
+        }
+
+        Task<ResumenProcesoEnt> GuardarSondajes(DataServer data)
+            => GuardarGrupo(Idiomas.TitMenuSondajes, data.Sondaje, _sqliteServiceSondajeEnt, x => x.iIdSondaje, x => x.vSondaje, x => x.bExportado, async (sondaje, id) =>
+            {
                 // The switches chosen in the server grid; a hole missing there takes every theme.
                 var temas = sondajesServ.FirstOrDefault(x => x.iIdSondaje == id) ?? new SondajeEnt { TemaL = true, TemaA = true, TemaM = true, TemaE = true, TemaB = true, TemaR = true, TemaF = true, Assay = true };
 
@@ -997,29 +998,11 @@ namespace DrameVia.ViewModels
                     await _sqliteServiceMuestraEnt.InsertAll(muestras);
                     await GuardarDespachos(muestras, data.SondajeDespacho, data.SondajeDespachoTramos, data.SondajeMuestrasControl);
                 }
-                correctos.Add(sondaje.vSondaje);
-            }
+            });
 
-            return CerrarResumen(resumen, correctos, Pendientes(pendientes), sondajes.Count);
-        }
-
-        async Task<ResumenProcesoEnt> GuardarCanales(DataServer data)
-        {
-            var resumen = new ResumenProcesoEnt { dHoraInicio = DateTime.Now, vDescripcion = Idiomas.TitMenuCanales };
-            var correctos = new List<string>();
-            var pendientes = new List<string>();
-            var canales = data.Canal ?? new List<CanalEnt>();
-
-            foreach (var canal in canales)
+        Task<ResumenProcesoEnt> GuardarCanales(DataServer data)
+            => GuardarGrupo(Idiomas.TitMenuCanales, data.Canal, _sqliteServiceCanalEnt, x => x.iIdCanal, x => x.vCanal, x => x.bExportado, async (canal, id) =>
             {
-                Guid id = canal.iIdCanal.Value;
-                var local = await _sqliteServiceCanalEnt.Get(canal);
-                if (local != null && !local.bExportado)
-                {
-                    pendientes.Add(canal.vCanal);
-                    continue;
-                }
-
                 canal.bExportado = true;
                 canal.vNameProject = NombreProyecto(canal.iIdProyecto);
                 await _sqliteServiceCanalEnt.Insert(canal);
@@ -1041,30 +1024,12 @@ namespace DrameVia.ViewModels
                 await _sqliteServiceMuestraEnt.DeleteByCanal(id);
                 await _sqliteServiceMuestraEnt.InsertAll(muestras);
                 await GuardarDespachos(muestras, data.CanalesDespacho, data.CanalesDespachoTramos, data.CanalesMuestrasControl);
-                correctos.Add(canal.vCanal);
-            }
-
-            return CerrarResumen(resumen, correctos, Pendientes(pendientes), canales.Count);
-        }
+            });
 
         /// <summary>Cards and their sections; every Insert of these tables replaces a stored row with the same id.</summary>
-        async Task<ResumenProcesoEnt> GuardarTarjetas(DataServer data)
-        {
-            var resumen = new ResumenProcesoEnt { dHoraInicio = DateTime.Now, vDescripcion = Idiomas.TitMenuTarjetas };
-            var correctos = new List<string>();
-            var pendientes = new List<string>();
-            var tarjetas = data.TarjetasAssay ?? new List<MuestraEnt>();
-
-            foreach (var tarjeta in tarjetas)
+        Task<ResumenProcesoEnt> GuardarTarjetas(DataServer data)
+            => GuardarGrupo(Idiomas.TitMenuTarjetas, data.TarjetasAssay, _sqliteServiceMuestraEnt, x => x.iIdMuestra, x => x.vMuestra, x => x.bExportado, async (tarjeta, id) =>
             {
-                Guid id = tarjeta.iIdMuestra.Value;
-                var local = await _sqliteServiceMuestraEnt.Get(tarjeta);
-                if (local != null && !local.bExportado)
-                {
-                    pendientes.Add(tarjeta.vMuestra);
-                    continue;
-                }
-
                 tarjeta.bExportado = true;
                 tarjeta.vNameProject = NombreProyecto(tarjeta.iIdProyecto);
                 await _sqliteServiceMuestraEnt.Insert(tarjeta);
@@ -1079,11 +1044,7 @@ namespace DrameVia.ViewModels
                     await _sqliteServiceTarjetaMineralogiaEnt.Insert(item);
                 foreach (var item in De(data.TarjetaLitologiaBrecha, x => x.iIdMuestra == id))
                     await _sqliteServiceTarjetaLitologiaBrechaEnt.Insert(item);
-                correctos.Add(tarjeta.vMuestra);
-            }
-
-            return CerrarResumen(resumen, correctos, Pendientes(pendientes), tarjetas.Count);
-        }
+            });
 
         /// <summary>
         /// The shipments of the downloaded samples, with their tramos and control samples. A

@@ -70,11 +70,42 @@ public static partial class Api
     {
         db = store;
         foreach (var g in Generic)
-            app.MapGet("/api/" + g.route, (HttpRequest rq) => Json(Out(Filter(g.table, rq.Query, g.id), Site(rq.Query))));
+            app.MapGet("/api/" + g.route, (HttpRequest rq) => Json(Names(g.table, Out(Filter(g.table, rq.Query, g.id), Site(rq.Query)))));
         MapSeguridad(app);
         MapQueries(app);
         MapPosts(app);
         MapItAdmin(app);
+        MapStore(app);
+    }
+
+    // Display fields the back end joins into the log intervals (the app's offline lists look them up the same way):
+    // table -> (id property, catalogue, name field, name property; the first catalogue of a table also gives colorHexa).
+    static readonly Dictionary<string, (string id, string catalogue, string field, string name)[]> Joined = new()
+    {
+        ["LogueoLitologia"] = [("iIdLitologia", "Litologia", "vAbreviatura", "litologiaName"),
+            ("iIdLitologiaSubtipo", "LitologiaSubtipo", "vAbreviatura", "subTipoName"), ("iIdLitologiaComposicion", "LitologiaComposicion", "vAbreviatura", "composicionName")],
+        ["LogueoAlteracion"] = [("iIdAlteracion1", "Alteracion", "vAbreviatura", "alteracion1Name")],
+        ["LogueoMineralogia"] = [("iIdZonaMineralizada", "ZonaMineralizada", "vAbreviatura", "nameZonaMinAbreviatura"),
+            ("iIdZonaMineralizada", "ZonaMineralizada", "vDescripcion", "nameZonaMinDescripcion"), ("iIdMineral1", "Mineral", "vDescripcion", "nameMineral1")],
+        ["LogueoEstructura"] = [("iIdEstructura", "Estructura", "vDescripcion", "nameEstructura")],
+    };
+
+    static IEnumerable<JsonObject> Names(string table, IEnumerable<JsonObject> rows)
+    {
+        if (!Joined.TryGetValue(table, out var joins)) return rows;
+        var catalogues = joins.Select(j => j.catalogue).Distinct().ToDictionary(c => c, db.All);
+        return rows.Select(r =>
+        {
+            foreach (var (id, catalogue, field, name) in joins)
+            {
+                var c = catalogues[catalogue].FirstOrDefault(x => J.S(r, id) != null && J.Eq(x["iId" + catalogue], J.S(r, id)));
+                if (c == null) continue;
+                r[name] = J.S(c, field);
+                if (id == joins[0].id && J.D(c, "fColorR") is { } red && J.D(c, "fColorG") is { } green && J.D(c, "fColorB") is { } blue)
+                    r["colorHexa"] = $"#{(int)red:X2}{(int)green:X2}{(int)blue:X2}";
+            }
+            return r;
+        }).ToList();
     }
 
     // ---- helpers ----

@@ -38,6 +38,7 @@ namespace DrameVia.Tests
             var all = ConsolePlatform.Run(() => sondajes.GetAll()).Where(s => s.iIdSondaje == id).ToList();
             Assert.Single(all);
             Assert.Equal(250, all[0].fProfundidadPlaneada);
+            ConsolePlatform.Run(() => sondajes.Remove(all[0])); // a hole with no project, which the app never stores, breaks the offline search
             var byHole = ConsolePlatform.Run(() => collars.GetBySondaje(id));
             Assert.Equal(1.0, Assert.Single(byHole).fEste);
         }

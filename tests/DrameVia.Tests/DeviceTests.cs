@@ -84,7 +84,7 @@ namespace DrameVia.Tests
             Assert.Equal(expected, session.Find<Entry>("entryBardCode").Text);
         }
 
-        [Fact(Skip = "Fails after other classes in the full run (entryBardCode not shown after Agregar); passes alone: to mend")]
+        [Fact]
         public void ScannedImagesFillTheCodesOfHoleChannelSampleAndCard()
         {
             var hole = "DDH-" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();

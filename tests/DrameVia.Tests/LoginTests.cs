@@ -14,7 +14,7 @@ namespace DrameVia.Tests
     public class LoginTests : IDisposable
     {
         readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
+        ConsoleSession session;
 
         public LoginTests()
         {
@@ -73,6 +73,29 @@ namespace DrameVia.Tests
             Assert.Contains("btnITAdmin", home);
             Assert.Contains("Conectado", home);
             Assert.True(Variables.OnLine);
+        }
+
+        [Fact]
+        public void AnotherStoreVersionAsksToUpdateAndOpensTheStore()
+        {
+            // the store page stand-in publishes another version than the app's (1.0.0) for this test only;
+            // no site is chosen yet, as when the app starts, so the backup fails silently
+            var sede = Variables.CurrentSede;
+            Environment.SetEnvironmentVariable("DRAMEVIA_STORE_VERSION", "9.9.9");
+            try
+            {
+                Variables.CurrentSede = null;
+                session.Dispose();
+                session = ConsoleSession.Start(() => new App(), output);
+                Assert.Equal(Idiomas.MsgConfirmaActualizar, Assert.Single(session.PendingDialogs).Message);
+                Assert.Contains("(open " + AppSettings.StoreUrl + ")", Do("si"));
+                Assert.Equal(new Uri(AppSettings.StoreUrl), ConsolePlatform.OpenedUris.Last());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DRAMEVIA_STORE_VERSION", null);
+                Variables.CurrentSede = sede;
+            }
         }
 
         [Fact]

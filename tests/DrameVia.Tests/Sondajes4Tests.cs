@@ -112,6 +112,78 @@ namespace DrameVia.Tests
             return PdfText(vm.FilePath);
         }
 
+        static IEnumerable<Element> Descendants(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+
+        /// <summary>Heights of the depth-scaled rows drawn on the page.</summary>
+        static List<double> Rows(Page page) => Descendants(page).OfType<Grid>().SelectMany(g => g.RowDefinitions).Where(r => r.Height.IsAbsolute).Select(r => r.Height.Value).ToList();
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DigitalLogsDrawTheIntervalsBesideThePhotosAtTheChosenScale(bool online)
+        {
+            SignIn(online);
+            var hole = NewHole(online, (0, 12.5, Andesita), (12.5, 30, BrechaHidrotermal));
+            Guid id = hole.iIdSondaje.Value;
+            var alteracion = new LogueoAlteracionEnt { iIdLogueoAlteracion = Guid.NewGuid(), iIdSondaje = id, fDesde = 0, fHasta = 20, iIdAlteracion1 = Guid.Parse("32be10cc-fb99-53b8-9102-1d4f771a06af"), fVersion = 1, bActivo = true, dFechaCreacion = DateTime.Now };
+            var mineralogia = new LogueoMineralogiaEnt { iIdLogueoMineralogia = Guid.NewGuid(), iIdSondaje = id, fDesde = 0, fHasta = 15, iIdMineral1 = Guid.Parse("6b68a706-544b-5df0-ab92-fd3c5e0dd17d"), fPorcentajeMineral1 = 5, iIdZonaMineralizada = Guid.Parse("15238166-e9d5-5464-b9bb-ff62ffeabffa"), fVersion = 1, bActivo = true, dFechaCreacion = DateTime.Now };
+            var estructura = new LogueoEstructuraEnt { iIdLogueoEstructura = Guid.NewGuid(), iIdSondaje = id, fDesde = 3, fHasta = 6.5, iIdEstructura = Guid.Parse("90c84de5-4eb4-5c8e-850d-c39c57b6fdad"), fVersion = 1, bActivo = true, dFechaCreacion = DateTime.Now };
+            var foto = new SondajeFotoEnt { iIdSondajeFoto = Guid.NewGuid(), iIdSondaje = id, fDesde = 0, fHasta = 1.5, fVersion = 1, bActivo = true };
+            byte[] png;
+            using (var bmp = new SkiaSharp.SKBitmap(40, 10))
+            using (var img = SkiaSharp.SKImage.FromBitmap(bmp))
+                png = img.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray();
+            var particion = new SondajeFotoParticionEnt { iIdSondajeFotoParticion = Guid.NewGuid(), iIdSondajeFoto = foto.iIdSondajeFoto, iIdSondaje = id, iTestigo = 1, vbFotoTestigo = png, fDesde = 0, fHasta = 1.5, fVersion = 1, bActivo = true };
+            if (online)
+                Assert.True(ConsolePlatform.Run(async () => await new SynchronizationViewModel(null).ServiceSendDataSondajeVersion(new EnviarSondajesEnt
+                {
+                    Sede = Variables.CurrentSede, Sondaje = hole,
+                    SondajesLogueoLitologia = await new ProcessAllDataServer().GetAllLogueoLitologiaVersion(Variables.CurrentSede, id.ToString(), 1),
+                    SondajesLogueoAlteracion = new List<LogueoAlteracionEnt> { alteracion }, SondajesLogueoMineralogia = new List<LogueoMineralogiaEnt> { mineralogia },
+                    SondajesLogueoEstructura = new List<LogueoEstructuraEnt> { estructura },
+                    SondajeFoto = new List<SondajeFotoEnt> { foto }, SondajeFotoParticion = new List<SondajeFotoParticionEnt> { particion },
+                })));
+            else
+                ConsolePlatform.Run(async () =>
+                {
+                    await new SqliteServiceLogueoAlteracionEnt().Insert(alteracion);
+                    await new SqliteServiceLogueoMineralogiaEnt().Insert(mineralogia);
+                    await new SqliteServiceLogueoEstructuraEnt().Insert(estructura);
+                    await new SqliteServiceSondajeFotoEnt().Insert(foto);
+                    await new SqliteServiceSondajeFotoParticionEnt().Insert(particion);
+                });
+
+            // each topic's table list, the name its strip shows and the length of its first interval
+            var temas = new (Func<SondajeEnt, Page> lista, string nombre, double metros)[]
+            {
+                (h => new ListEnvioSondajesLitologiaPage(h), "AND", 12.5), (h => new ListEnvioSondajesAlteracionPage(h), "SER", 20),
+                (h => new ListEnvioSondajesMineralogiaPage(h), "Pirita", 15), (h => new ListEnvioSondajesEstructuraPage(h), "Falla", 3.5),
+            };
+            foreach (var (lista, nombre, metros) in temas)
+            {
+                hole.EscalaText = 200;
+                Variables.CurrentPage = string.Empty;
+                Open(() => lista(hole));
+                Do(System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\{0 Manual").Groups[1].Value + " = Digital", "wait 3");
+                var screen = session.Screen;
+                Assert.Contains("picker: \"Digital\"", screen);
+                Assert.Contains("picker: \"1\" (Seleccione versión)", screen);
+                Assert.Contains(": \"" + nombre + "\"", screen);
+                Assert.Contains("1.5", screen); // the core photo's depths
+                Assert.Contains(Descendants(session.CurrentPage).OfType<Image>(), i => i.Source is StreamImageSource);
+                // a row is metres × 4000 / scale units high
+                Assert.Contains(metros * 20, Rows(session.CurrentPage));
+                Assert.DoesNotContain(metros * 40, Rows(session.CurrentPage));
+
+                var escala = System.Text.RegularExpressions.Regex.Match(screen, @"Escala:\n\[(\d+)\] entry:").Groups[1].Value;
+                Do(escala + " = 100", "tap " + (int.Parse(escala) + 1), "wait 3");
+                Assert.Contains(metros * 40, Rows(session.CurrentPage));
+                ConsolePlatform.Invoke(() => session.CurrentPage.Navigation.PopToRootAsync());
+                Do("wait 1");
+            }
+        }
+
         [Fact]
         public void LogSheetPdfOnlineHoldsTheIntervalsAndChecksTheElementCount()
         {

@@ -84,7 +84,7 @@ namespace DrameVia.ViewModels.Sondajes
                     if (CurrentSondaje != null)
                     {
                         VSondaje = CurrentSondaje.vSondaje;
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
                         result = await processDataServer.GetAllLogueoAlteracionVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), CurrentSondaje.fVersion, "es-PE");
 
@@ -123,7 +123,7 @@ namespace DrameVia.ViewModels.Sondajes
                     if (CurrentSondaje != null)
                     {
                         VSondaje = CurrentSondaje.vSondaje;
-                        versionesSondaje = await new General().
+                        VersionesSondaje = await new General().
  ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
                         result = await _sqliteServiceLogueoAlteracionEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
@@ -272,7 +272,7 @@ namespace DrameVia.ViewModels.Sondajes
             get { return _selectedItemTipoLogueo; }
             set
             {
-                _selectedItemTipoLogueo = value;
+                SetProperty(ref _selectedItemTipoLogueo, value);
                 if (SelectedItemTipoLogueo != null)
                 {
                     // Only 2706 triggers navigation. Other logging types stay on this page.

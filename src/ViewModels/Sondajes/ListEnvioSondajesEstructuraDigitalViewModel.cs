@@ -100,7 +100,7 @@ namespace DrameVia.ViewModels.Sondajes
                     if (CurrentSondaje != null)
                     {
                         VSondaje = CurrentSondaje.vSondaje;
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         // If the current fVersion is not among the returned versions, this is
                         // null. The SelectedVersion setter then reads selectedVersion.fVersion.
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
@@ -173,7 +173,7 @@ namespace DrameVia.ViewModels.Sondajes
                     if (CurrentSondaje != null)
                     {
                         VSondaje = CurrentSondaje.vSondaje;
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
 
                         var result = await _sqliteServiceLogueoEstructuraEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
@@ -321,7 +321,7 @@ namespace DrameVia.ViewModels.Sondajes
             }
             set
             {
-                _selectedItemTipoLogueo = value;
+                SetProperty(ref _selectedItemTipoLogueo, value);
                 if (SelectedItemTipoLogueo != null)
                 {
                     // Choosing the photographic logging type switches to the photo-based interval

@@ -123,7 +123,7 @@ namespace DrameVia.ViewModels.Sondajes
 
 
 
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
 
 
@@ -210,7 +210,7 @@ namespace DrameVia.ViewModels.Sondajes
                         VSondaje = CurrentSondaje.vSondaje;
 
 
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
 
                         var result = await _sqliteServiceLogueoLitologiaEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
@@ -399,7 +399,7 @@ namespace DrameVia.ViewModels.Sondajes
             get { return _selectedItemTipoLogueo; }
             set
             {
-                _selectedItemTipoLogueo = value;
+                SetProperty(ref _selectedItemTipoLogueo, value);
                 if (SelectedItemTipoLogueo != null)
                 {
                     if (SelectedItemTipoLogueo.iIdSistemaPrefijo == (long)TipoLogueoLitologiaEnum.ManualLitologia)

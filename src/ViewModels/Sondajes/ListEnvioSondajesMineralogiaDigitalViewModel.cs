@@ -110,7 +110,7 @@ namespace DrameVia.ViewModels.Sondajes
                     {
                         VSondaje = CurrentSondaje.vSondaje;
 
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
 
                         var result = await processDataServer.GetAllLogueoMineralogiaVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), CurrentSondaje.fVersion, "es-PE");
@@ -158,7 +158,7 @@ namespace DrameVia.ViewModels.Sondajes
                     {
                         VSondaje = CurrentSondaje.vSondaje;
 
-                        versionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
+                        VersionesSondaje = await new General().ObtenerVersionesSondaje(CurrentSondaje);
                         SelectedVersion = versionesSondaje.Where(x => x.fVersion == CurrentSondaje.fVersion).FirstOrDefault();
 
                         var result = await _sqliteServiceLogueoMineralogiaEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
@@ -301,7 +301,7 @@ namespace DrameVia.ViewModels.Sondajes
             get => _selectedItemTipoLogueo;
             set
             {
-                _selectedItemTipoLogueo = value;
+                SetProperty(ref _selectedItemTipoLogueo, value);
                 if (SelectedItemTipoLogueo != null)
                 {
                     // Choosing log type 2706 switches to the non-digital list page for the same
