@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DrameVia.Common;
@@ -12,48 +11,15 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>Channel samples (jobs 32-39): the Canal button's search, header, survey, samples and interval screens, online and offline.</summary>
-    public class CanalesTests : IDisposable
+    public class CanalesTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        ConsoleSession session;
         static readonly Random random = new Random();
-
-        public CanalesTests()
-        {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
-        }
-
-        /// <summary>Number of the input printed under a label of the last screen ("Este", "Desde (*)"...).</summary>
-        int At(string label)
-        {
-            var lines = session.LastScreen.Text.Split('\n').Select(l => l.Trim()).ToList();
-            var i = lines.FindIndex(l => l == label || l == label + " (*)" || l == label + ":");
-            Assert.True(i >= 0, "no label " + label + " in\n" + session.LastScreen.Text);
-            return int.Parse(Regex.Match(lines[i + 1], @"^\[(\d+)\]").Groups[1].Value);
-        }
-
-        void Set(string label, string value) => Do(At(label) + " = " + value);
 
         /// <summary>Signs in as geologo1 (offline after downloading the master tables) and opens the channel search.</summary>
         void Open(bool online)
         {
-            if (!online)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            Do("pickerLanguage = Español", "picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Do("tap Iniciar sesión", "tap btnCanal");
+            SignIn(online, spanish: true);
+            Do("tap btnCanal");
         }
 
         static string NewCode() => "CH-" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
@@ -112,8 +78,7 @@ namespace DrameVia.Tests
             {
                 if (!online)
                 {
-                    session.Dispose();
-                    session = ConsoleSession.Start(() => new App(), output);
+                    Restart();
                 }
                 Open(online);
                 var code = NewCode();

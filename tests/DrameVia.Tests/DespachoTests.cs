@@ -12,31 +12,15 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>Sample dispatch (jobs 47-52) driven through the pages App shows, online and offline.</summary>
-    public class DespachoTests : IDisposable
+    public class DespachoTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
         readonly Random random = new Random();
 
-        public DespachoTests()
+        /// <summary>Pages load from the server or the database behind a busy indicator: waits while the screen is busy.</summary>
+        protected override void AfterEachCommand()
         {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-            {
-                session.Execute(command);
-                // pages load from the server or the database behind a busy indicator
-                for (int i = 0; i < 100 && session.Screen is var screen && screen.Contains("(busy)") && !screen.Contains("-- alert"); i++)
-                    session.Execute("wait 0.1");
-            }
-            return output.ToString();
+            for (int i = 0; i < 100 && session.Screen is var screen && screen.Contains("(busy)") && !screen.Contains("-- alert"); i++)
+                session.Execute("wait 0.1");
         }
 
         /// <summary>The number of the first element printed after the label line (or of the first element of a kind).</summary>
@@ -49,16 +33,13 @@ namespace DrameVia.Tests
             return m.Groups[1].Value;
         }
 
-        string Set(string label, string value) => Do($"{N(label)} = {value}");
+        /// <summary>Types the value into the input N finds for the label.</summary>
+        protected override string Set(string label, string value) => Do($"{N(label)} = {value}");
 
         void SignIn(bool online)
         {
-            if (!online)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Do("tap Iniciar sesión", "tap btnEnvioMuestra");
+            base.SignIn(online);
+            Do("tap btnEnvioMuestra");
         }
 
         /// <summary>Opens a new shipment and fills every field; returns the shipment code typed.</summary>

@@ -1,14 +1,11 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text.RegularExpressions;
 using DrameVia.Common;
 using DrameVia.Helpers;
 using SkiaSharp;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Console;
 using Xunit;
 using ZXing;
 using ZXing.Common;
@@ -16,45 +13,21 @@ using ZXing.Common;
 namespace DrameVia.Tests
 {
     /// <summary>Device jobs 61-62: the Lector switch's scanner page (an image file of a code) and the GPS of channel and card headers.</summary>
-    public class DeviceTests : IDisposable
+    public class DeviceTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        ConsoleSession session;
-
-        public DeviceTests()
+        public DeviceTests() : base(MasterTables.BeforeEachTest, startSession: false)
         {
-            AppHost.Init();
-            ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-        }
-
-        public void Dispose() => session?.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
         }
 
         /// <summary>A fresh app signed in offline as geologo1 on the home page, then the given home button.</summary>
         void Home(string button)
         {
-            session?.Dispose();
-            session = ConsoleSession.Start(() => new App(), output);
-            Do("pickerLanguage = Español", "picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = off", "tap Iniciar sesión", "tap " + button);
+            Restart();
+            SignIn(online: false, spanish: true);
+            Do("tap " + button);
         }
 
-        /// <summary>Number of the input printed under a label of the last screen ("Este"...).</summary>
-        string At(string label)
-        {
-            var lines = session.LastScreen.Text.Split('\n').Select(l => l.Trim()).ToList();
-            var i = lines.FindIndex(l => l == label || l == label + " (*)" || l == label + ":");
-            Assert.True(i >= 0, "no label " + label + " in\n" + session.LastScreen.Text);
-            return Regex.Match(lines[i + 1], @"^\[(\d+)\]").Groups[1].Value;
-        }
-
-        Entry Under(string label) => session.Find<Entry>(At(label));
+        Entry Under(string label) => session.Find<Entry>(At(label).ToString());
 
         /// <summary>A PNG of the code written by ZXing.Net, drawn with SkiaSharp.</summary>
         static string CodeImage(BarcodeFormat format, string text)

@@ -6,43 +6,25 @@ using System.Net.Http;
 using System.Text;
 using ClosedXML.Excel;
 using DrameVia.Helpers;
-using Xamarin.Forms.Platform.Console;
 using Xunit;
 
 namespace DrameVia.Tests
 {
     /// <summary>IT admin (jobs 55-60): each screen opened from the home page's IT Admin button while online, searched and exported.</summary>
-    public class ITAdminTests : IDisposable
+    public class ITAdminTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
-
-        public ITAdminTests()
-        {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             // Inicio clears Variables.CurrentPage, so the next IT-admin page opened loads its lists again.
             if (session.CurrentPage is DrameVia.Controls.CommonToolbarPage && session.PendingDialogs.Count == 0)
                 Do("tap Inicio");
-            session.Dispose();
-        }
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
+            base.Dispose();
         }
 
         /// <summary>Signs in online as geologo1 and opens IT Admin, then the given option of its picker.</summary>
         string Open(string option = null)
         {
-            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = on", "ToggledMasterTables = off", "tap Iniciar sesión");
+            SignIn(online: true);
             var shown = Do("tap btnITAdmin");
             if (option != null)
                 shown = Do("7 = " + option);

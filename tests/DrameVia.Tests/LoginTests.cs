@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using DrameVia.Common;
 using DrameVia.Helpers;
@@ -11,28 +10,8 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>The sign-in page as App shows it: language, master tables, online and offline sign-in.</summary>
-    public class LoginTests : IDisposable
+    public class LoginTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        ConsoleSession session;
-
-        public LoginTests()
-        {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        /// <summary>Runs the commands and returns what they printed (screens and alerts).</summary>
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
-        }
-
         void Fill(string user, string password, bool online, bool masterTables = false)
         {
             Do("picker = Sede Norte", "3 = " + user, "4 = " + password, "ToggledOnOfOnline = " + (online ? "on" : "off"));
@@ -85,8 +64,7 @@ namespace DrameVia.Tests
             try
             {
                 Variables.CurrentSede = null;
-                session.Dispose();
-                session = ConsoleSession.Start(() => new App(), output);
+                Restart();
                 Assert.Equal(Idiomas.MsgConfirmaActualizar, Assert.Single(session.PendingDialogs).Message);
                 Assert.Contains("(open " + AppSettings.StoreUrl + ")", Do("si"));
                 Assert.Equal(new Uri(AppSettings.StoreUrl), ConsolePlatform.OpenedUris.Last());
@@ -101,7 +79,7 @@ namespace DrameVia.Tests
         [Fact]
         public void OfflineSignInChecksTheDownloadedUsers()
         {
-            ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
+            DownloadMasterTables();
             Fill("", "x", online: false);
             Assert.Contains(Idiomas.MsgIngresarUsuario, Do("tap Iniciar sesión"));
             Do("Ok");

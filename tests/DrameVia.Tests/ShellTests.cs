@@ -18,39 +18,9 @@ namespace DrameVia.Tests
     /// The home screen and its side menu: modules by permission, user manual, about, log out, and
     /// the offline Configuración tasks (export, import, clear, refresh master data).
     /// </summary>
-    public class ShellTests : IDisposable
+    public class ShellTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
-
-        public ShellTests()
-        {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
-        }
-
         static T Run<T>(Func<System.Threading.Tasks.Task<T>> function) => ConsolePlatform.Run(function);
-
-        /// <summary>Signs in from the sign-in page and returns the home screen; offline after the master tables are downloaded.</summary>
-        string SignIn(string user, string password, bool online)
-        {
-            if (!online)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            Do("picker = Sede Norte", "3 = " + user, "4 = " + password, "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            return Do("tap Iniciar sesión");
-        }
 
         /// <summary>Offline as geologo1, then side menu → Configuración.</summary>
         void OpenConfiguration()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DrameVia.Common;
@@ -19,27 +18,8 @@ namespace DrameVia.Tests
     /// Drill holes I: the search, the hole's header page (EnvioSondajeIDPage), collar, survey,
     /// characteristics and logged intervals, reached through the options picker, online and offline.
     /// </summary>
-    public class Sondajes1Tests : IDisposable
+    public class Sondajes1Tests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
-
-        public Sondajes1Tests()
-        {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
-        }
-
         /// <summary>Number of the first screen target whose line contains the text.</summary>
         string Num(string text) => Regex.Match(session.Screen.Split('\n').First(l => l.Contains(text) && l.TrimStart().StartsWith("[")), @"\[(\d+)\]").Groups[1].Value;
 
@@ -55,12 +35,7 @@ namespace DrameVia.Tests
         /// <summary>Signs in as geologo1 in Spanish (the labels looked up are Spanish) and opens the drill-hole search (offline after the master tables are downloaded).</summary>
         void OpenSearch(bool online)
         {
-            if (!online)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            Do("pickerLanguage = Español", "picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Do("tap Iniciar sesión");
+            SignIn(online, spanish: true);
             Assert.Contains("gridSondajes", Do("tap btnSondaje"));
         }
 

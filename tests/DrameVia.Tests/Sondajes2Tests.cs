@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DrameVia.Common;
 using DrameVia.Helpers;
@@ -19,37 +18,10 @@ namespace DrameVia.Tests
     /// Drill holes II: the logging screens of a hole (lithology, alteration, mineralogy, structure,
     /// breccia, RQD), re-logging and copying a topic between versions, online and offline.
     /// </summary>
-    public class Sondajes2Tests : IDisposable
+    public class Sondajes2Tests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
-
-        public Sondajes2Tests()
-        {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
-        }
-
         /// <summary>Signs in as geologo1 (offline after the master tables are downloaded).</summary>
-        void SignIn(bool online)
-        {
-            if (!online)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Assert.Contains("btnSondaje", Do("tap Iniciar sesión"));
-        }
+        void SignIn(bool online) => Assert.Contains("btnSondaje", base.SignIn(online));
 
         /// <summary>
         /// A new hole of project PN1 (100 m) with its collar and depth-0 survey and the given

@@ -17,40 +17,19 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>Drill holes III: the hole's samples (assay, job 27) and core photos (job 30), online and offline.</summary>
-    public class Sondajes3Tests : IDisposable
+    public class Sondajes3Tests : UiTest
     {
         static readonly Guid Proyecto = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");
-        static bool maestras;
 
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
-
-        public Sondajes3Tests()
+        // the master tables are downloaded once for this class's tests, online too (the hole's project is read from them)
+        public Sondajes3Tests() : base(MasterTables.OncePerClass)
         {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
         }
 
         /// <summary>Signs in as geologo1 (offline against the downloaded tables) and takes the hole's project, as the header page does.</summary>
         void SignIn(bool online)
         {
-            if (!maestras)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            maestras = true;
-            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Assert.Contains("btnSondaje", Do("tap Iniciar sesión"));
+            Assert.Contains("btnSondaje", base.SignIn(online));
             Variables.CurrentProyecto = ConsolePlatform.Run(() => new SqliteServiceProyectoEnt().GetAll()).First(p => p.iIdProyecto == Proyecto);
         }
 
@@ -87,13 +66,6 @@ namespace DrameVia.Tests
 
         /// <summary>"select N 0" for the list shown.</summary>
         string FirstRow() => "select " + System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] grid").Groups[1].Value + " 0";
-
-        /// <summary>Opens a page of the hole as its option picker does, and waits for it to load.</summary>
-        string Open(Func<Page> page)
-        {
-            ConsolePlatform.Invoke(() => session.CurrentPage.Navigation.PushAsync(page()));
-            return Do("wait 2");
-        }
 
         /// <summary>The assay form of a new sample: the type, the number typed with the reader off, then the given fields; saves and returns what it showed.</summary>
         string AddSample(string tipo, long numero, params (string label, object value)[] fields)

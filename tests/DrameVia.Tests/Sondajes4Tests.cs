@@ -18,41 +18,20 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>Drill holes IV: the log sheet PDF (job 31), online and offline.</summary>
-    public class Sondajes4Tests : IDisposable
+    public class Sondajes4Tests : UiTest
     {
         static readonly Guid Proyecto = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");
         static readonly Guid Andesita = Guid.Parse("73344473-5366-5ca6-8c6c-12b07e21c7c0");
         static readonly Guid BrechaHidrotermal = Guid.Parse("9c1d6e2a-4b7f-4e3a-8d15-6f2a0b9c7e31");
-        static bool maestras;
 
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
-
-        public Sondajes4Tests()
+        // the master tables are downloaded once for this class's tests, online too (the hole's project is read from them)
+        public Sondajes4Tests() : base(MasterTables.OncePerClass)
         {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
         }
 
         void SignIn(bool online)
         {
-            if (!maestras)
-                ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            maestras = true;
-            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Assert.Contains("btnSondaje", Do("tap Iniciar sesión"));
+            Assert.Contains("btnSondaje", base.SignIn(online));
             Variables.CurrentProyecto = ConsolePlatform.Run(() => new SqliteServiceProyectoEnt().GetAll()).First(p => p.iIdProyecto == Proyecto);
         }
 
@@ -81,12 +60,6 @@ namespace DrameVia.Tests
                         await new SqliteServiceLogueoLitologiaEnt().Insert(l);
                 });
             return hole;
-        }
-
-        string Open(Func<Page> page)
-        {
-            ConsolePlatform.Invoke(() => session.CurrentPage.Navigation.PushAsync(page()));
-            return Do("wait 2");
         }
 
         static string PdfText(string path)

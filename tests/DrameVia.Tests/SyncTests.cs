@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models.Geologia;
 using DrameVia.Services.Sqlite;
@@ -11,38 +9,15 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>Sincronización (jobs 53-54): local → server upload and server → local download.</summary>
-    public class SyncTests : IDisposable
+    public class SyncTests : UiTest
     {
         static readonly Guid NorteUno = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");
-        readonly StringWriter output = new StringWriter();
-        readonly ConsoleSession session;
 
-        public SyncTests()
+        public SyncTests() : base(MasterTables.BeforeEachTest)
         {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
-            ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-        }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
         }
 
         static DrameVia.Server.Store Server => new DrameVia.Server.Store(AppHost.Server.DbPath, null);
-
-        string SignIn(bool online)
-        {
-            Do("picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            return Do("tap Iniciar sesión");
-        }
 
         [Fact]
         public void LocalRecordsAreValidatedAndSent()

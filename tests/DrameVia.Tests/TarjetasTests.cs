@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using DrameVia.Common;
 using DrameVia.Helpers;
 using DrameVia.Models.Geologia;
@@ -12,52 +10,23 @@ using Xunit;
 namespace DrameVia.Tests
 {
     /// <summary>Surface-sample cards (jobs 40-46): the Tarjetas button's search, card header and its lithology, alteration, mineralogy, structure and breccia screens, online and offline.</summary>
-    public class TarjetasTests : IDisposable
+    public class TarjetasTests : UiTest
     {
-        readonly StringWriter output = new StringWriter();
-        ConsoleSession session;
         static readonly Random random = new Random();
 
-        public TarjetasTests()
+        // the card header reads its soil and sampling catalogs from the downloaded master tables, online too
+        public TarjetasTests() : base(MasterTables.BeforeEverySignIn)
         {
-            AppHost.Init();
-            session = ConsoleSession.Start(() => new App(), output);
         }
-
-        public void Dispose() => session.Dispose();
-
-        string Do(params string[] commands)
-        {
-            output.GetStringBuilder().Clear();
-            foreach (var command in commands)
-                session.Execute(command);
-            return output.ToString();
-        }
-
-        /// <summary>Number of the input printed under a label of the last screen ("Este", "Opciones:"...).</summary>
-        int At(string label)
-        {
-            var lines = session.LastScreen.Text.Split('\n').Select(l => l.Trim()).ToList();
-            var i = lines.FindIndex(l => l == label || l == label + " (*)" || l == label + ":");
-            Assert.True(i >= 0, "no label " + label + " in\n" + session.LastScreen.Text);
-            return int.Parse(Regex.Match(lines[i + 1], @"^\[(\d+)\]").Groups[1].Value);
-        }
-
-        void Set(string label, string value) => Do(At(label) + " = " + value);
 
         static string Saved(string section) => string.Format(Idiomas.MsgGuardarRegistroTipoOk, Idiomas.TitTarjeta, section);
 
         /// <summary>Signs in as geologo1 (in a fresh session, after downloading the master tables) and opens the card search.</summary>
         void Open(bool online)
         {
-            session.Dispose();
-            session = ConsoleSession.Start(() => new App(), output);
-            // the card header reads its soil and sampling catalogs from the downloaded master tables, online too
-            ConsolePlatform.Run(() => new ProcessAllMasterTables().GetAllMasterTables(new DataLoader().LoadXmlSedes()[0]));
-            Do("pickerLanguage = Español", "picker = Sede Norte", "3 = geologo1", "4 = Geologo2024", "ToggledOnOfOnline = " + (online ? "on" : "off"));
-            if (online)
-                Do("ToggledMasterTables = off");
-            Do("tap Iniciar sesión", "tap btnTarjetas");
+            Restart();
+            SignIn(online, spanish: true);
+            Do("tap btnTarjetas");
         }
 
         static string NewNumber() { lock (random) return random.Next(100000000, 999999999).ToString(); }
