@@ -7,7 +7,7 @@ namespace DrameVia.Models
     /// One alteration interval of a drill hole (iIdSondaje), from fDesde to fHasta.
     /// </summary>
     [Table("LogueoAlteracion")]
-    public class LogueoAlteracionEnt
+    public class LogueoAlteracionEnt : ILogueoTramoEnt
     {
         #region Atributes
         [PrimaryKey]

@@ -8,7 +8,7 @@ namespace DrameVia.Models
     /// optional fProfundidad depth.
     /// </summary>
     [Table("LogueoEstructura")]
-    public class LogueoEstructuraEnt
+    public class LogueoEstructuraEnt : ILogueoTramoEnt
     {
         #region Atributes
         [PrimaryKey]

@@ -7,7 +7,7 @@ namespace DrameVia.Models
     /// by a client-generated Guid so rows can be created offline.
     /// </summary>
     [Table("LogueoLitologia")]
-    public class LogueoLitologiaEnt
+    public class LogueoLitologiaEnt : ILogueoTramoEnt
     {
         /// <summary>
         /// SQLite-net marks this as the primary key; a Guid has no auto-increment, so each new row

@@ -6,7 +6,7 @@ namespace DrameVia.Models
     /// One mineralogy interval on a drill hole, stored in the LogueoMineralogia table.
     /// </summary>
     [Table("LogueoMineralogia")]
-    public class LogueoMineralogiaEnt
+    public class LogueoMineralogiaEnt : ILogueoTramoEnt
     {
         [PrimaryKey]
         public Guid iIdLogueoMineralogia { get; set; }

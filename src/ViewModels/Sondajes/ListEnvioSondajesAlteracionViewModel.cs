@@ -59,27 +59,7 @@ namespace DrameVia.ViewModels.Sondajes
             }
         }
 
-        protected override void AsignarDatosCopia(LogueoAlteracionEnt item)
-        {
-            item.iIdLogueoAlteracion = Guid.NewGuid();
-            item.iIdSondaje = CurrentSondaje.iIdSondaje.Value;
-            item.fVersion = CurrentSondaje.fVersion;
-            item.bExportado = false;
-            item.bActivo = true;
-            item.vUsuarioCreacion = Variables.CurrentUsuario.vUsuario;
-            item.dFechaCreacion = new General().GetCurrentDate();
-            item.vUsuarioModificacion = null;
-            item.dFechaModificacion = null;
-        }
-
-        protected override double GetDesde(LogueoAlteracionEnt tramo) => tramo.fDesde;
-        protected override double GetVersion(LogueoAlteracionEnt tramo) => tramo.fVersion;
-        protected override string GetColorHexa(LogueoAlteracionEnt tramo) => tramo.colorHexa;
-        protected override void SetColorHexa(LogueoAlteracionEnt tramo, string colorHexa, bool hasColorHexa)
-        {
-            tramo.colorHexa = colorHexa;
-            tramo.hasColorHexa = hasColorHexa;
-        }
+        protected override void AsignarNuevoId(LogueoAlteracionEnt tramo) => tramo.iIdLogueoAlteracion = Guid.NewGuid();
 
         #endregion
 

@@ -56,27 +56,7 @@ namespace DrameVia.ViewModels.Sondajes
             }
         }
 
-        protected override void AsignarDatosCopia(LogueoEstructuraEnt item)
-        {
-            item.iIdLogueoEstructura = Guid.NewGuid();
-            item.iIdSondaje = CurrentSondaje.iIdSondaje.Value;
-            item.fVersion = CurrentSondaje.fVersion;
-            item.bExportado = false;
-            item.bActivo = true;
-            item.vUsuarioCreacion = Variables.CurrentUsuario.vUsuario;
-            item.dFechaCreacion = new General().GetCurrentDate();
-            item.vUsuarioModificacion = null;
-            item.dFechaModificacion = null;
-        }
-
-        protected override double GetDesde(LogueoEstructuraEnt tramo) => tramo.fDesde;
-        protected override double GetVersion(LogueoEstructuraEnt tramo) => tramo.fVersion;
-        protected override string GetColorHexa(LogueoEstructuraEnt tramo) => tramo.colorHexa;
-        protected override void SetColorHexa(LogueoEstructuraEnt tramo, string colorHexa, bool hasColorHexa)
-        {
-            tramo.colorHexa = colorHexa;
-            tramo.hasColorHexa = hasColorHexa;
-        }
+        protected override void AsignarNuevoId(LogueoEstructuraEnt tramo) => tramo.iIdLogueoEstructura = Guid.NewGuid();
 
         #endregion
 

@@ -72,27 +72,7 @@ namespace DrameVia.ViewModels.Sondajes
             }
         }
 
-        protected override void AsignarDatosCopia(LogueoLitologiaEnt item)
-        {
-            item.iIdLogueoLitologia = Guid.NewGuid();
-            item.iIdSondaje = CurrentSondaje.iIdSondaje.Value;
-            item.fVersion = CurrentSondaje.fVersion;
-            item.bExportado = false;
-            item.bActivo = true;
-            item.vUsuarioCreacion = Variables.CurrentUsuario.vUsuario;
-            item.dFechaCreacion = new General().GetCurrentDate();
-            item.vUsuarioModificacion = null;
-            item.dFechaModificacion = null;
-        }
-
-        protected override double GetDesde(LogueoLitologiaEnt tramo) => tramo.fDesde;
-        protected override double GetVersion(LogueoLitologiaEnt tramo) => tramo.fVersion;
-        protected override string GetColorHexa(LogueoLitologiaEnt tramo) => tramo.colorHexa;
-        protected override void SetColorHexa(LogueoLitologiaEnt tramo, string colorHexa, bool hasColorHexa)
-        {
-            tramo.colorHexa = colorHexa;
-            tramo.hasColorHexa = hasColorHexa;
-        }
+        protected override void AsignarNuevoId(LogueoLitologiaEnt tramo) => tramo.iIdLogueoLitologia = Guid.NewGuid();
 
         #endregion
 

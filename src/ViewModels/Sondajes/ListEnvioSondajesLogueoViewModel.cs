@@ -22,7 +22,7 @@ namespace DrameVia.ViewModels.Sondajes
     /// ("Copiar tema"). Each topic's view model supplies its entity's storage, server calls,
     /// name lookups, pages and texts.
     /// </summary>
-    public abstract class ListEnvioSondajesLogueoViewModel<T> : BaseViewModel where T : class
+    public abstract class ListEnvioSondajesLogueoViewModel<T> : BaseViewModel where T : class, ILogueoTramoEnt
     {
         #region Variables
 
@@ -113,16 +113,9 @@ namespace DrameVia.ViewModels.Sondajes
         protected abstract void AsignarTramos(EnviarSondajesEnt envioSondaje, List<T> tramos);
 
         /// <summary>
-        /// Gives a copied interval its new id, CurrentSondaje's id and version, the current user
-        /// and date as creator, no modification, not exported and active.
+        /// Gives a copied interval a new id of the topic's key.
         /// </summary>
-        protected abstract void AsignarDatosCopia(T tramo);
-
-        // The topic entity's fields that every topic has.
-        protected abstract double GetDesde(T tramo);
-        protected abstract double GetVersion(T tramo);
-        protected abstract string GetColorHexa(T tramo);
-        protected abstract void SetColorHexa(T tramo, string colorHexa, bool hasColorHexa);
+        protected abstract void AsignarNuevoId(T tramo);
 
         /// <summary>
         /// Gives the interval the colour of a catalogue row. A colour is built only when all three
@@ -135,7 +128,8 @@ namespace DrameVia.ViewModels.Sondajes
                 int r = (int)fColorR.Value;
                 int g = (int)fColorG.Value;
                 int b = (int)fColorB.Value;
-                SetColorHexa(tramo, "#" + r.ToString("X2") + g.ToString("X2") + b.ToString("X2"), true);
+                tramo.colorHexa = "#" + r.ToString("X2") + g.ToString("X2") + b.ToString("X2");
+                tramo.hasColorHexa = true;
             }
         }
 
@@ -208,18 +202,15 @@ namespace DrameVia.ViewModels.Sondajes
             List<T> lista;
             if (Variables.OnLine)
             {
-                lista = (await GetTramosServidor(CurrentSondaje.fVersion)).OrderBy(x => GetDesde(x)).ToList();
+                lista = (await GetTramosServidor(CurrentSondaje.fVersion)).OrderBy(x => x.fDesde).ToList();
                 foreach (var item in lista)
                 {
                     // A missing colour is shown as "White", and hasColorHexa tells it apart from
                     // a real one.
-                    if (GetColorHexa(item) != null)
+                    item.hasColorHexa = item.colorHexa != null;
+                    if (item.colorHexa == null)
                     {
-                        SetColorHexa(item, GetColorHexa(item), true);
-                    }
-                    else
-                    {
-                        SetColorHexa(item, "White", false);
+                        item.colorHexa = "White";
                     }
                 }
             }
@@ -227,10 +218,11 @@ namespace DrameVia.ViewModels.Sondajes
             {
                 // Local rows cover every version of the hole, so only the current fVersion is
                 // kept.
-                lista = (await GetTramosLocales()).FindAll(x => GetVersion(x) == CurrentSondaje.fVersion);
+                lista = (await GetTramosLocales()).FindAll(x => x.fVersion == CurrentSondaje.fVersion);
                 foreach (var item in lista)
                 {
-                    SetColorHexa(item, "White", false);
+                    item.colorHexa = "White";
+                    item.hasColorHexa = false;
                     await CargarNombres(item);
                 }
             }
@@ -261,7 +253,7 @@ namespace DrameVia.ViewModels.Sondajes
             try
             {
                 EnviarSondajesEnt envioSondaje = new EnviarSondajesEnt();
-                AsignarTramos(envioSondaje, Items.OrderBy(x => GetDesde(x)).ToList());
+                AsignarTramos(envioSondaje, Items.OrderBy(x => x.fDesde).ToList());
                 envioSondaje.lstHastaTramo = new List<hastaTramo>();
                 if (Variables.OnLine)
                 {
@@ -538,9 +530,9 @@ namespace DrameVia.ViewModels.Sondajes
                 else
                 {
                     List<T> locales = await GetTramosLocales();
-                    List<T> origen = locales.FindAll(x => GetVersion(x) == SelectedVersionCopy.fVersion);
+                    List<T> origen = locales.FindAll(x => x.fVersion == SelectedVersionCopy.fVersion);
 
-                    foreach (var item in locales.FindAll(x => GetVersion(x) == CurrentSondaje.fVersion))
+                    foreach (var item in locales.FindAll(x => x.fVersion == CurrentSondaje.fVersion))
                     {
                         await SqliteServiceLogueo.Remove(item);
                     }
@@ -586,9 +578,17 @@ namespace DrameVia.ViewModels.Sondajes
         {
             foreach (var item in origen)
             {
-                AsignarDatosCopia(item);
+                AsignarNuevoId(item);
+                item.iIdSondaje = CurrentSondaje.iIdSondaje.Value;
+                item.fVersion = CurrentSondaje.fVersion;
+                item.bExportado = false;
+                item.bActivo = true;
+                item.vUsuarioCreacion = Variables.CurrentUsuario.vUsuario;
+                item.dFechaCreacion = new General().GetCurrentDate();
+                item.vUsuarioModificacion = null;
+                item.dFechaModificacion = null;
             }
-            return origen.OrderBy(x => GetDesde(x)).ToList();
+            return origen.OrderBy(x => x.fDesde).ToList();
         }
 
         #endregion

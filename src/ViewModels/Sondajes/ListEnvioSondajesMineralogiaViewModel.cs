@@ -66,27 +66,7 @@ namespace DrameVia.ViewModels.Sondajes
             }
         }
 
-        protected override void AsignarDatosCopia(LogueoMineralogiaEnt item)
-        {
-            item.iIdLogueoMineralogia = Guid.NewGuid();
-            item.iIdSondaje = CurrentSondaje.iIdSondaje.Value;
-            item.fVersion = CurrentSondaje.fVersion;
-            item.bExportado = false;
-            item.bActivo = true;
-            item.vUsuarioCreacion = Variables.CurrentUsuario.vUsuario;
-            item.dFechaCreacion = new General().GetCurrentDate();
-            item.vUsuarioModificacion = null;
-            item.dFechaModificacion = null;
-        }
-
-        protected override double GetDesde(LogueoMineralogiaEnt tramo) => tramo.fDesde;
-        protected override double GetVersion(LogueoMineralogiaEnt tramo) => tramo.fVersion;
-        protected override string GetColorHexa(LogueoMineralogiaEnt tramo) => tramo.colorHexa;
-        protected override void SetColorHexa(LogueoMineralogiaEnt tramo, string colorHexa, bool hasColorHexa)
-        {
-            tramo.colorHexa = colorHexa;
-            tramo.hasColorHexa = hasColorHexa;
-        }
+        protected override void AsignarNuevoId(LogueoMineralogiaEnt tramo) => tramo.iIdLogueoMineralogia = Guid.NewGuid();
 
         #endregion
 
