@@ -235,7 +235,7 @@ public static partial class Api
             foreach (var t in List(unit, "DespachoTramos"))
                 for (long n = (long)(J.D(t, "iDesde") ?? 0); n <= (long)(J.D(t, "iHasta") ?? -1) && n - (long)(J.D(t, "iDesde") ?? 0) < 100000; n++)
                     foreach (var m in db.All("Muestra").Where(x => J.Eq(x["vMuestra"], n.ToString(CultureInfo.InvariantCulture)) && J.S(x, "iIdDespacho") != null && !J.Eq(x["iIdDespacho"], id)))
-                        errors.Add($"La muestra {n} ya está en el despacho {J.S(dispatches.FirstOrDefault(x => J.Eq(x["iIdDespacho"], J.S(m, "iIdDespacho"))), "vDespacho")}");
+                        errors.Add($"La muestra {n} ya está en el despacho {J.Lookup(dispatches, "iIdDespacho", J.S(m, "iIdDespacho"), "vDespacho")}");
         }
 
         var o = J.Obj();

@@ -161,7 +161,7 @@ public static partial class Api
             return Json(Rows("Sondaje", site).Where(r => ParentMatch(r, q, "vSondaje", "vSondaje") && (withSample == null || withSample.Contains(J.S(r, "iIdSondaje")?.ToLowerInvariant()))).Select(r =>
             {
                 // the list's project column
-                r["vNameProject"] = J.S(projects.FirstOrDefault(p => J.Eq(p["iIdProyecto"], J.S(r, "iIdProyecto"))), "vDescripcion");
+                r["vNameProject"] = J.Lookup(projects, "iIdProyecto", J.S(r, "iIdProyecto"), "vDescripcion");
                 return r;
             }));
         });
@@ -174,13 +174,16 @@ public static partial class Api
                 .OrderBy(r => J.Eq(r["vCanal"], Q(q, "vCanal")) ? 0 : 1)); // an exact code first: the collar screen's "exists" check
         });
         app.MapGet("/api/Tarjeta/SearchTarjeta", (HttpRequest rq) =>
-            Json(Rows("Muestra", Site(rq.Query)).Where(r => J.Eq(r["iIdTipoMuestra"], "1") && ParentMatch(r, rq.Query, "vMuestra", "vMuestra")).Select(r =>
+        {
+            var projects = db.All("Proyecto"); var prospects = db.All("Prospecto");
+            return Json(Rows("Muestra", Site(rq.Query)).Where(r => J.Eq(r["iIdTipoMuestra"], "1") && ParentMatch(r, rq.Query, "vMuestra", "vMuestra")).Select(r =>
             {
                 // the list's project and veta columns, named as the app's offline search names them
-                r["vNameProject"] = J.S(db.All("Proyecto").FirstOrDefault(p => J.Eq(p["iIdProyecto"], J.S(r, "iIdProyecto"))), "vDescripcion");
-                r["vNameProspecto"] = J.S(db.All("Prospecto").FirstOrDefault(p => J.Eq(p["iIdProspecto"], J.S(r, "iIdProspecto"))), "vAbreviatura");
+                r["vNameProject"] = J.Lookup(projects, "iIdProyecto", J.S(r, "iIdProyecto"), "vDescripcion");
+                r["vNameProspecto"] = J.Lookup(prospects, "iIdProspecto", J.S(r, "iIdProspecto"), "vAbreviatura");
                 return r;
-            })));
+            }));
+        });
         app.MapGet("/api/Despacho/SearchDespacho", (HttpRequest rq) =>
         {
             var q = rq.Query;
@@ -192,8 +195,8 @@ public static partial class Api
             return Json(Rows("Despacho", site).Where(r => ParentMatch(r, q, "vDespacho", "vDespacho") && (owners == null || owners.Contains(J.S(r, "iIdDespacho")?.ToLowerInvariant()))).Select(r =>
             {
                 // the list's laboratory and project columns
-                r["vDescripcionLaboratory"] = J.S(labs.FirstOrDefault(l => J.Eq(l["iIdLaboratorio"], J.S(r, "iIdLaboratorio"))), "vDescripcion");
-                r["vNameProject"] = J.S(projects.FirstOrDefault(p => J.Eq(p["iIdProyecto"], J.S(r, "iIdProyecto"))), "vDescripcion");
+                r["vDescripcionLaboratory"] = J.Lookup(labs, "iIdLaboratorio", J.S(r, "iIdLaboratorio"), "vDescripcion");
+                r["vNameProject"] = J.Lookup(projects, "iIdProyecto", J.S(r, "iIdProyecto"), "vDescripcion");
                 return r;
             }));
         });
@@ -207,8 +210,8 @@ public static partial class Api
                 var m = samples.FirstOrDefault(s => J.Eq(s["iIdMuestra"], J.S(mc, "iIdMuestra")));
                 mc["Muestra"] = J.S(m, "vMuestra") ?? "";
                 // the lists' and reports' type columns
-                mc["TipoMuestra"] = J.S(types.FirstOrDefault(t => J.Eq(t["iIdTipoMuestra"], J.S(mc, "iIdTipoMuestraControl"))), "vDescripcion");
-                mc["TipoQAQC"] = J.S(subtypes.FirstOrDefault(t => J.Eq(t["iIdSubTipoMuestra"], J.S(mc, "iIdSubTipoMuestraControl"))), "vDescripcion");
+                mc["TipoMuestra"] = J.Lookup(types, "iIdTipoMuestra", J.S(mc, "iIdTipoMuestraControl"), "vDescripcion");
+                mc["TipoQAQC"] = J.Lookup(subtypes, "iIdSubTipoMuestra", J.S(mc, "iIdSubTipoMuestraControl"), "vDescripcion");
                 return mc;
             }));
         });
@@ -231,7 +234,7 @@ public static partial class Api
             return Json(db.All("Muestra").Where(m => J.Eq(m["iIdSondaje"], id)).GroupBy(m => J.S(m, "iIdTipoMuestra") ?? "").Select(g =>
             {
                 var o = J.Obj();
-                o["TipoMuestra"] = J.S(types.FirstOrDefault(t => J.Eq(t["iIdTipoMuestra"], g.Key)), "vDescripcion") ?? g.Key;
+                o["TipoMuestra"] = J.Lookup(types, "iIdTipoMuestra", g.Key, "vDescripcion") ?? g.Key;
                 o["iCantidad"] = g.Count();
                 return o;
             }));
@@ -264,7 +267,7 @@ public static partial class Api
             {
                 var o = J.Obj();
                 o["iIdDespacho"] = id;
-                o["vAbreviatura"] = J.S(types.FirstOrDefault(t => J.Eq(t["iIdTipoMuestra"], g.Key)), "vAbreviatura") ?? g.Key;
+                o["vAbreviatura"] = J.Lookup(types, "iIdTipoMuestra", g.Key, "vAbreviatura") ?? g.Key;
                 o["Cant"] = g.Count();
                 return o;
             }));
@@ -369,14 +372,14 @@ public static partial class Api
         var types = db.All("TipoMuestra");
         var holes = db.All("Sondaje"); var chans = db.All("Canal"); var disp = db.All("Despacho");
         string Code(List<JsonObject> rows, string idProp, string codeProp, string id) =>
-            id == null ? "" : J.S(rows.FirstOrDefault(r => J.Eq(r[idProp], id)), codeProp) ?? "";
+            id == null ? "" : J.Lookup(rows, idProp, id, codeProp) ?? "";
         JsonObject Row(JsonObject m, string tabla, string type, string codeProp)
         {
             var o = J.Obj();
             o["IIdSede"] = J.S(m, "iIdSede") is { } s ? long.Parse(s, CultureInfo.InvariantCulture) : null;
             o["VTabla"] = tabla; o["IIdMuestra"] = J.S(m, tabla == "Muestra" ? "iIdMuestra" : "iIdMuestraControl");
             o["IIdTipoMuestra"] = type is { } t ? long.Parse(t, CultureInfo.InvariantCulture) : null;
-            o["VTipoMuestra"] = J.S(types.FirstOrDefault(x => J.Eq(x["iIdTipoMuestra"], type)), "vDescripcion") ?? "";
+            o["VTipoMuestra"] = J.Lookup(types, "iIdTipoMuestra", type, "vDescripcion") ?? "";
             o["VMuestra"] = J.S(m, codeProp); o["FDesde"] = J.D(m, "fDesde"); o["FHasta"] = J.D(m, "fHasta");
             o["IIdSondaje"] = J.S(m, "iIdSondaje"); o["VSondaje"] = Code(holes, "iIdSondaje", "vSondaje", J.S(m, "iIdSondaje"));
             o["IIdCanal"] = J.S(m, "iIdCanal"); o["VCanal"] = Code(chans, "iIdCanal", "vCanal", J.S(m, "iIdCanal"));

@@ -226,6 +226,8 @@ public static class J
     public static double? D(JsonObject o, string name) =>
         double.TryParse(S(o, name), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : null;
     public static bool B(JsonObject o, string name) => S(o, name) is "true" or "1";
+    /// The `field` of the first row whose `key` equals `value` (a catalogue lookup); null when none.
+    public static string Lookup(IEnumerable<JsonObject> rows, string key, string value, string field) => S(rows.FirstOrDefault(r => Eq(r[key], value)), field);
     public static bool Has(JsonObject o, string name) => o.Any(p => p.Key.Equals(name, StringComparison.OrdinalIgnoreCase));
 
     /// Numbers equal when they parse equal (1 = 1.0); otherwise strings equal ignoring case.
