@@ -165,10 +165,6 @@ namespace DrameVia.ViewModels
             TamizCampos = new ObservableCollection<TamizEnt>();
             TiposSuperficie = new ObservableCollection<TipoSuperficieEnt>();
             TiposRegistro = new ObservableCollection<SistemaPrefijoEnt>();
-
-            // The sample number can always be entered; the card-type sections stay hidden until a
-            // card type is chosen.
-            IsVisibleByDate = true;
         }
 
         #endregion
@@ -243,7 +239,7 @@ namespace DrameVia.ViewModels
                 // and does not navigate away while the page is loading.
                 TiposRegistro = prefijos.Where(x => x.iIdSistemaEntidad == EntidadTiposRegistro).ToObservableCollection();
                 aux = TiposRegistro.Where(x => x.iIdSistemaPrefijo == PrefijoCollar).FirstOrDefault();
-                SelectedTiposRegistro = TiposRegistro.Where(x => x.iIdSistemaPrefijo == PrefijoCollar).FirstOrDefault();
+                SelectedTiposRegistro = aux;
 
                 Origenes = prefijos.Where(x => x.iIdSistemaEntidad == EntidadOrigen).ToObservableCollection();
                 TiposTarjeta = prefijos.Where(x => x.iIdSistemaEntidad == EntidadTipoTarjeta && x.bActivo).ToObservableCollection();
@@ -423,6 +419,7 @@ namespace DrameVia.ViewModels
                         MuestraEnt tarjeta;
                         var usuario = Variables.CurrentUsuario.vUsuario;
                         var fecha = new Common.General().GetCurrentDate();
+                        var nueva = CurrentTarjeta == null;
 
                         if (Variables.OnLine)
                         {
@@ -430,24 +427,15 @@ namespace DrameVia.ViewModels
                             var sendEnviar = new EnviarTarjetasEnt();
                             sendEnviar.Sede = Variables.CurrentSede;
 
-                            if (CurrentTarjeta == null)
-                            {
-                                // A new card has no sections yet, so they all go as null.
-                                tarjeta = FillMuestra(Guid.NewGuid(), null, usuario, fecha, null, null, null);
-                                tarjeta.Status = true;
-                                tarjeta.SendTask = 1;
-                            }
-                            else
-                            {
-                                // The server replaces every section of the card with what is
-                                // posted, and a null section deletes it, so the sections of the
-                                // other pages are fetched fresh and sent along unchanged.
+                            // A new card has no sections yet, so they all go as null. For an
+                            // existing card the server replaces every section with what is
+                            // posted, and a null section deletes it, so the sections of the other
+                            // pages are fetched fresh and sent along unchanged.
+                            if (!nueva)
                                 await LlenarSeccionesServidor(sendEnviar);
-                                tarjeta = FillMuestra(CurrentTarjeta.iIdMuestra.Value, CurrentTarjeta.iIdDespacho, CurrentTarjeta.vUsuarioCreacion,
-                                    CurrentTarjeta.dFechaCreacion, usuario, fecha, CurrentTarjeta);
-                                tarjeta.Status = true;
-                                tarjeta.SendTask = -2;
-                            }
+                            tarjeta = FillTarjeta(usuario, fecha);
+                            tarjeta.Status = true;
+                            tarjeta.SendTask = nueva ? 1 : -2;
 
                             sendEnviar.Tarjeta = tarjeta;
                             // Only a soil card has horizon descriptors; for any other type the
@@ -479,17 +467,11 @@ namespace DrameVia.ViewModels
 
                         // Offline: a new card is inserted and an existing one updated; the
                         // descriptors follow the card type the same way as online.
-                        if (CurrentTarjeta == null)
-                        {
-                            tarjeta = FillMuestra(Guid.NewGuid(), null, usuario, fecha, null, null, null);
+                        tarjeta = FillTarjeta(usuario, fecha);
+                        if (nueva)
                             await _sqliteServiceMuestraEnt.Insert(tarjeta);
-                        }
                         else
-                        {
-                            tarjeta = FillMuestra(CurrentTarjeta.iIdMuestra.Value, CurrentTarjeta.iIdDespacho, CurrentTarjeta.vUsuarioCreacion,
-                                CurrentTarjeta.dFechaCreacion, usuario, fecha, CurrentTarjeta);
                             await _sqliteServiceMuestraEnt.UpdateByIdMuestra(tarjeta);
-                        }
 
                         CurrentTarjeta = tarjeta;
                         VTarjeta = tarjeta.vMuestra;
@@ -529,6 +511,20 @@ namespace DrameVia.ViewModels
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Builds the card from the form: a new one gets a new Guid and the creation user and
+        /// date; CurrentTarjeta is changed in place, keeping its id, dispatch and creation user
+        /// and date, with the modification user and date.
+        /// </summary>
+        private MuestraEnt FillTarjeta(string usuario, DateTime fecha)
+        {
+            if (CurrentTarjeta == null)
+                return FillMuestra(Guid.NewGuid(), null, usuario, fecha, null, null, null);
+
+            return FillMuestra(CurrentTarjeta.iIdMuestra.Value, CurrentTarjeta.iIdDespacho, CurrentTarjeta.vUsuarioCreacion,
+                CurrentTarjeta.dFechaCreacion, usuario, fecha, CurrentTarjeta);
         }
 
         /// <summary>
@@ -702,7 +698,7 @@ namespace DrameVia.ViewModels
                 };
                 foreach (var numero in numeros)
                 {
-                    if (!string.IsNullOrEmpty(numero.Item1) && !double.TryParse(numero.Item1, out _))
+                    if (!string.IsNullOrEmpty(numero.Item1) && !numero.Item1.IsNumber())
                         return await AlertaValidacion(string.Format(Idiomas.MsgValidaCampoNumerico, numero.Item2));
                 }
 
@@ -764,16 +760,6 @@ namespace DrameVia.ViewModels
         }
 
         /// <summary>
-        /// Hides the busy popup, shows the validation message and returns false.
-        /// </summary>
-        private async Task<bool> AlertaValidacion(string mensaje)
-        {
-            IsBusyPopUp = false;
-            await page.DisplayAlert(Idiomas.TitPelbefenValidacion, mensaje, Idiomas.MsgOk);
-            return false;
-        }
-
-        /// <summary>
         /// A coordinate is required, numeric and not negative, as on the canal header.
         /// </summary>
         private async Task<bool> ValidarCoordenada(string valor, string titulo)
@@ -822,14 +808,9 @@ namespace DrameVia.ViewModels
                 // header; the datum of the picker is used when the table does not hold it.
                 var datum = await _sqliteServiceDatumEnt.Get(SelectedDatum) ?? SelectedDatum;
 
+                // A missing text, or one without SPHEROID after its start, is rejected.
                 var WideFormat = datum.vTextoSistemaCoordenada;
-                if (string.IsNullOrEmpty(WideFormat))
-                {
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.MsgFaltaDefinirSistCoord, Idiomas.MsgOk);
-                    return;
-                }
-
-                var indice1 = WideFormat.IndexOf("SPHEROID");
+                var indice1 = string.IsNullOrEmpty(WideFormat) ? -1 : WideFormat.IndexOf("SPHEROID");
                 if (indice1 <= 0)
                 {
                     await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.MsgFaltaDefinirSistCoord, Idiomas.MsgOk);
@@ -1447,15 +1428,15 @@ namespace DrameVia.ViewModels
 
         #region Properties: visibility
 
-        private bool isVisibleByDate;
         private bool isVisibleRoca;
         private bool isVisibleSedimento;
         private bool isVisibleSuelo;
 
         /// <summary>
-        /// Shows the sample-number row.
+        /// Shows the sample-number row, which can always be entered; the card-type sections stay
+        /// hidden until a card type is chosen.
         /// </summary>
-        public bool IsVisibleByDate { get => isVisibleByDate; set => SetProperty(ref isVisibleByDate, value); }
+        public bool IsVisibleByDate => true;
 
         public bool IsVisibleRoca { get => isVisibleRoca; set => SetProperty(ref isVisibleRoca, value); }
 
