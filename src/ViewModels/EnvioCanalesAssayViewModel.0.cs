@@ -174,13 +174,10 @@ namespace DrameVia.ViewModels
         /// </summary>
         MuestraEnt FillMuestra(Guid iIdMuestra, Guid? iIdDespacho, string vUsuarioCreacion, DateTime dFechaCreacion, string vUsuarioModificacion, DateTime? dFechaModificacion, MuestraEnt muestraExistente)
         {
-            MuestraEnt muestraEnt = new MuestraEnt();
-            if (muestraExistente != null)
+            MuestraEnt muestraEnt = muestraExistente;
+            if (muestraEnt == null)
             {
-                muestraEnt = muestraExistente;
-            }
-            else
-            {
+                muestraEnt = new MuestraEnt();
                 muestraEnt.iIdMuestra = iIdMuestra;
                 muestraEnt.iIdDespacho = iIdDespacho;
             }
@@ -256,26 +253,7 @@ namespace DrameVia.ViewModels
         /// </summary>
         MuestraControlEnt FillMuestraControlEstandar(Guid id, MuestraEnt muestra, string vUsuarioCreacion, DateTime dFechaCreacion, string vUsuarioModificacion, DateTime? dFechaModificacion, Guid? iIdDespacho)
         {
-            MuestraControlEnt muestraControl = new MuestraControlEnt
-            {
-                iIdMuestraControl = id,
-                iIdSede = Variables.CurrentSede.iIdSede,
-                iIdProyecto = CurrentCanal.iIdProyecto,
-                iIdMuestra = (Guid)muestra.iIdMuestra,
-                iIdTipoMuestraControl = (long)SelectedTipoMuestra.iIdTipoMuestra,
-                iIdSubTipoMuestraControl = (Guid)SelectedTiposQAQC.iIdSubTipoMuestra,
-                iIdDespacho = iIdDespacho,
-
-                vMuestraControl = Muestra.Trim(),
-                vObservacion = Comentario,
-                bExportado = false,
-                bActivo = true,
-                vUsuarioCreacion = vUsuarioCreacion,
-                dFechaCreacion = dFechaCreacion,
-                vUsuarioModificacion = vUsuarioModificacion,
-                dFechaModificacion = dFechaModificacion
-            };
-            return muestraControl;
+            return FillMuestraControl(id, muestra, vUsuarioCreacion, dFechaCreacion, vUsuarioModificacion, dFechaModificacion, iIdDespacho, true);
         }
 
         /// <summary>
@@ -284,6 +262,16 @@ namespace DrameVia.ViewModels
         /// </summary>
         MuestraControlEnt FillMuestraControlDuplicate(Guid id, MuestraEnt muestra, string vUsuarioCreacion, DateTime dFechaCreacion, string vUsuarioModificacion, DateTime? dFechaModificacion, Guid? iIdDespacho)
         {
+            return FillMuestraControl(id, muestra, vUsuarioCreacion, dFechaCreacion, vUsuarioModificacion, dFechaModificacion, iIdDespacho, false);
+        }
+
+        /// <summary>
+        /// Shared body of FillMuestraControlEstandar and FillMuestraControlDuplicate: only a
+        /// standard (conSubTipo) takes the selected QAQC subtype, cast in the same place as the
+        /// other fields.
+        /// </summary>
+        MuestraControlEnt FillMuestraControl(Guid id, MuestraEnt muestra, string vUsuarioCreacion, DateTime dFechaCreacion, string vUsuarioModificacion, DateTime? dFechaModificacion, Guid? iIdDespacho, bool conSubTipo)
+        {
             MuestraControlEnt muestraControl = new MuestraControlEnt
             {
                 iIdMuestraControl = id,
@@ -291,7 +279,7 @@ namespace DrameVia.ViewModels
                 iIdProyecto = CurrentCanal.iIdProyecto,
                 iIdMuestra = (Guid)muestra.iIdMuestra,
                 iIdTipoMuestraControl = (long)SelectedTipoMuestra.iIdTipoMuestra,
-                iIdSubTipoMuestraControl = null,
+                iIdSubTipoMuestraControl = conSubTipo ? (Guid)SelectedTiposQAQC.iIdSubTipoMuestra : (Guid?)null,
                 iIdDespacho = iIdDespacho,
 
                 vMuestraControl = Muestra.Trim(),
@@ -320,11 +308,7 @@ namespace DrameVia.ViewModels
             {
                 double m;
                 if (!double.TryParse(Muestra, out m))
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitMuestra), Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(String.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitMuestra));
 
                 // The duplicate check is skipped while the number still equals auxMuestra, so a
                 // sample being edited does not clash with itself.
@@ -340,20 +324,15 @@ namespace DrameVia.ViewModels
                             if (dataa[0].IIdTipoMuestra != 5)
                             {
                                 string msg = Idiomas.MsgMuestraYaExisteTramo;
-                                IsBusyPopUp = false;
                                 switch (dataa[0].IIdTipoMuestra)
                                 {
                                     case 2:
-                                        await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(msg, dataa[0].VMuestra, dataa[0].VTipoMuestra, dataa[0].VCanal, dataa[0].FDesde, dataa[0].FHasta), Idiomas.MsgOk);
-                                        break;
+                                        return await AlertaValidacion(String.Format(msg, dataa[0].VMuestra, dataa[0].VTipoMuestra, dataa[0].VCanal, dataa[0].FDesde, dataa[0].FHasta));
                                     case 3:
-                                        await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(msg, dataa[0].VMuestra, dataa[0].VTipoMuestra, dataa[0].VSondaje, dataa[0].FDesde, dataa[0].FHasta), Idiomas.MsgOk);
-                                        break;
+                                        return await AlertaValidacion(String.Format(msg, dataa[0].VMuestra, dataa[0].VTipoMuestra, dataa[0].VSondaje, dataa[0].FDesde, dataa[0].FHasta));
                                     default:
-                                        await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgMuestraYaExiste, dataa[0].VMuestra, dataa[0].VTipoMuestra), Idiomas.MsgOk);
-                                        break;
+                                        return await AlertaValidacion(String.Format(Idiomas.MsgMuestraYaExiste, dataa[0].VMuestra, dataa[0].VTipoMuestra));
                                 }
-                                return false;
                             }
                         }
                     }
@@ -365,20 +344,13 @@ namespace DrameVia.ViewModels
 
                         if (muestraControlExist != null)
                         {
+                            var tipoMuestra = await _sqliteServiceTipoMuestraEnt.Get(new TipoMuestraEnt { iIdTipoMuestra = muestraControlExist.iIdTipoMuestraControl });
                             if (muestraControlExist.iIdSubTipoMuestraControl != null)
                             {
-                                var tipoMuestra = await _sqliteServiceTipoMuestraEnt.Get(new TipoMuestraEnt { iIdTipoMuestra = muestraControlExist.iIdTipoMuestraControl });
                                 var subtipoQaqc = await _sqliteServiceSubTipoMuestraEnt.Get(new SubTipoMuestraEnt { iIdSubTipoMuestra = muestraControlExist.iIdSubTipoMuestraControl });
-                                IsBusyPopUp = false;
-                                await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgMuestraYaExisteComoQaqc, Muestra, tipoMuestra.vDescripcion, subtipoQaqc.vDescripcion), Idiomas.MsgOk);
+                                return await AlertaValidacion(String.Format(Idiomas.MsgMuestraYaExisteComoQaqc, Muestra, tipoMuestra.vDescripcion, subtipoQaqc.vDescripcion));
                             }
-                            if (muestraControlExist.iIdSubTipoMuestraControl == null)
-                            {
-                                var tipoMuestra = await _sqliteServiceTipoMuestraEnt.Get(new TipoMuestraEnt { iIdTipoMuestra = muestraControlExist.iIdTipoMuestraControl });
-                                IsBusyPopUp = false;
-                                await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgMuestraYaExisteComo, Muestra, tipoMuestra.vDescripcion), Idiomas.MsgOk);
-                            }
-                            return false;
+                            return await AlertaValidacion(String.Format(Idiomas.MsgMuestraYaExisteComo, Muestra, tipoMuestra.vDescripcion));
                         }
 
                         var muestraData = await _sqliteServiceMuestraEnt.Get(new MuestraEnt { vMuestra = Muestra });
@@ -400,10 +372,7 @@ namespace DrameVia.ViewModels
                                     tramos = getTramos(long.Parse(Muestra), despachosAll.ToList());
                                 }
                                 if (tipoMuestra != null)
-                                {
-                                    IsBusyPopUp = false;
-                                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgMuestraYaExisteComo, Muestra, tipoMuestra.vDescripcion + (String.IsNullOrEmpty(tramos) ? "" : "(" + tramos + ")")), Idiomas.MsgOk);
-                                }
+                                    return await AlertaValidacion(String.Format(Idiomas.MsgMuestraYaExisteComo, Muestra, tipoMuestra.vDescripcion + (String.IsNullOrEmpty(tramos) ? "" : "(" + tramos + ")")));
                                 return false;
                             }
                         }
@@ -412,26 +381,14 @@ namespace DrameVia.ViewModels
 
                 double desdeValue;
                 if (!double.TryParse(Desde, out desdeValue))
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitDesde), Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(String.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitDesde));
                 double hastaValue;
                 if (!double.TryParse(Hasta, out hastaValue))
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitHasta), Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(String.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitHasta));
 
                 // Hasta must be strictly greater than Desde.
                 if (hastaValue <= desdeValue)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.MsgValidacionHasta, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.MsgValidacionHasta);
 
                 // The overlap check runs only when the interval differs from the stored one, so
                 // saving an edited sample with its interval unchanged skips it.
@@ -456,56 +413,26 @@ namespace DrameVia.ViewModels
                             || (item.fDesde >= desdeValue && item.fDesde < hastaValue)
                             || (item.fHasta > desdeValue && item.fHasta <= hastaValue))
                         {
-                            IsBusyPopUp = false;
-                            await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgValidacionCruceTramos, item.fDesde, item.fHasta), Idiomas.MsgOk);
-                            return false;
+                            return await AlertaValidacion(String.Format(Idiomas.MsgValidacionCruceTramos, item.fDesde, item.fHasta));
                         }
                     }
                 }
 
                 // The selections are checked last, in the order of the form; each is marked (*).
                 if (SelectedTipoMuestra == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelTipoDeMuestra, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelTipoDeMuestra);
                 if (SelectedLitologia == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelLitologia, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelLitologia);
                 if (SelectedSubTipo == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelSubTipo, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelSubTipo);
                 if (SelectedComposicion == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelComposicion, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelComposicion);
                 if (SelectedMetodoMuestreo == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelMetodoMuestreo, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelMetodoMuestreo);
                 if (SelectedProspecto == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelCajaVeta, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelCajaVeta);
                 if (Selecteddestino == null)
-                {
-                    IsBusyPopUp = false;
-                    await page.DisplayAlert(Idiomas.TitPelbefenValidacion, Idiomas.TitSelDestino, Idiomas.MsgOk);
-                    return false;
-                }
+                    return await AlertaValidacion(Idiomas.TitSelDestino);
 
                 return true;
             }
@@ -514,6 +441,7 @@ namespace DrameVia.ViewModels
                 return false;
             }
         }
+
         #endregion
 
         #region Commands
@@ -547,9 +475,8 @@ namespace DrameVia.ViewModels
 
                             SynchronizationViewModel sync = new SynchronizationViewModel(null);
                             EnviarCanalesEnt sendEnviar = new EnviarCanalesEnt();
-                            CanalEnt canal = new CanalEnt();
                             sendEnviar.Sede = Variables.CurrentSede;
-                            canal = CurrentCanal;
+                            CanalEnt canal = CurrentCanal;
                             canal.Status = true;
                             canal.SendTask = -2;
                             sendEnviar.Canal = canal;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SQLite;
 using Xamarin.Forms;
@@ -49,6 +50,17 @@ namespace DrameVia.ViewModels.Base
         {
             get => isBusyMessage;
             set => SetProperty(ref isBusyMessage, value);
+        }
+
+        /// <summary>
+        /// Hides the busy popup, shows the validation message and returns false (for validations
+        /// that stop at their first failure).
+        /// </summary>
+        protected async Task<bool> AlertaValidacion(string mensaje)
+        {
+            IsBusyPopUp = false;
+            await page.DisplayAlert(Helpers.Idiomas.TitPelbefenValidacion, mensaje, Helpers.Idiomas.MsgOk);
+            return false;
         }
 
         string title;
