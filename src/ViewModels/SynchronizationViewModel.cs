@@ -98,9 +98,6 @@ namespace DrameVia.ViewModels
         List<SondajeEnt> sondajesServ = new List<SondajeEnt>();
         List<CanalEnt> canalesServ = new List<CanalEnt>();
         List<MuestraEnt> tarjetasServ = new List<MuestraEnt>();
-        int cantSondajesServ;
-        int cantCanalesServ;
-        int cantTarjetasServ;
         ObservableCollection<ResumenProcesoEnt> itemsResumen = new ObservableCollection<ResumenProcesoEnt>();
         string detalleResumen = string.Empty;
 
@@ -223,16 +220,8 @@ namespace DrameVia.ViewModels
         static async Task<string> PostText(string uri, object body)
         {
             string json = JsonConvert.SerializeObject(body);
-            using (var client = new HttpClient())
-            {
-                // Units carry whole child lists (photos included), as large as the master tables.
-                client.Timeout = TimeSpan.FromMinutes(30);
-                client.BaseAddress = new Uri(uri);
-                HttpResponseMessage response = await client.PostAsync(client.BaseAddress, new StringContent(json, Encoding.UTF8, "application/json"));
-                response.EnsureSuccessStatusCode();
-                string content = await response.Content.ReadAsStringAsync();
-                return (content ?? string.Empty).Trim().Trim('"');
-            }
+            string content = await LeerRespuesta(uri, client => client.PostAsync(client.BaseAddress, new StringContent(json, Encoding.UTF8, "application/json")));
+            return (content ?? string.Empty).Trim().Trim('"');
         }
 
         static bool EsVerdadero(string respuesta) => string.Equals(respuesta, "true", StringComparison.OrdinalIgnoreCase);
@@ -241,14 +230,24 @@ namespace DrameVia.ViewModels
         static async Task<DataServer> GetDataServer(string uriFormat, params string[] valores)
         {
             object[] escapados = valores.Select(v => (object)Uri.EscapeDataString(v ?? string.Empty)).ToArray();
+            string content = await LeerRespuesta(String.Format(uriFormat, escapados), client => client.GetAsync(client.BaseAddress));
+            return JsonConvert.DeserializeObject<DataServer>(content) ?? new DataServer();
+        }
+
+        /// <summary>
+        /// The request solicitar makes to uri (the client's base address) and the body of its answer;
+        /// a non-success status throws HttpRequestException.
+        /// </summary>
+        static async Task<string> LeerRespuesta(string uri, Func<HttpClient, Task<HttpResponseMessage>> solicitar)
+        {
             using (var client = new HttpClient())
             {
+                // Units and downloads carry whole child lists (photos included), as large as the master tables.
                 client.Timeout = TimeSpan.FromMinutes(30);
-                client.BaseAddress = new Uri(String.Format(uriFormat, escapados));
-                HttpResponseMessage response = await client.GetAsync(client.BaseAddress);
+                client.BaseAddress = new Uri(uri);
+                HttpResponseMessage response = await solicitar(client);
                 response.EnsureSuccessStatusCode();
-                string content = await response.Content.ReadAsStringAsync();
-                return JsonConvert.DeserializeObject<DataServer>(content) ?? new DataServer();
+                return await response.Content.ReadAsStringAsync();
             }
         }
 
@@ -820,15 +819,10 @@ namespace DrameVia.ViewModels
                 foreach (var sondaje in sondajesServ)
                 {
                     sondaje.vNameProject = NombreProyecto(sondaje.iIdProyecto);
-                    sondaje.TemaL = sondaje.TemaA = sondaje.TemaM = sondaje.TemaE = true;
-                    sondaje.TemaB = sondaje.TemaR = sondaje.TemaF = sondaje.Assay = true;
+                    ConTodosLosTemas(sondaje);
                 }
                 canalesServ.ForEach(x => x.vNameProject = NombreProyecto(x.iIdProyecto));
                 tarjetasServ.ForEach(x => x.vNameProject = NombreProyecto(x.iIdProyecto));
-
-                CantSondajesServ = sondajesServ.Count;
-                CantCanalesServ = canalesServ.Count;
-                CantTarjetasServ = tarjetasServ.Count;
 
                 ItemsSondajeServ = Paginar(sondajesServ);
                 ItemsCanalServ = Paginar(canalesServ);
@@ -846,6 +840,14 @@ namespace DrameVia.ViewModels
 
             if (filtroServidor != null && CantSondajesServ + CantCanalesServ + CantTarjetasServ == 0)
                 await page.DisplayAlert(Idiomas.TitPelbefenSincronizacion, Idiomas.MsgNoHayDatosADescargarSync, Idiomas.MsgOk);
+        }
+
+        /// <summary>Turns on every theme switch of a hole (what its download stores).</summary>
+        static SondajeEnt ConTodosLosTemas(SondajeEnt sondaje)
+        {
+            sondaje.TemaL = sondaje.TemaA = sondaje.TemaM = sondaje.TemaE = true;
+            sondaje.TemaB = sondaje.TemaR = sondaje.TemaF = sondaje.Assay = true;
+            return sondaje;
         }
 
         /// <summary>First page now, the next ones from the grid's "load more" row, as ListSearchSondajeViewModel.</summary>
@@ -936,10 +938,12 @@ namespace DrameVia.ViewModels
         }
 
         Task<ResumenProcesoEnt> GuardarSondajes(DataServer data)
-            => GuardarGrupo(Idiomas.TitMenuSondajes, data.Sondaje, _sqliteServiceSondajeEnt, x => x.iIdSondaje, x => x.vSondaje, x => x.bExportado, async (sondaje, id) =>
+        {
+            var despachosGuardados = new HashSet<Guid>();
+            return GuardarGrupo(Idiomas.TitMenuSondajes, data.Sondaje, _sqliteServiceSondajeEnt, x => x.iIdSondaje, x => x.vSondaje, x => x.bExportado, async (sondaje, id) =>
             {
                 // The switches chosen in the server grid; a hole missing there takes every theme.
-                var temas = sondajesServ.FirstOrDefault(x => x.iIdSondaje == id) ?? new SondajeEnt { TemaL = true, TemaA = true, TemaM = true, TemaE = true, TemaB = true, TemaR = true, TemaF = true, Assay = true };
+                var temas = sondajesServ.FirstOrDefault(x => x.iIdSondaje == id) ?? ConTodosLosTemas(new SondajeEnt());
 
                 sondaje.bExportado = true;
                 sondaje.vNameProject = NombreProyecto(sondaje.iIdProyecto);
@@ -996,12 +1000,15 @@ namespace DrameVia.ViewModels
                     var muestras = De(data.SondajesAssay, x => x.iIdSondaje == id);
                     await _sqliteServiceMuestraEnt.RemoveBySondaje(id);
                     await _sqliteServiceMuestraEnt.InsertAll(muestras);
-                    await GuardarDespachos(muestras, data.SondajeDespacho, data.SondajeDespachoTramos, data.SondajeMuestrasControl);
+                    await GuardarDespachos(muestras, data.SondajeDespacho, data.SondajeDespachoTramos, data.SondajeMuestrasControl, despachosGuardados);
                 }
             });
+        }
 
         Task<ResumenProcesoEnt> GuardarCanales(DataServer data)
-            => GuardarGrupo(Idiomas.TitMenuCanales, data.Canal, _sqliteServiceCanalEnt, x => x.iIdCanal, x => x.vCanal, x => x.bExportado, async (canal, id) =>
+        {
+            var despachosGuardados = new HashSet<Guid>();
+            return GuardarGrupo(Idiomas.TitMenuCanales, data.Canal, _sqliteServiceCanalEnt, x => x.iIdCanal, x => x.vCanal, x => x.bExportado, async (canal, id) =>
             {
                 canal.bExportado = true;
                 canal.vNameProject = NombreProyecto(canal.iIdProyecto);
@@ -1023,8 +1030,9 @@ namespace DrameVia.ViewModels
                 var muestras = De(data.CanalesAssay, x => x.iIdCanal == id);
                 await _sqliteServiceMuestraEnt.DeleteByCanal(id);
                 await _sqliteServiceMuestraEnt.InsertAll(muestras);
-                await GuardarDespachos(muestras, data.CanalesDespacho, data.CanalesDespachoTramos, data.CanalesMuestrasControl);
+                await GuardarDespachos(muestras, data.CanalesDespacho, data.CanalesDespachoTramos, data.CanalesMuestrasControl, despachosGuardados);
             });
+        }
 
         /// <summary>Cards and their sections; every Insert of these tables replaces a stored row with the same id.</summary>
         Task<ResumenProcesoEnt> GuardarTarjetas(DataServer data)
@@ -1048,11 +1056,13 @@ namespace DrameVia.ViewModels
 
         /// <summary>
         /// The shipments of the downloaded samples, with their tramos and control samples. A
-        /// shipment still pending upload keeps its local rows.
+        /// shipment still pending upload keeps its local rows. A shipment holds samples of many
+        /// parents, so each is handled once per group: guardados has the ids already handled.
         /// </summary>
-        async Task GuardarDespachos(List<MuestraEnt> muestras, List<DespachoEnt> despachos, List<DespachoTramoEnt> tramos, List<MuestraControlEnt> controles)
+        async Task GuardarDespachos(List<MuestraEnt> muestras, List<DespachoEnt> despachos, List<DespachoTramoEnt> tramos, List<MuestraControlEnt> controles, HashSet<Guid> guardados)
         {
-            var ids = muestras.Where(x => x.iIdDespacho.HasValue).Select(x => x.iIdDespacho.Value).Distinct().ToList();
+            var ids = muestras.Where(x => x.iIdDespacho.HasValue).Select(x => x.iIdDespacho.Value).Distinct().Where(x => !guardados.Contains(x)).ToList();
+            guardados.UnionWith(ids);
             foreach (var despacho in De(despachos, x => x.iIdDespacho.HasValue && ids.Contains(x.iIdDespacho.Value)))
             {
                 Guid id = despacho.iIdDespacho.Value;
@@ -1132,23 +1142,10 @@ namespace DrameVia.ViewModels
             set => SetProperty(ref itemsTarjetaServ, value);
         }
 
-        public int CantSondajesServ
-        {
-            get => cantSondajesServ;
-            set => SetProperty(ref cantSondajesServ, value);
-        }
-
-        public int CantCanalesServ
-        {
-            get => cantCanalesServ;
-            set => SetProperty(ref cantCanalesServ, value);
-        }
-
-        public int CantTarjetasServ
-        {
-            get => cantTarjetasServ;
-            set => SetProperty(ref cantTarjetasServ, value);
-        }
+        /// <summary>Totals of the last server search, read by SynchronizationPage for the group badges.</summary>
+        public int CantSondajesServ => sondajesServ.Count;
+        public int CantCanalesServ => canalesServ.Count;
+        public int CantTarjetasServ => tarjetasServ.Count;
 
         public ObservableCollection<ResumenProcesoEnt> ItemsResumen
         {
