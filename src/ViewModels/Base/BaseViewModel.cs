@@ -63,6 +63,27 @@ namespace DrameVia.ViewModels.Base
             return false;
         }
 
+        /// <summary>
+        /// The drill-hole interval screens log only on a hole with a collar and a survey; the
+        /// first one missing is reported (busy popup hidden) and false returned.
+        /// </summary>
+        protected async Task<bool> ValidateCollarSurvey(List<Models.SondajeCollarEnt> lstCollar, List<Models.SondajeSurveyEnt> lstSurvey)
+        {
+            if (lstCollar.Count == 0)
+            {
+                IsBusyPopUp = false;
+                await page.DisplayAlert(Helpers.Idiomas.TitPelbefenRegistro, string.Format(Helpers.Idiomas.MsgValidaFaltaRegistro, Helpers.Idiomas.TitCollar), Helpers.Idiomas.MsgOk);
+                return false;
+            }
+            if (lstSurvey.Count == 0)
+            {
+                IsBusyPopUp = false;
+                await page.DisplayAlert(Helpers.Idiomas.TitPelbefenRegistro, string.Format(Helpers.Idiomas.MsgValidaFaltaRegistro, Helpers.Idiomas.TitSurvey), Helpers.Idiomas.MsgOk);
+                return false;
+            }
+            return true;
+        }
+
         string title;
         [Ignore, JsonIgnore]
         public string Title

@@ -229,37 +229,16 @@ namespace DrameVia.ViewModels.Sondajes
                         await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgSondajeBloqueado, CurrentSondaje.vSondaje), Idiomas.MsgOk);
                         return false;
                     }
-                    // Logging requires a collar and a survey for the hole.
-                    if (lstCollar.Count == 0)
-                    {
-                        IsBusyPopUp = false;
-                        await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitCollar), Idiomas.MsgOk);
+                    if (!await ValidateCollarSurvey(lstCollar, lstSurvey))
                         return false;
-                    }
-                    if (lstSurvey.Count == 0)
-                    {
-                        IsBusyPopUp = false;
-                        await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitSurvey), Idiomas.MsgOk);
-                        return false;
-                    }
 
-                    SynchronizationViewModel sync = new SynchronizationViewModel(null);
-                    EnviarSondajesEnt envioSondaje = new EnviarSondajesEnt();
-                    envioSondaje.Sede = Variables.CurrentSede;
-                    // A fresh server copy of the hole is sent back with the version being logged.
-                    SondajeEnt sondaje = (await processDataServer.GetSondaje(Variables.CurrentSede, CurrentSondaje.vSondaje, "es-PE")).FirstOrDefault();
-                    sondaje.Status = true;
-                    sondaje.SendTask = -2;
-                    sondaje.fVersion = CurrentSondaje.fVersion;
-                    sondaje.bEsRelogueo = CurrentSondaje.bEsRelogueo;
-                    envioSondaje.Sondaje = sondaje;
                     // The server receives the complete breccia list of this version, with the new
                     // interval appended or the edited one replaced.
-                    envioSondaje.SondajesLogueoBrecha = await processDataServer.GetAllSondajeLitBrechaVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), CurrentSondaje.fVersion, "es-PE");
-                    envioSondaje.SondajesLogueoBrecha.RemoveAll(x => x.iIdLogueoLitologiaBrecha == logueoBrecha.iIdLogueoLitologiaBrecha);
-                    envioSondaje.SondajesLogueoBrecha.Add(logueoBrecha);
+                    List<LogueoLitologiaBrechaEnt> lstBrecha = await processDataServer.GetAllSondajeLitBrechaVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), CurrentSondaje.fVersion, "es-PE");
+                    lstBrecha.RemoveAll(x => x.iIdLogueoLitologiaBrecha == logueoBrecha.iIdLogueoLitologiaBrecha);
+                    lstBrecha.Add(logueoBrecha);
 
-                    bool sendDataSondaje = await sync.ServiceSendDataSondajeVersion(envioSondaje);
+                    bool sendDataSondaje = await SendBrechaVersion(lstSondaje.FirstOrDefault(), lstBrecha);
                     IsBusyPopUp = false;
                     if (!sendDataSondaje)
                     {
@@ -271,18 +250,8 @@ namespace DrameVia.ViewModels.Sondajes
                 {
                     var lstCollar = await new SqliteServiceSondajeCollarEnt().GetBySondaje(CurrentSondaje.iIdSondaje.Value);
                     var lstSurvey = await new SqliteServiceSondajeSurveyEnt().GetBySondaje(CurrentSondaje.iIdSondaje.Value);
-                    if (lstCollar.Count == 0)
-                    {
-                        IsBusyPopUp = false;
-                        await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitCollar), Idiomas.MsgOk);
+                    if (!await ValidateCollarSurvey(lstCollar, lstSurvey))
                         return false;
-                    }
-                    if (lstSurvey.Count == 0)
-                    {
-                        IsBusyPopUp = false;
-                        await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitSurvey), Idiomas.MsgOk);
-                        return false;
-                    }
 
                     // Insert stores a new interval or overwrites the one with the same id.
                     await _sqliteServiceLogueoLitologiaBrechaEnt.Insert(logueoBrecha);
@@ -336,18 +305,7 @@ namespace DrameVia.ViewModels.Sondajes
                             List<LogueoLitologiaBrechaEnt> lstBrecha = await processDataServer.GetAllSondajeLitBrechaVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), CurrentSondaje.fVersion, "es-PE");
                             lstBrecha.RemoveAll(x => x.iIdLogueoLitologiaBrecha == CurrentLogueoBrecha.iIdLogueoLitologiaBrecha);
 
-                            SynchronizationViewModel sync = new SynchronizationViewModel(null);
-                            EnviarSondajesEnt envioSondaje = new EnviarSondajesEnt();
-                            envioSondaje.Sede = Variables.CurrentSede;
-                            SondajeEnt sondaje = lstSondaje.FirstOrDefault();
-                            sondaje.Status = true;
-                            sondaje.SendTask = -2;
-                            sondaje.fVersion = CurrentSondaje.fVersion;
-                            sondaje.bEsRelogueo = CurrentSondaje.bEsRelogueo;
-                            envioSondaje.Sondaje = sondaje;
-                            envioSondaje.SondajesLogueoBrecha = lstBrecha;
-
-                            if (await sync.ServiceSendDataSondajeVersion(envioSondaje))
+                            if (await SendBrechaVersion(lstSondaje.FirstOrDefault(), lstBrecha))
                             {
                                 await page.Navigation.PopAsync();
                             }
@@ -370,6 +328,24 @@ namespace DrameVia.ViewModels.Sondajes
             {
                 await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
             }
+        }
+
+        /// <summary>
+        /// Sends the server's copy of the hole, in the version being logged, with the version's
+        /// whole breccia list, which replaces the stored one.
+        /// </summary>
+        private async Task<bool> SendBrechaVersion(SondajeEnt sondaje, List<LogueoLitologiaBrechaEnt> lstBrecha)
+        {
+            SynchronizationViewModel sync = new SynchronizationViewModel(null);
+            EnviarSondajesEnt envioSondaje = new EnviarSondajesEnt();
+            envioSondaje.Sede = Variables.CurrentSede;
+            sondaje.Status = true;
+            sondaje.SendTask = -2;
+            sondaje.fVersion = CurrentSondaje.fVersion;
+            sondaje.bEsRelogueo = CurrentSondaje.bEsRelogueo;
+            envioSondaje.Sondaje = sondaje;
+            envioSondaje.SondajesLogueoBrecha = lstBrecha;
+            return await sync.ServiceSendDataSondajeVersion(envioSondaje);
         }
 
         /// <summary>

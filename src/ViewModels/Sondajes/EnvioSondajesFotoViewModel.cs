@@ -119,17 +119,14 @@ namespace DrameVia.ViewModels.Sondajes
                 {
                     // Record types (entity 59) and their options (entity 82), as the photo list.
                     Prefijos = new List<SistemaPrefijoEnt>();
-                    foreach (var item in await processDataServer.GetAllSistemaPrefijo(Variables.CurrentSede, 59, "es-PE"))
-                        Prefijos.Add(item);
-                    foreach (var item in await processDataServer.GetAllSistemaPrefijo(Variables.CurrentSede, 82, "es-PE"))
-                        Prefijos.Add(item);
-
-                    TiposRegistro = Prefijos.Where(x => x.iIdSistemaEntidad == 59).ToObservableCollection();
+                    Prefijos.AddRange(await processDataServer.GetAllSistemaPrefijo(Variables.CurrentSede, 59, "es-PE"));
+                    Prefijos.AddRange(await processDataServer.GetAllSistemaPrefijo(Variables.CurrentSede, 82, "es-PE"));
                 }
                 else
                 {
-                    await FillTiposRegistro();
+                    Prefijos = await _sqliteServiceSistemaPrefijoEnt.GetAll() as List<SistemaPrefijoEnt>;
                 }
+                TiposRegistro = Prefijos.Where(x => x.iIdSistemaEntidad == 59).ToObservableCollection();
 
                 // The type is set first so its setter fills opciones; aux is set before the option
                 // so the default option does not navigate away while the screen loads.
@@ -223,43 +220,22 @@ namespace DrameVia.ViewModels.Sondajes
                                 await page.DisplayAlert(Idiomas.TitPelbefenRegistro, string.Format(Idiomas.MsgSondajeBloqueado, CurrentSondaje.vSondaje), Idiomas.MsgOk);
                                 return false;
                             }
-                            if (lstCollar.Count == 0)
-                            {
-                                IsBusyPopUp = false;
-                                await page.DisplayAlert(Idiomas.TitPelbefenRegistro, string.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitCollar), Idiomas.MsgOk);
+                            if (!await ValidateCollarSurvey(lstCollar, lstSurvey))
                                 return false;
-                            }
-                            if (lstSurvey.Count == 0)
-                            {
-                                IsBusyPopUp = false;
-                                await page.DisplayAlert(Idiomas.TitPelbefenRegistro, string.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitSurvey), Idiomas.MsgOk);
-                                return false;
-                            }
 
                             // The server replaces the hole's photos with the list it is sent, so the
                             // whole list goes: the stored photos with this one added or replaced.
-                            var sendEnviarSondaje = new EnviarSondajesEnt();
-                            sendEnviarSondaje.Sede = Variables.CurrentSede;
-
-                            var sendSondaje = lstSondaje.FirstOrDefault();
-                            sendSondaje.Status = true;
-                            sendSondaje.SendTask = -2;
-                            sendEnviarSondaje.Sondaje = sendSondaje;
-
                             var sondajeFoto = NuevaSondajeFoto();
                             var fotos = await processDataServer.GetAllSondajeFoto(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), "es-PE");
                             fotos.RemoveAll(x => x.iIdSondajeFoto == sondajeFoto.iIdSondajeFoto);
                             fotos.Add(sondajeFoto);
-                            sendEnviarSondaje.SondajeFoto = fotos;
 
                             // The partitions go the same way: the hole's list with this photo's replaced.
                             var particionesSondaje = await processDataServer.GetAllSondajeFotoParticion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), null, "es-PE");
                             particionesSondaje.RemoveAll(x => x.iIdSondajeFoto == sondajeFoto.iIdSondajeFoto);
                             particionesSondaje.AddRange(await NuevasParticiones(sondajeFoto));
-                            sendEnviarSondaje.SondajeFotoParticion = particionesSondaje;
 
-                            SynchronizationViewModel sync = new SynchronizationViewModel(null);
-                            bool response = await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje);
+                            bool response = await SendFotosSondaje(lstSondaje.FirstOrDefault(), fotos, particionesSondaje);
 
                             IsBusyPopUp = false;
 
@@ -274,18 +250,8 @@ namespace DrameVia.ViewModels.Sondajes
                             var lstCollar = await new SqliteServiceSondajeCollarEnt().GetBySondaje(CurrentSondaje.iIdSondaje.Value);
                             var lstSurvey = await new SqliteServiceSondajeSurveyEnt().GetBySondaje(CurrentSondaje.iIdSondaje.Value);
 
-                            if (lstCollar.Count == 0)
-                            {
-                                IsBusyPopUp = false;
-                                await page.DisplayAlert(Idiomas.TitPelbefenRegistro, string.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitCollar), Idiomas.MsgOk);
+                            if (!await ValidateCollarSurvey(lstCollar, lstSurvey))
                                 return false;
-                            }
-                            if (lstSurvey.Count == 0)
-                            {
-                                IsBusyPopUp = false;
-                                await page.DisplayAlert(Idiomas.TitPelbefenRegistro, string.Format(Idiomas.MsgValidaFaltaRegistro, Idiomas.TitSurvey), Idiomas.MsgOk);
-                                return false;
-                            }
 
                             var sondajeFoto = NuevaSondajeFoto();
                             var particionesFoto = await NuevasParticiones(sondajeFoto);
@@ -427,24 +393,14 @@ namespace DrameVia.ViewModels.Sondajes
                             fotos.ForEach(x => x.bExportado = false);
                             fotos.RemoveAll(x => x.iIdSondajeFoto == CurrentSondajeFoto.iIdSondajeFoto);
 
-                            var sendEnviarSondaje = new EnviarSondajesEnt();
-                            sendEnviarSondaje.Sede = Variables.CurrentSede;
-
-                            var sendSondaje = lstSondaje.FirstOrDefault();
-                            sendSondaje.Status = true;
-                            sendSondaje.SendTask = -2;
-                            sendEnviarSondaje.Sondaje = sendSondaje;
-                            sendEnviarSondaje.Sondaje.bDeleteFoto = true;
-                            sendEnviarSondaje.SondajeFoto = fotos;
-
                             var particionesSondaje = await processDataServer.GetAllSondajeFotoParticion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), null, "es-PE");
                             particionesSondaje.RemoveAll(x => x.iIdSondajeFoto == CurrentSondajeFoto.iIdSondajeFoto);
-                            sendEnviarSondaje.Sondaje.bDeleteFotoParticion = true;
-                            sendEnviarSondaje.SondajeFotoParticion = particionesSondaje;
 
-                            SynchronizationViewModel sync = new SynchronizationViewModel(null);
+                            var sendSondaje = lstSondaje.FirstOrDefault();
+                            sendSondaje.bDeleteFoto = true;
+                            sendSondaje.bDeleteFotoParticion = true;
 
-                            if (await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje))
+                            if (await SendFotosSondaje(sendSondaje, fotos, particionesSondaje))
                                 await page.Navigation.PushAsync(new ListEnvioSondajesFotoPage(CurrentSondaje));
                             else
                                 await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgNoSeEliminoRegistro, Idiomas.MsgOk);
@@ -465,6 +421,25 @@ namespace DrameVia.ViewModels.Sondajes
             {
                 await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
             }
+        }
+
+        /// <summary>
+        /// Sends the server's copy of the hole with its whole photo and partition lists, which
+        /// replace the stored ones.
+        /// </summary>
+        async Task<bool> SendFotosSondaje(SondajeEnt sendSondaje, List<SondajeFotoEnt> fotos, List<SondajeFotoParticionEnt> particionesSondaje)
+        {
+            var sendEnviarSondaje = new EnviarSondajesEnt();
+            sendEnviarSondaje.Sede = Variables.CurrentSede;
+
+            sendSondaje.Status = true;
+            sendSondaje.SendTask = -2;
+            sendEnviarSondaje.Sondaje = sendSondaje;
+            sendEnviarSondaje.SondajeFoto = fotos;
+            sendEnviarSondaje.SondajeFotoParticion = particionesSondaje;
+
+            SynchronizationViewModel sync = new SynchronizationViewModel(null);
+            return await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje);
         }
 
         /// <summary>
@@ -543,12 +518,6 @@ namespace DrameVia.ViewModels.Sondajes
             if (Variables.OnLine)
                 return await processDataServer.GetAllSondajeFoto(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), "es-PE");
             return await _sqliteServiceSondajeFotoEnt.GetBySondaje(CurrentSondaje.iIdSondaje.Value);
-        }
-
-        async Task FillTiposRegistro()
-        {
-            Prefijos = await _sqliteServiceSistemaPrefijoEnt.GetAll() as List<SistemaPrefijoEnt>;
-            TiposRegistro = Prefijos.Where(x => x.iIdSistemaEntidad == 59).ToObservableCollection();
         }
 
         public ICommand SelectFotoCommand => _selectFotoCommand ?? (_selectFotoCommand = new Command(async () => await SelectFotoCommandExecute()));
