@@ -19,17 +19,10 @@ namespace DrameVia
         public static string ApiBaseUrl = NormalizarBase(Environment.GetEnvironmentVariable("DRAMEVIA_API_BASE"));
 
         /// <summary>
-        /// Address of the app's store page, where LoginViewModel reads the published version ("Versión actual").
-        /// The DRAMEVIA_STORE_URL environment variable (or this property) overrides the default, the store page
-        /// stand-in of the replacement server at ApiBaseUrl.
+        /// Address of the app's store page, where LoginViewModel reads the published version ("Versión actual"),
+        /// when the DRAMEVIA_STORE_URL environment variable (or this field) gives one; else LoginViewModel reads its own.
         /// </summary>
-        public static string StoreUrl
-        {
-            get { return string.IsNullOrWhiteSpace(storeUrl) ? ApiBaseUrl + "store/details" : storeUrl.Trim(); }
-            set { storeUrl = value; }
-        }
-
-        private static string storeUrl = Environment.GetEnvironmentVariable("DRAMEVIA_STORE_URL");
+        public static string StoreUrl = Environment.GetEnvironmentVariable("DRAMEVIA_STORE_URL");
 
         private static string NormalizarBase(string valor)
         {

@@ -266,7 +266,7 @@ namespace DrameVia.ViewModels
             base.OnAppearing(navigationContext);
             Version = DependencyService.Get<IAppVersion>().GetVersion();
             SwVisible = LblVisible;
-            String sUrl = AppSettings.StoreUrl;
+            String sUrl = AppSettings.StoreUrl ?? "https://play.google.com/store/apps/details?id=com.rallarix.pocketgemm&hl=es";
             String vFile = String.Empty;
             String inicio = "Versión actual";
             String fin = "<";

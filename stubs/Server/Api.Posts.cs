@@ -71,7 +71,8 @@ public static partial class Api
         Stamp(s, unit);
         var version = JsonValue.Create(J.D(s, "fVersion") ?? 0);
         // a posted collar list gives the hole the position of its highest coordinate type, as the app does offline
-        if (List(unit, "SondajesCollar").OrderByDescending(c => J.D(c, "iIdTipoCoordenada") ?? 0).FirstOrDefault() is { } collar)
+        var collar = List(unit, "SondajesCollar").OrderByDescending(c => J.D(c, "iIdTipoCoordenada") ?? 0).FirstOrDefault();
+        if (collar != null)
             foreach (var p in new[] { "fEste", "fNorte", "fCota" }) s[p] = collar[p]?.DeepClone();
         db.Upsert("Sondaje", s);
         db.Upsert("SondajeVersion", J.Clone(s));
@@ -81,6 +82,16 @@ public static partial class Api
                 if (VersionedTables.Contains(table)) db.Replace(table, List(unit, list), ("iIdSondaje", id), ("fVersion", version));
                 else db.Replace(table, List(unit, list), ("iIdSondaje", id));
             }
+        if (collar == null) return;
+        // and its azimuth and dip to the survey station at depth 0, made first when the hole has no survey
+        var surveys = db.All("SondajeSurvey").Where(r => J.Eq(r["iIdSondaje"], (string)id)).ToList();
+        var station = surveys.Count > 0 ? surveys.FirstOrDefault(r => J.D(r, "fProfundidad") == 0)
+            : With(J.Obj(), ("iIdSondajeSurvey", Guid.NewGuid().ToString()), ("iIdSondaje", id.DeepClone()), ("fProfundidad", 0.0), ("fVersion", 1.0),
+                ("bExportado", false), ("bActivo", true), ("vUsuarioCreacion", J.S(collar, "vUsuarioModificacion") ?? J.S(collar, "vUsuarioCreacion")), ("dFechaCreacion", Now));
+        if (station == null) return;
+        station["fAzimuth"] = collar["fAzimuth"]?.DeepClone();
+        station["fDip"] = collar["fDip"]?.DeepClone();
+        db.Upsert("SondajeSurvey", station);
     }
 
     static string SendCanal(JsonObject unit)
@@ -140,9 +151,11 @@ public static partial class Api
         if (unit["Muestras"] is JsonArray)
         {
             var posted = List(unit, "Muestras").Select(m => { var c = J.Clone(m); Id(c, "iIdMuestra"); c["iIdDespacho"] = sid; return c; }).ToList();
-            var ids = posted.Select(m => J.S(m, "iIdMuestra")!.ToLowerInvariant()).ToHashSet();
-            Release(m => !ids.Contains(J.S(m, "iIdMuestra")?.ToLowerInvariant() ?? ""));
             db.Upsert("Muestra", posted);
+            // A sample stays on the shipment while one of its bag ranges holds it: a range save posts only that range's
+            // samples, a range delete and the QAQC saves post the shipment's whole list.
+            var ranges = db.All("DespachoTramo").Where(t => J.Eq(t["iIdDespacho"], sid)).ToList();
+            Release(m => !(long.TryParse(J.S(m, "vMuestra"), out var n) && ranges.Any(t => n >= J.D(t, "iDesde") && n <= J.D(t, "iHasta"))));
         }
         if (unit["MuestrasControlEstandar"] is JsonArray || unit["MuestrasControlDuplicadas"] is JsonArray)
             db.Replace("MuestraControl", List(unit, "MuestrasControlEstandar").Concat(List(unit, "MuestrasControlDuplicadas")), ("iIdDespacho", id));

@@ -170,8 +170,16 @@ public static partial class Api
             var q = rq.Query;
             var site = Site(q);
             var withSample = SampleOwners(site, Q(q, "vMuestra"), "iIdCanal");
+            var projects = db.All("Proyecto"); var prospects = db.All("Prospecto");
             return Json(Rows("Canal", site).Where(r => ParentMatch(r, q, "vCanal", "vCanal") && (withSample == null || withSample.Contains(J.S(r, "iIdCanal")?.ToLowerInvariant())))
-                .OrderBy(r => J.Eq(r["vCanal"], Q(q, "vCanal")) ? 0 : 1)); // an exact code first: the collar screen's "exists" check
+                .OrderBy(r => J.Eq(r["vCanal"], Q(q, "vCanal")) ? 0 : 1) // an exact code first: the collar screen's "exists" check
+                .Select(r =>
+                {
+                    // the list's project and veta columns, as the hole and card searches name them
+                    r["vNameProject"] = J.Lookup(projects, "iIdProyecto", J.S(r, "iIdProyecto"), "vDescripcion");
+                    r["vNameProspecto"] = J.Lookup(prospects, "iIdProspecto", J.S(r, "iIdProspecto"), "vAbreviatura");
+                    return r;
+                }));
         });
         app.MapGet("/api/Tarjeta/SearchTarjeta", (HttpRequest rq) =>
         {

@@ -1,5 +1,5 @@
-// Stands in for the app's Play Store page: LoginViewModel.OnAppearing downloads AppSettings.StoreUrl (by default
-// store/details on this server) and reads the published version 66 characters after "Versión actual", up to "<".
+// Stands in for the app's Play Store page: LoginViewModel.OnAppearing downloads AppSettings.StoreUrl (DRAMEVIA_STORE_URL,
+// set to store/details on this server) and reads the published version 66 characters after "Versión actual", up to "<".
 // The version is DRAMEVIA_STORE_VERSION, read on each request; unset, it is "1.0.0", what the console head's
 // IAppVersion reports (the DrameVia assembly sets no version), so the app asks for no update.
 using System.Net;

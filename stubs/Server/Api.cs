@@ -78,7 +78,7 @@ public static partial class Api
         MapStore(app);
     }
 
-    // Display fields the back end joins into the log intervals (the app's offline lists look them up the same way):
+    // Display fields the back end joins into the log intervals and the channel and card lists (the app's offline lists look them up the same way):
     // table -> (id property, catalogue, name field, name property; the first catalogue of a table also gives colorHexa).
     static readonly Dictionary<string, (string id, string catalogue, string field, string name)[]> Joined = new()
     {
@@ -88,6 +88,12 @@ public static partial class Api
         ["LogueoMineralogia"] = [("iIdZonaMineralizada", "ZonaMineralizada", "vAbreviatura", "nameZonaMinAbreviatura"),
             ("iIdZonaMineralizada", "ZonaMineralizada", "vDescripcion", "nameZonaMinDescripcion"), ("iIdMineral1", "Mineral", "vDescripcion", "nameMineral1")],
         ["LogueoEstructura"] = [("iIdEstructura", "Estructura", "vDescripcion", "nameEstructura")],
+        ["CanalAlteracion"] = [("iIdMuestra", "Muestra", "vMuestra", "MuestraName")],
+        ["CanalMineralogia"] = [("iIdMuestra", "Muestra", "vMuestra", "MuestraName")],
+        ["CanalEstructura"] = [("iIdMuestra", "Muestra", "vMuestra", "MuestraName")],
+        ["CanalLitologiaBrecha"] = [("iIdMuestra", "Muestra", "vMuestra", "MuestraName"), ("iIdComponente", "SistemaPrefijo", "vDescripcion", "Componente")],
+        ["TarjetaLitologiaBrecha"] = [("iIdComponente", "SistemaPrefijo", "vDescripcion", "MuestraName"),
+            ("iIdComposicionBrecha", "ComposicionBrecha", "vDescripcion", "ComposicionBX"), ("iIdTexturaBrecha", "TexturaBrecha", "vDescripcion", "TexturaBX")],
     };
 
     static IEnumerable<JsonObject> Names(string table, IEnumerable<JsonObject> rows)

@@ -35,6 +35,7 @@ namespace DrameVia.Tests
                 // address points at it before UrlServices is first used.
                 Server = ServerHost.StartAsync(0, Path.Combine(DataFolder, "server.db")).GetAwaiter().GetResult();
                 AppSettings.ApiBaseUrl = Server.BaseAddress.ToString();
+                AppSettings.StoreUrl = Server.BaseAddress + "store/details"; // the server's store page, as DRAMEVIA_STORE_URL gives it to the head
                 started = true;
             }
         }

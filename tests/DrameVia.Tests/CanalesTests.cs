@@ -93,7 +93,7 @@ namespace DrameVia.Tests
                 Do("tap DateLabelInit", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
                 Assert.Contains(Idiomas.MsgValidacionFechaHasta, session.LastScreen.Text + output);
                 Do("Ok", choice + " = " + Idiomas.TitCanal);
-                Assert.Contains(code, Do(At(Idiomas.TitCanal) + " = " + code.Substring(3)));
+                Assert.Contains(code + " | Proyecto Norte Uno | VNA |", Do(At(Idiomas.TitCanal) + " = " + code.Substring(3)));
                 Do(choice + " = " + Idiomas.TitMuestra);
                 var found = Do(At(Idiomas.TitMuestra) + " = " + number);
                 Assert.Contains(code, found);
@@ -177,14 +177,15 @@ namespace DrameVia.Tests
         {
             Open(online: true);
             var code = ChannelWith("Assay");
-            NewSample(NewNumber(), "1.5");
+            var number = NewNumber();
+            NewSample(number, "1.5");
             Do("Ok");
             Do(At(Idiomas.TitOpciones) + " = " + Idiomas.TitAlteracion, "tap Agregar", "wait 1",
                 "select ddlAlteracion1 Sericítica", "select ddlIntensidad1 Débil", "select ddlEstilo1 Pervasiva", "select ddlMineral1 Pirita");
             Assert.Contains(string.Format(Idiomas.MsgTramoSinMuestra, 5, 6), Interval("5", "6"));
             Do("Ok");
             Assert.Contains(Idiomas.TitAlteracion, Interval("0", "1.5"));
-            Do("Ok");
+            Assert.Contains(number + " | 0 | 1.5", Do("Ok"));
             var alteraciones = ConsolePlatform.Run(() => new ProcessAllDataServer().GetAllCanalAlteracion(Variables.CurrentSede, Server(code).iIdCanal.ToString(), "es-PE"));
             Assert.Equal(1.5, Assert.Single(alteraciones).fHasta);
         }
@@ -231,14 +232,15 @@ namespace DrameVia.Tests
             var code = ChannelWith("Assay");
             NewSample(NewNumber(), "1.5");
             Do("Ok");
-            NewSample(NewNumber(), "3", "Brecha hidrotermal", "Matriz soportada", "SIL - Silícea");
+            var number = NewNumber();
+            NewSample(number, "3", "Brecha hidrotermal", "Matriz soportada", "SIL - Silícea");
             Do("Ok");
             Do(At(Idiomas.TitOpciones) + " = " + Idiomas.TitBrecha, "tap Agregar", "wait 1", "select ddlComponente Matriz", "select ddlTexturaBrecha Clasto soportada",
                 "select ddlMineral Pirita", "select ddlAlteracion Sericítica", "select ddlIntensidad Débil");
             Assert.Contains(string.Format(Idiomas.MsgTramoSinMuestraTipoBrecha, 0, 1.5), Interval("0", "1.5"));
             Do("Ok");
             Assert.Contains(Idiomas.TitBrecha, Interval("1.5", "3"));
-            Do("Ok");
+            Assert.Contains(number + " | 1.5 | 3 | Matriz", Do("Ok"));
             var brechas = ConsolePlatform.Run(() => new ProcessAllDataServer().GetAllCanalLitologiaBrecha(Variables.CurrentSede, Server(code).iIdCanal.ToString(), "es-PE"));
             Assert.Equal(1.5, Assert.Single(brechas).fDesde);
         }

@@ -174,6 +174,20 @@ namespace DrameVia.Tests
         }
 
         [Fact]
+        public void ASecondBagRangeKeepsTheFirstRangesSamplesOnline()
+        {
+            SignIn(online: true);
+            FillShipment();
+            SaveShipment();
+            Option("Tramos");
+            int b = NewBase();
+            AddRange(b, b + 1, 1);
+            Assert.Contains(string.Format(Idiomas.MsgGuardarRegistroTipoOk, Idiomas.TitDespacho, Idiomas.TitTramo), AddRange(b + 5, b + 6, 2));
+            var despachos = new[] { b, b + 1, b + 5, b + 6 }.Select(n => ConsolePlatform.Run(() => new ProcessAllDataServer().GetAllMuestra(Variables.CurrentSede, n.ToString())).Single().iIdDespacho);
+            Assert.NotNull(Assert.Single(despachos.Distinct()));
+        }
+
+        [Fact]
         public void AStandardOutsideTheBagRangesIsRefused()
         {
             SignIn(online: false);

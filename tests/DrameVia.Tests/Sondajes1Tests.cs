@@ -142,10 +142,12 @@ namespace DrameVia.Tests
             Assert.Single(ConsolePlatform.Run(() => new SqliteServiceSondajeEnt().GetAll()), s => s.vSondaje == code);
         }
 
-        [Fact]
-        public void CollarChecksTheAzimuthAndGivesTheHoleItsPosition()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CollarChecksTheAzimuthAndGivesTheHoleItsPosition(bool online)
         {
-            OpenSearch(online: false);
+            OpenSearch(online);
             var code = NewCode();
             CreateHole(code);
             Option("Collar");
@@ -156,10 +158,11 @@ namespace DrameVia.Tests
             Do("Ok", After("Azimuth") + " = 45");
             Assert.Contains(string.Format(Idiomas.MsgGuardarSondajeRegistroOk, Idiomas.TitCollar), Do("tap Guardar"));
             Do("Ok");
-            var hole = LocalHole(code);
+            var hole = online ? ServerHole(code) : LocalHole(code);
             Assert.Equal(812000.5, hole.fEste);
             Assert.Equal(3400, hole.fCota);
-            var survey = ConsolePlatform.Run(() => new SqliteServiceSondajeSurveyEnt().GetBySondaje(hole.iIdSondaje.Value));
+            var survey = online ? ConsolePlatform.Run(() => new ProcessAllDataServer().GetAllSondajeSurvey(Variables.CurrentSede, hole.iIdSondaje.ToString()))
+                : ConsolePlatform.Run(() => new SqliteServiceSondajeSurveyEnt().GetBySondaje(hole.iIdSondaje.Value));
             Assert.Contains(survey, s => s.fProfundidad == 0 && s.fAzimuth == 45);
         }
 

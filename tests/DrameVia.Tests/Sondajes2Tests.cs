@@ -205,11 +205,11 @@ namespace DrameVia.Tests
             Assert.Contains(string.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitRecuperacion),
                 D(e + " = 0", (e + 1) + " = 3", (e + 2) + " = abc", (e + 4) + " = 2", "tap Guardar"));
             D("Ok");
-            Assert.Contains(string.Format(Idiomas.MsgGuardarSondajeRegistroOk, Idiomas.TitRQD), D((e + 2) + " = 2.5", "tap Guardar"));
+            Assert.Contains(string.Format(Idiomas.MsgGuardarSondajeRegistroOk, Idiomas.TitRQD), D((e + 2) + " = 2.5", "select ddlResistencia Clase 2", "tap Guardar"));
             Assert.Contains("0 | 3", D("Ok"));
             var rows = Stored(online, s => s.GetAllSondajeRQD(Variables.CurrentSede, hole.iIdSondaje.ToString()),
                 () => new SqliteServiceSondajeRqdEnt().GetBySondaje(hole.iIdSondaje.Value));
-            Assert.Single(rows, r => r.fDesde == 0 && r.fHasta == 3);
+            Assert.Single(rows, r => r.fDesde == 0 && r.fHasta == 3 && r.iValorRqdResistencia == 12);
         }
 
         [Theory]

@@ -88,9 +88,8 @@ namespace DrameVia.Tests
                 Assert.IsType<DrameVia.Views.ListSearchTarjetasPage>(session.CurrentPage);
                 Assert.Contains(wanted, session.LastScreen.Text); // today's cards, the date search shown first
                 var choice = session.LastScreen.Targets.First(t => t.Kind == "choice").Number;
-                // offline the number is looked up in the project last chosen in the project search
-                Do(choice + " = " + Idiomas.TitProyecto);
-                Do(At(Idiomas.TitMina_Proyecto) + " = Proyecto Norte Uno", "wait 1", choice + " = " + Idiomas.TitMuestra);
+                // offline the number is looked up in the project the search selects, the site's main one (origin 63)
+                Do(choice + " = " + Idiomas.TitMuestra);
                 var found = Do(At(Idiomas.TitMuestra) + " = " + wanted);
                 Assert.Contains(wanted + " | Proyecto Norte Uno", found);
                 Assert.DoesNotContain(other, found);
@@ -247,12 +246,16 @@ namespace DrameVia.Tests
                 Assert.Contains(Saved(Idiomas.TitBrecha), Do("tap Guardar"));
                 Do("Ok", "tap Agregar", "select ddlComponente Matriz");
                 Assert.Contains(string.Format(Idiomas.ValNoDuplicarComponenteBrecha, "Matriz"), Do("tap Guardar"));
-                Do("Ok");
+                Do("Ok", "select ddlComponente Clastos", "select ddlTexturaBrecha Clastos angulosos", "select ddlMineral 0", "select ddlAlteracion 0", "select ddlIntensidad 0");
+                Assert.Contains(Saved(Idiomas.TitBrecha), Do("tap Guardar"));
+                var list = Do("Ok");
+                Assert.Matches(@"Matriz \| [^|\n]* \| Clasto soportada", list);
+                Assert.Matches(@"Clastos \| [^|\n]* \| Clastos angulosos", list);
                 var id = Card(online, number).iIdMuestra;
                 var rows = online
                     ? ConsolePlatform.Run(() => new ProcessAllDataServer().GetAllTarjetaLitologiaBrecha(Variables.CurrentSede, id, "es-PE"))
                     : ConsolePlatform.Run(() => new SqliteServiceTarjetaLitologiaBrechaEnt().GetByTarjeta(id.Value));
-                Assert.Equal(3030L, Assert.Single(rows).iIdComponente);
+                Assert.Equal(new long?[] { 3030, 3031 }, rows.Select(r => r.iIdComponente).OrderBy(c => c));
             }
         }
     }
