@@ -618,7 +618,6 @@ namespace DrameVia.ViewModels
                         total_muestras += item.iCantidad;
                     }
 
-                    // TitMuestras reads this value when it is queried.
                     VTotalMuestras = total_muestras.ToString();
                     foreach (var item in lstGraficoMuestraSondaje)
                     {
@@ -669,6 +668,7 @@ namespace DrameVia.ViewModels
                 iIdSondaje = idSondaje,
                 iIdSede = Variables.CurrentSede.iIdSede,
                 iIdProyecto = Variables.CurrentProyecto.iIdProyecto,
+                iIdProspecto = CurrentSondaje != null ? CurrentSondaje.iIdProspecto : null,
                 vSondaje = Sondaje,
 
                 iIdDatum = datum.iIdDatum,
@@ -679,6 +679,9 @@ namespace DrameVia.ViewModels
 
                 fProfundidadPlaneada = Double.Parse(Extensions.ParseCultureString(ProfundidadPlaneada)),
                 fProfundidad = !string.IsNullOrEmpty(profundidadFinal) ? Double.Parse(Extensions.ParseCultureString(profundidadFinal)) : (double?)null,
+                fEste = CurrentSondaje != null ? CurrentSondaje.fEste : null,
+                fNorte = CurrentSondaje != null ? CurrentSondaje.fNorte : null,
+                fCota = CurrentSondaje != null ? CurrentSondaje.fCota : null,
 
                 dFechaInicio = StartTime,
                 dFechaFin = EndTime,
@@ -798,6 +801,9 @@ namespace DrameVia.ViewModels
                                         await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgSondajeBloqueado, CurrentSondaje.vSondaje), Idiomas.MsgOk);
                                         return false;
                                     }
+                                    CurrentSondaje.fEste = sondajes.FirstOrDefault().fEste;
+                                    CurrentSondaje.fNorte = sondajes.FirstOrDefault().fNorte;
+                                    CurrentSondaje.fCota = sondajes.FirstOrDefault().fCota;
                                 }
                             }
 
@@ -824,6 +830,7 @@ namespace DrameVia.ViewModels
                             // to edit mode even if the send fails. The next save then goes out as
                             // an update.
                             CurrentSondaje = sondaje;
+                            VSondaje = CurrentSondaje.vSondaje;
 
                             Boolean result = await synchronizationViewModel.ServiceSendDataSondajeVersion(send);
 
@@ -1292,7 +1299,7 @@ namespace DrameVia.ViewModels
         public string VTotalMuestras
         {
             get { return vTotalMuestras; }
-            set { SetProperty(ref vTotalMuestras, value); }
+            set { SetProperty(ref vTotalMuestras, value); OnPropertyChanged(nameof(TitMuestras)); }
         }
 
         public bool IsVisibleByGrafico

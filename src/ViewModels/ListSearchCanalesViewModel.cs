@@ -578,7 +578,7 @@ namespace DrameVia.ViewModels
         public string Cant
         {
             get => cant;
-            set => SetProperty(ref cant, value);
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
 
         public string TextSearchCanal
@@ -600,9 +600,6 @@ namespace DrameVia.ViewModels
         public string TitCanal => Idiomas.TitCanal + ": ";
         public string TitDesde => Idiomas.TitDesde + ": ";
         public string TitHasta => Idiomas.TitHasta + ": ";
-        /// <summary>
-        /// Built from Cant when read; setting Cant does not notify a change of this property.
-        /// </summary>
         public string TitRegistrosEncontrados => Idiomas.TitRegistrosEncontrados + ": " + Cant;
         public string TitListadoCanales => Idiomas.TitListadoCanales + ": ";
         public string TitNroCanal => Idiomas.TitNroCanal;

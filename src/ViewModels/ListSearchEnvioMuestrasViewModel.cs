@@ -40,7 +40,7 @@ namespace DrameVia.ViewModels
 		public string Cant
 		{
 			get { return cant; }
-			set { SetProperty(ref cant, value); }
+			set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
 		}
 
 		private const int TakeItemsCount = 10;
@@ -382,6 +382,7 @@ namespace DrameVia.ViewModels
                 // default date; offline it reads every local shipment in range.
                 if (Variables.OnLine)
 				{
+					IsBusy = false;
 					await SearchCommandExecute();
 				}
 				else
@@ -401,6 +402,7 @@ namespace DrameVia.ViewModels
 
 		async Task GetAllDespachosFromSqlite()
 		{
+			skipItems = 0;
 			Items.Clear();
 			// Only shipments of projects listed in Variables.ProyectosID are shown.
 			// iIdProyecto.Value throws for a local row with no project.
@@ -429,6 +431,21 @@ namespace DrameVia.ViewModels
                 Items.Add(item);
 
 			}
+			ItemsServ = new LoadOnDemandCollection<DespachoEnt>((cancelationToken) =>
+			{
+				if (SkipItemsStep > 0)
+				{
+					Task.Delay(100, cancelationToken).Wait();
+				}
+				var items = this.GetItems(skipItems, SkipItemsStep);
+				skipItems += SkipItemsStep;
+				return items;
+			});
+			foreach (var item in this.GetItems(skipItems, SkipItemsStep))
+			{
+				ItemsServ.Add(item);
+			}
+			skipItems += SkipItemsStep;
 
 			Cant = Items.Count.ToString();
 

@@ -719,7 +719,7 @@ namespace DrameVia.ViewModels
         public string Cant
         {
             get => cant;
-            set => SetProperty(ref cant, value);
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
 
         public string TextSearchSondaje

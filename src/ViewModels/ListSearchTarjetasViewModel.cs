@@ -85,7 +85,7 @@ namespace DrameVia.ViewModels
         public string Cant
         {
             get => cant;
-            set => SetProperty(ref cant, value);
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
 
         string textSearchCanal = string.Empty;
@@ -623,10 +623,6 @@ namespace DrameVia.ViewModels
         public string TitMina_Proyecto => string.Format("{0}: ", Idiomas.TitMina_Proyecto);
         public string TitDesde => string.Format("{0}: ", Idiomas.TitDesde);
         public string TitHasta => string.Format("{0}: ", Idiomas.TitHasta);
-        /// <summary>
-        /// Cant is read when the binding asks for it; no change notification for this property is
-        /// raised when Cant changes.
-        /// </summary>
         public string TitRegistrosEncontrados => string.Format("{0}: {1}", Idiomas.TitRegistrosEncontrados, Cant);
         public string TitListadoTarjetas => string.Format("{0}: ", Idiomas.TitListadoTarjetas);
         public string TitNroTarjeta => Idiomas.TitNroTarjeta;

@@ -98,6 +98,7 @@ namespace DrameVia.Tests
                 var found = Do(At(Idiomas.TitMuestra) + " = " + number);
                 Assert.Contains(code, found);
                 Assert.Contains("1 rows", found);
+                Assert.Contains(Idiomas.TitRegistrosEncontrados + ": 1", found);
             }
         }
 

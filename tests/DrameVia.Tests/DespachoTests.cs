@@ -77,6 +77,19 @@ namespace DrameVia.Tests
 
         string Option(string option) => Do($"{N("picker")} = {option}");
 
+        /// <summary>Goes to the search, opens the shipment from its row and deletes it; returns the search page shown after.</summary>
+        string DeleteFromSearch(string code)
+        {
+            if (Do("tap Inicio").Contains(Idiomas.MsgGuardarAntesDeCerrar))
+                Do("No");
+            if (!(session.CurrentPage is DrameVia.Views.ListSearchEnvioMuestrasPage))
+                Do("tap btnEnvioMuestra");
+            Do($"{N("choice")} = 0");
+            Set("Despacho:", code);
+            Assert.Contains(Idiomas.MsgConfirmarEliminarEnvio, Do("select gridDatos 0", "tap Eliminar"));
+            return Do("Si");
+        }
+
         [Fact]
         public void ShipmentsAreFoundByNumber()
         {
@@ -90,6 +103,7 @@ namespace DrameVia.Tests
             Do($"{N("choice")} = 0");
             var found = Set("Despacho:", code.Substring(0, 10));
             Assert.Contains(code + " | Laboratorio Andino | Proyecto Norte Uno | geologo1", found);
+            Assert.Contains(Idiomas.TitRegistrosEncontrados + ": 1", found);
             Do("select gridDatos 0");
             Assert.IsType<DrameVia.Views.EnvioMuestrasDespachoPage>(session.CurrentPage);
         }
@@ -123,9 +137,14 @@ namespace DrameVia.Tests
             var stored = ConsolePlatform.Run(() => new ProcessAllDataServer().GetDespachoSearch(Variables.CurrentSede, code, null, null, null, null, "es-PE"));
             Assert.Equal("Transportes Editado", Assert.Single(stored).vTransportista);
 
-            Assert.Contains(Idiomas.MsgConfirmarEliminarEnvio, Do("tap Eliminar"));
-            Do("Si");
+            // Deleted from its row of the search, it is gone from the list on going back, online and offline.
+            Assert.DoesNotContain(code, DeleteFromSearch(code));
             Assert.Empty(ConsolePlatform.Run(() => new ProcessAllDataServer().GetDespachoSearch(Variables.CurrentSede, code, null, null, null, null, "es-PE")));
+            Restart();
+            SignIn(online: false);
+            code = FillShipment();
+            SaveShipment();
+            Assert.DoesNotContain(code, DeleteFromSearch(code));
         }
 
         [Fact]

@@ -42,6 +42,9 @@ namespace DrameVia.Tests
 
         int Number(string kind) => session.LastScreen.Targets.First(t => t.Kind == kind).Number;
 
+        /// <summary>Checks the screen's "Registros encontrados" against the exported rows (less the heading).</summary>
+        void AssertCount(List<string[]> rows) => Assert.Contains(Idiomas.TitRegistrosEncontrados + ": " + (rows.Count - 1), session.Screen);
+
         /// <summary>Taps Exportar, answers the success alert and reads the newest file of that name back: rows of cell texts.</summary>
         List<string[]> Export(string prefix)
         {
@@ -65,6 +68,7 @@ namespace DrameVia.Tests
             Choose("ddlUsuario", "geologo1");
             Assert.Contains("Entrada | geologo1", Do("tap Buscar"));
             var rows = Export("RptSesionesUsuario");
+            AssertCount(rows);
             Assert.Equal(Idiomas.TitTipoSesion, rows[0][0]);
             Assert.Contains(rows, r => r[0] == "Entrada" && r[5] == DateTime.Today.ToString(Idiomas.FormatoFecha));
             Assert.All(rows.Skip(1), r => Assert.Equal("geologo1", r[1]));
@@ -77,6 +81,7 @@ namespace DrameVia.Tests
             Choose("ddlSede", "Sede Sur");
             Assert.Contains("geologo1 | Ana | Quispe", Do("tap Buscar"));
             var rows = Export("RptListadoUsuarios");
+            AssertCount(rows);
             Assert.Equal(Idiomas.TitSede, rows[0][4]);
             Assert.Contains(rows, r => r[0] == "geologo1");
             Assert.DoesNotContain(rows, r => r[0] == "consulta1");
@@ -98,6 +103,7 @@ namespace DrameVia.Tests
             Do(Number("entry") + " = " + hole);
             Assert.Contains(hole + " | Overlap | LogueoLitologia", Do("tap Buscar"));
             var rows = Export("RptOverlaps");
+            AssertCount(rows);
             var row = Assert.Single(rows, r => r[0] == hole);
             Assert.Equal(new[] { "8", "15" }, new[] { row[4], row[5] });
             Assert.Contains("10", row[6]);
@@ -109,6 +115,7 @@ namespace DrameVia.Tests
             Open("Estado de servidores");
             Do("tap Buscar");
             var rows = Export("RptEstadoServidores");
+            AssertCount(rows);
             Assert.Equal(new[] { Idiomas.TitSede, Idiomas.TitServidor, Idiomas.TitBaseDatos, Idiomas.TitEstado }, rows[0]);
             foreach (var sede in new[] { "NOR", "SUR" })
             {
@@ -143,10 +150,12 @@ namespace DrameVia.Tests
             Open("Espacio en disco");
             Do("tap Buscar");
             var disk = Export("RptMonitoreoEspacioEnDisco");
+            AssertCount(disk);
             Assert.Contains(disk, r => r.Contains(AppHost.Server.DbPath));
 
             Do("7 = Tamaño de tablas", "tap Buscar");
             var tables = Export("RptTamanioTablas");
+            AssertCount(tables);
             var users = new DrameVia.Server.Store(AppHost.Server.DbPath, null).All("SistemaUsuario").Count;
             Assert.Contains(tables, r => r[0] == "SistemaUsuario" && r[1] == users.ToString());
         }

@@ -88,7 +88,9 @@ namespace DrameVia.Tests
             Assert.Contains(code, Do("tap btnSondaje"));
 
             Do(Num("choice") + " = " + Idiomas.TitSondaje);
-            Assert.Contains(code, Do(After(Idiomas.TitSondaje + ":") + " = " + code.Substring(4)));
+            var found = Do(After(Idiomas.TitSondaje + ":") + " = " + code.Substring(4));
+            Assert.Contains(code, found);
+            Assert.Contains(Idiomas.TitRegistrosEncontrados + ": 1", found);
 
             // Picking the project starts a search the setter does not await (so the console does
             // not wait for it): wait until the page is no longer busy.
@@ -111,7 +113,14 @@ namespace DrameVia.Tests
             Do("Ok", "tap Inicio", "tap btnSondaje");
 
             Assert.Contains(Idiomas.MsgSondajeIDGuardarOk, CreateHole(code, "150"));
+            Assert.Matches("N° de sondaje: *\n" + code, session.Screen);
             Assert.Equal(150, ServerHole(code).fProfundidadPlaneada);
+            // A header edit keeps the position a collar gave the hole.
+            Ground(code, online: true);
+            Do(After("Comentario") + " = editado", "tap Guardar", "Ok");
+            var edited = ServerHole(code);
+            Assert.Equal(new double?[] { 1, 1, 1 }, new[] { edited.fEste, edited.fNorte, edited.fCota });
+            Assert.Equal("editado", edited.vObservacion);
             Do("tap Inicio", "tap btnSondaje");
             Assert.Contains(Idiomas.MsgSondajeYaExiste, CreateHole(code));
 
@@ -122,6 +131,7 @@ namespace DrameVia.Tests
             Assert.Contains("entryBardCode: \"" + code + "\"", edit);
             Assert.Matches("entry: \"150\"", edit);
             Assert.Contains(code + "(" + Idiomas.TitPlan + ")", edit);
+            Assert.Contains(Idiomas.TitMuestras + ": 0", edit);
             Do(After("Prof. planeada") + " = 180", "tap Guardar", "Ok");
             Assert.Equal(180, ServerHole(code).fProfundidadPlaneada);
 
@@ -161,6 +171,13 @@ namespace DrameVia.Tests
             Assert.Equal(3400, hole.fCota);
             var survey = ConsolePlatform.Run(() => new SqliteServiceSondajeSurveyEnt().GetBySondaje(hole.iIdSondaje.Value));
             Assert.Contains(survey, s => s.fProfundidad == 0 && s.fAzimuth == 45);
+
+            // A header edit keeps that position.
+            Option("Identificación");
+            Do(After("Comentario") + " = editado", "tap Guardar", "Ok");
+            hole = LocalHole(code);
+            Assert.Equal(new double?[] { 812000.5, 3400 }, new[] { hole.fEste, hole.fCota });
+            Assert.Equal("editado", hole.vObservacion);
         }
 
         [Fact]

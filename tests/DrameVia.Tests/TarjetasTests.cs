@@ -94,6 +94,7 @@ namespace DrameVia.Tests
                 var found = Do(At(Idiomas.TitMuestra) + " = " + wanted);
                 Assert.Contains(wanted + " | Proyecto Norte Uno", found);
                 Assert.DoesNotContain(other, found);
+                Assert.Contains(Idiomas.TitRegistrosEncontrados + ": 1", found);
             }
         }
 

@@ -194,7 +194,7 @@ namespace DrameVia.ViewModels.Administracion
         public string Cant
         {
             get { return this.cant; }
-            set { SetProperty(ref this.cant, value); }
+            set { SetProperty(ref this.cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
 
         public string TitOpciones

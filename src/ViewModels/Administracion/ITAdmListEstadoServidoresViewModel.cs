@@ -118,6 +118,7 @@ namespace DrameVia.ViewModels.Administracion
             set
             {
                 SetProperty(ref cant, value);
+                OnPropertyChanged(nameof(TitRegistrosEncontrados));
             }
         }
         #endregion

@@ -137,7 +137,7 @@ namespace DrameVia.ViewModels.Administracion
         public string Cant
         {
             get => cant;
-            set => SetProperty(ref cant, value);
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
         #endregion
 
@@ -641,8 +641,7 @@ namespace DrameVia.ViewModels.Administracion
         {
             get
             {
-                // This reads Cant as it is at the moment the getter runs. Before the first search,
-                // Cant is null and the number part is blank.
+                // Before the first search, Cant is null and the number part is blank.
                 return String.Format("{0}: {1}", Idiomas.TitRegistrosEncontrados, Cant);
             }
         }

@@ -110,7 +110,7 @@ namespace DrameVia.ViewModels.Administracion
         public string Cant
         {
             get => cant;
-            set => SetProperty(ref cant, value);
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
 
         public string TextProyecto
@@ -133,10 +133,6 @@ namespace DrameVia.ViewModels.Administracion
 
         public string TitHoleId => $"{Idiomas.TitHoleId}";
 
-        /// <summary>
-        /// This text is computed from Cant when read. It has no change notification of its own, so
-        /// setting Cant does not by itself refresh a binding to it.
-        /// </summary>
         public string TitRegistrosEncontrados => $"{Idiomas.TitRegistrosEncontrados}: {Cant}";
 
         public string TitResultadoDeBusqueda => $"{Idiomas.TitResultadoDeBusqueda}: ";

@@ -689,7 +689,7 @@ namespace DrameVia.ViewModels.Administracion
         public string Cant
         {
             get { return cant; }
-            set { SetProperty(ref cant, value); }
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
         #endregion
 
@@ -700,10 +700,6 @@ namespace DrameVia.ViewModels.Administracion
         public string MsgInitPickerAll { get { return Idiomas.MsgInitPickerAll; } }
         public string TitTipoSesion { get { return Idiomas.TitTipoSesion; } }
         public string TitUsuario { get { return Idiomas.TitUsuario; } }
-        /// <summary>
-        /// This text is built from Cant when it is read, so it shows the latest count only when the
-        /// view reads it again.
-        /// </summary>
         public string TitRegistrosEncontrados { get { return $"{Idiomas.TitRegistrosEncontrados}: {Cant}"; } }
         public string TitResultadoDeBusqueda { get { return $"{Idiomas.TitResultadoDeBusqueda}: "; } }
         public string TitTerminal { get { return Idiomas.TitTerminal; } }

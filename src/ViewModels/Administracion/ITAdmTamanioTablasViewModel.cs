@@ -253,16 +253,12 @@ namespace DrameVia.ViewModels.Administracion
         public string Cant
         {
             get => cant;
-            set => SetProperty(ref cant, value);
+            set { SetProperty(ref cant, value); OnPropertyChanged(nameof(TitRegistrosEncontrados)); }
         }
 
         public string TitOpciones
         { get => string.Format("{0}: ", Idiomas.TitOpciones); }
 
-        /// <summary>
-        /// Reads cant at the moment it is called, and no change notification for this title is
-        /// raised when Cant changes.
-        /// </summary>
         public string TitRegistrosEncontrados
         { get => string.Format("{0}: {1}", Idiomas.TitRegistrosEncontrados, cant); }
 
