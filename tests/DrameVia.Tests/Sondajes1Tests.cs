@@ -115,12 +115,6 @@ namespace DrameVia.Tests
             Assert.Contains(Idiomas.MsgSondajeIDGuardarOk, CreateHole(code, "150"));
             Assert.Matches("N° de sondaje: *\n" + code, session.Screen);
             Assert.Equal(150, ServerHole(code).fProfundidadPlaneada);
-            // A header edit keeps the position a collar gave the hole.
-            Ground(code, online: true);
-            Do(After("Comentario") + " = editado", "tap Guardar", "Ok");
-            var edited = ServerHole(code);
-            Assert.Equal(new double?[] { 1, 1, 1 }, new[] { edited.fEste, edited.fNorte, edited.fCota });
-            Assert.Equal("editado", edited.vObservacion);
             Do("tap Inicio", "tap btnSondaje");
             Assert.Contains(Idiomas.MsgSondajeYaExiste, CreateHole(code));
 
@@ -178,7 +172,7 @@ namespace DrameVia.Tests
             // A header edit keeps that position.
             Option("Identificación");
             Do(After("Comentario") + " = editado", "tap Guardar", "Ok");
-            hole = LocalHole(code);
+            hole = online ? ServerHole(code) : LocalHole(code);
             Assert.Equal(new double?[] { 812000.5, 3400 }, new[] { hole.fEste, hole.fCota });
             Assert.Equal("editado", hole.vObservacion);
         }
