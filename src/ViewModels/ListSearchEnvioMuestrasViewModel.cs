@@ -431,21 +431,7 @@ namespace DrameVia.ViewModels
                 Items.Add(item);
 
 			}
-			ItemsServ = new LoadOnDemandCollection<DespachoEnt>((cancelationToken) =>
-			{
-				if (SkipItemsStep > 0)
-				{
-					Task.Delay(100, cancelationToken).Wait();
-				}
-				var items = this.GetItems(skipItems, SkipItemsStep);
-				skipItems += SkipItemsStep;
-				return items;
-			});
-			foreach (var item in this.GetItems(skipItems, SkipItemsStep))
-			{
-				ItemsServ.Add(item);
-			}
-			skipItems += SkipItemsStep;
+			FillItemsServ();
 
 			Cant = Items.Count.ToString();
 
@@ -583,32 +569,9 @@ namespace DrameVia.ViewModels
 						Items = aa1.ToObservableCollection();
 					}
 
-					// The paging cursor is shared with the initial fill below. Each callback
-					// returns the next SkipItemsStep items of Items and advances skipItems.
 					// Because skipItems is reset to 0 at the start of every search, a new search
 					// restarts paging.
-					ItemsServ = new LoadOnDemandCollection<DespachoEnt>((cancelationToken) =>
-						{
-							if (SkipItemsStep > 0)
-							{
-								// Runs on the load-on-demand callback, so the 100 ms wait blocks
-								// that caller, not the UI thread. The token cancels the wait and
-								// surfaces as an exception from Wait().
-								Task.Delay(100, cancelationToken).Wait();
-							}
-							var items = this.GetItems(skipItems, SkipItemsStep);
-							skipItems += SkipItemsStep;
-							return items;
-						});
-
-					// The first page is filled eagerly, so skipItems must advance after it.
-					// Otherwise the first load-on-demand request would repeat these items.
-					foreach (var item in this.GetItems(skipItems, SkipItemsStep))
-					{
-						ItemsServ.Add(item);
-					}
-
-					skipItems += SkipItemsStep;
+					FillItemsServ();
 				}
 				else
 				{
@@ -705,22 +668,7 @@ namespace DrameVia.ViewModels
 							}
 						}
 					}
-					ItemsServ = new LoadOnDemandCollection<DespachoEnt>((cancelationToken) =>
-					{
-						if (SkipItemsStep > 0)
-						{
-							Task.Delay(100, cancelationToken).Wait();
-						}
-						var items = this.GetItems(skipItems, SkipItemsStep);
-						skipItems += SkipItemsStep;
-						return items;
-					});
-					foreach (var item in this.GetItems(skipItems, SkipItemsStep))
-					{
-						ItemsServ.Add(item);
-					}
-
-					skipItems += SkipItemsStep;
+					FillItemsServ();
 				}
 			}
 			catch (Exception exception)
@@ -737,6 +685,37 @@ namespace DrameVia.ViewModels
 				Cant = ll.ToString();
 			}
 
+		}
+
+		/// <summary>
+		/// Rebuilds what the grid shows from Items. The paging cursor is shared with the initial
+		/// fill below. Each callback returns the next SkipItemsStep items of Items and advances
+		/// skipItems.
+		/// </summary>
+		void FillItemsServ()
+		{
+			ItemsServ = new LoadOnDemandCollection<DespachoEnt>((cancelationToken) =>
+				{
+					if (SkipItemsStep > 0)
+					{
+						// Runs on the load-on-demand callback, so the 100 ms wait blocks
+						// that caller, not the UI thread. The token cancels the wait and
+						// surfaces as an exception from Wait().
+						Task.Delay(100, cancelationToken).Wait();
+					}
+					var items = this.GetItems(skipItems, SkipItemsStep);
+					skipItems += SkipItemsStep;
+					return items;
+				});
+
+			// The first page is filled eagerly, so skipItems must advance after it.
+			// Otherwise the first load-on-demand request would repeat these items.
+			foreach (var item in this.GetItems(skipItems, SkipItemsStep))
+			{
+				ItemsServ.Add(item);
+			}
+
+			skipItems += SkipItemsStep;
 		}
 
 		IEnumerable<DespachoEnt> GetItems(int skip, int take)
