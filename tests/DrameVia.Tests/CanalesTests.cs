@@ -89,7 +89,7 @@ namespace DrameVia.Tests
                 NewSample(number, "1");
                 Do("Ok", "tap Inicio", "tap btnCanal");
                 var choice = session.LastScreen.Targets.First(t => t.Kind == "choice").Number;
-                Assert.Contains(code, session.LastScreen.Text); // today's channels, the date search shown first
+                Assert.Contains(code, LoadUntil(code)); // today's channels, the date search shown first
                 Do("tap DateLabelInit", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
                 Assert.Contains(Idiomas.MsgValidacionFechaHasta, session.LastScreen.Text + output);
                 Do("Ok", choice + " = " + Idiomas.TitCanal);

@@ -84,8 +84,8 @@ namespace DrameVia.Tests
             OpenSearch(online: true);
             var code = NewCode();
             Assert.Contains(Idiomas.MsgSondajeIDGuardarOk, CreateHole(code));
-            Do("tap Inicio");
-            Assert.Contains(code, Do("tap btnSondaje"));
+            Do("tap Inicio", "tap btnSondaje");
+            Assert.Contains(code, LoadUntil(code));
 
             Do(Num("choice") + " = " + Idiomas.TitSondaje);
             var found = Do(After(Idiomas.TitSondaje + ":") + " = " + code.Substring(4));
@@ -96,7 +96,7 @@ namespace DrameVia.Tests
             // not wait for it): wait until the page is no longer busy.
             Do(Num("choice") + " = " + Idiomas.TitProyecto, After(Idiomas.TitProyecto + ":") + " = Proyecto Norte Uno");
             ConsolePlatform.RunUntil(() => !((BaseViewModel)session.CurrentPage.BindingContext).IsBusy);
-            Assert.Contains(code + " | Proyecto Norte Uno", session.Screen);
+            Assert.Contains(code + " | Proyecto Norte Uno", LoadUntil(code));
 
             Do(Num("choice") + " = " + Idiomas.TitFecha, "tap DateLabelInit");
             Assert.Contains(Idiomas.MsgValidacionFechaHasta, Do(DateTime.Today.AddDays(3).ToString("yyyy-MM-dd")));
@@ -121,6 +121,7 @@ namespace DrameVia.Tests
             // Opened from the search, the header shows the stored code and planned depth, and the
             // dashboard its plan bar.
             Do("tap Inicio", "tap btnSondaje");
+            LoadUntil(code);
             var edit = Do("select gridSondajes " + code);
             Assert.Contains("entryBardCode: \"" + code + "\"", edit);
             Assert.Matches("entry: \"150\"", edit);

@@ -86,7 +86,7 @@ namespace DrameVia.Tests
                     Do("Ok", "tap Inicio", "No");
                 }
                 Assert.IsType<DrameVia.Views.ListSearchTarjetasPage>(session.CurrentPage);
-                Assert.Contains(wanted, session.LastScreen.Text); // today's cards, the date search shown first
+                Assert.Contains(wanted, LoadUntil(wanted)); // today's cards, the date search shown first
                 var choice = session.LastScreen.Targets.First(t => t.Kind == "choice").Number;
                 // offline the number is looked up in the project the search selects, the site's main one (origin 63)
                 Do(choice + " = " + Idiomas.TitMuestra);

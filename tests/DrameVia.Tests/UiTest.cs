@@ -90,6 +90,18 @@ namespace DrameVia.Tests
         /// <summary>Types the value into the input under the label (<see cref="At"/>); returns what it printed.</summary>
         protected virtual string Set(string label, string value) => Do(At(label) + " = " + value);
 
+        /// <summary>
+        /// Taps the grid's "Cargar más datos" until the text shows or no more rows come (the other
+        /// tests' records of the day may fill the first pages); returns the screen, every row printed.
+        /// </summary>
+        protected string LoadUntil(string text)
+        {
+            session.Renderer.MaxRows = int.MaxValue;
+            for (int rows = -1; !session.Screen.Contains(text) && rows < (rows = session.LastScreen.Targets.Count(t => t.Kind == "row"));)
+                Do("tap loadMoreButton");
+            return session.LastScreen.Text;
+        }
+
         /// <summary>Opens a page of the hole as its option picker does, and waits for it to load.</summary>
         protected string Open(Func<Page> page)
         {
