@@ -77,15 +77,31 @@ namespace DrameVia.Tests
 
         string Option(string option) => Do($"{N("picker")} = {option}");
 
-        /// <summary>Goes to the search, opens the shipment from its row and deletes it; returns the search page shown after.</summary>
-        string DeleteFromSearch(string code)
+        /// <summary>Goes to the search and searches by shipment number; returns what it showed.</summary>
+        string Search(string number)
         {
             if (Do("tap Inicio").Contains(Idiomas.MsgGuardarAntesDeCerrar))
                 Do("No");
             if (!(session.CurrentPage is DrameVia.Views.ListSearchEnvioMuestrasPage))
                 Do("tap btnEnvioMuestra");
             Do($"{N("choice")} = 0");
-            Set("Despacho:", code);
+            return Set("Despacho:", number);
+        }
+
+        /// <summary>A new shipment saved and its bag ranges (Tramos) opened; returns sample numbers no other test run uses.</summary>
+        int OpenBagRanges(bool online)
+        {
+            SignIn(online);
+            FillShipment();
+            SaveShipment();
+            Option("Tramos");
+            return NewBase();
+        }
+
+        /// <summary>Goes to the search, opens the shipment from its row and deletes it; returns the search page shown after.</summary>
+        string DeleteFromSearch(string code)
+        {
+            Search(code);
             Assert.Contains(Idiomas.MsgConfirmarEliminarEnvio, Do("select gridDatos 0", "tap Eliminar"));
             return Do("Si");
         }
@@ -96,12 +112,7 @@ namespace DrameVia.Tests
             SignIn(online: true);
             var code = FillShipment();
             SaveShipment();
-            if (Do("tap Inicio").Contains(Idiomas.MsgGuardarAntesDeCerrar))
-                Do("No");
-            if (!(session.CurrentPage is DrameVia.Views.ListSearchEnvioMuestrasPage))
-                Do("tap btnEnvioMuestra");
-            Do($"{N("choice")} = 0");
-            var found = Set("Despacho:", code.Substring(0, 10));
+            var found = Search(code.Substring(0, 10));
             Assert.Contains(code + " | Laboratorio Andino | Proyecto Norte Uno | geologo1", found);
             Assert.Contains(Idiomas.TitRegistrosEncontrados + ": 1", found);
             Do("select gridDatos 0");
@@ -176,11 +187,7 @@ namespace DrameVia.Tests
         [Fact]
         public void BagRangesRefuseABackwardRangeAndAnOverlap()
         {
-            SignIn(online: false);
-            FillShipment();
-            SaveShipment();
-            Option("Tramos");
-            int b = NewBase();
+            int b = OpenBagRanges(online: false);
             Assert.Contains(string.Format(Idiomas.MsgGuardarRegistroTipoOk, Idiomas.TitDespacho, Idiomas.TitTramo), AddRange(b, b + 5, 1));
             Assert.Contains(Idiomas.MsgValidacionHasta, AddRange(b + 9, b + 7, 2));
             Set("Desde (*)", (b + 3).ToString());
@@ -195,11 +202,7 @@ namespace DrameVia.Tests
         [Fact]
         public void ASecondBagRangeKeepsTheFirstRangesSamplesOnline()
         {
-            SignIn(online: true);
-            FillShipment();
-            SaveShipment();
-            Option("Tramos");
-            int b = NewBase();
+            int b = OpenBagRanges(online: true);
             AddRange(b, b + 1, 1);
             Assert.Contains(string.Format(Idiomas.MsgGuardarRegistroTipoOk, Idiomas.TitDespacho, Idiomas.TitTramo), AddRange(b + 5, b + 6, 2));
             var despachos = new[] { b, b + 1, b + 5, b + 6 }.Select(n => ConsolePlatform.Run(() => new ProcessAllDataServer().GetAllMuestra(Variables.CurrentSede, n.ToString())).Single().iIdDespacho);
@@ -209,11 +212,7 @@ namespace DrameVia.Tests
         [Fact]
         public void AStandardOutsideTheBagRangesIsRefused()
         {
-            SignIn(online: false);
-            FillShipment();
-            SaveShipment();
-            Option("Tramos");
-            int b = NewBase();
+            int b = OpenBagRanges(online: false);
             AddRange(b, b + 3, 1);
             Option("QAQC estándar");
             Do("tap Agregar");
