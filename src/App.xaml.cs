@@ -39,7 +39,7 @@ namespace DrameVia
                 // A failed sign-in swaps pages only when something other than a login page is
                 // showing.
                 if (!(MainPage is LoginPage))
-                    MainPage = new LoginPage();
+                    MainPage = loginPage;
             }
             else {
                 // On success the container is wrapped in navigation so it can push further pages.
