@@ -209,7 +209,7 @@ namespace DrameVia.Common
                     ProcessAllDataServer service = new ProcessAllDataServer();
                     // Online, the version is read from the first drill hole the server returns for
                     // the hole's name. Offline it comes from the local row for the same entity.
-                    dblVersion = (await service.GetSondaje(Variables.CurrentSede, currentSondaje.vSondaje, "es-PE")).FirstOrDefault().fVersion;
+                    dblVersion = (await service.GetSondaje(Variables.CurrentSede, currentSondaje.vSondaje, "es-PE")).FirstOrDefault()?.fVersion ?? 0;
                 }
                 else
                 {
