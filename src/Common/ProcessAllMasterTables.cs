@@ -134,7 +134,7 @@ namespace DrameVia.Common
         private async Task CreateSondajeLogueo()
         {
             SqliteServiceSondajeLogueoEnt sqliteServiceSondajeLogueoEnt = new SqliteServiceSondajeLogueoEnt();
-            sqliteServiceSondajeLogueoEnt.CreateDatabaseAsync();
+            await sqliteServiceSondajeLogueoEnt.CreateDatabaseAsync();
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace DrameVia.Common
             if (SedeEnt != null)
             {
                 SqliteServiceSedeEnt sqliteServiceSedeEnt = new SqliteServiceSedeEnt();
-                sqliteServiceSedeEnt.CreateDatabaseAsync();
+                await sqliteServiceSedeEnt.CreateDatabaseAsync();
                 await sqliteServiceSedeEnt.InsertAll(SedeEnt);
             }
         }
@@ -161,7 +161,7 @@ namespace DrameVia.Common
             if (MaterialMuestreoEnt != null)
             {
                 SqliteServiceMaterialMuestreoEnt sqliteServiceMaterialMuestreoEnt = new SqliteServiceMaterialMuestreoEnt();
-                sqliteServiceMaterialMuestreoEnt.CreateDatabaseAsync();
+                await sqliteServiceMaterialMuestreoEnt.CreateDatabaseAsync();
                 await sqliteServiceMaterialMuestreoEnt.InsertAll(MaterialMuestreoEnt);
             }
         }
@@ -171,7 +171,7 @@ namespace DrameVia.Common
             if (TipoSuperficieEnt != null)
             {
                 SqliteServiceTipoSuperficieEnt sqliteServiceTipoSuperficieEnt = new SqliteServiceTipoSuperficieEnt();
-                sqliteServiceTipoSuperficieEnt.CreateDatabaseAsync();
+                await sqliteServiceTipoSuperficieEnt.CreateDatabaseAsync();
                 await sqliteServiceTipoSuperficieEnt.InsertAll(TipoSuperficieEnt);
             }
         }
@@ -184,7 +184,7 @@ namespace DrameVia.Common
             if (TamizEnt != null)
             {
                 SqliteServiceTamizEnt sqliteServiceTamizEnt = new SqliteServiceTamizEnt();
-                sqliteServiceTamizEnt.CreateDatabaseAsync();
+                await sqliteServiceTamizEnt.CreateDatabaseAsync();
                 await sqliteServiceTamizEnt.InsertAll(TamizEnt);
             }
         }
@@ -194,7 +194,7 @@ namespace DrameVia.Common
             if (HorizonteEnt != null)
             {
                 SqliteServiceHorizonteEnt sqliteServiceHorizonteEnt = new SqliteServiceHorizonteEnt();
-                sqliteServiceHorizonteEnt.CreateDatabaseAsync();
+                await sqliteServiceHorizonteEnt.CreateDatabaseAsync();
                 await sqliteServiceHorizonteEnt.InsertAll(HorizonteEnt);
             }
         }
@@ -204,7 +204,7 @@ namespace DrameVia.Common
             if (HorizonteDescriptorEnt != null)
             {
                 SqliteServiceHorizonteDescriptorEnt sqliteServiceHorizonteDescriptorEnt = new SqliteServiceHorizonteDescriptorEnt();
-                sqliteServiceHorizonteDescriptorEnt.CreateDatabaseAsync();
+                await sqliteServiceHorizonteDescriptorEnt.CreateDatabaseAsync();
                 await sqliteServiceHorizonteDescriptorEnt.InsertAll(HorizonteDescriptorEnt);
             }
         }
@@ -214,7 +214,7 @@ namespace DrameVia.Common
             if (litologiaInterpretadaEnt != null)
             {
                 SqliteServiceLitologiaInterpretadaEnt sqliteServiceLitologiaInterpretadaEnt = new SqliteServiceLitologiaInterpretadaEnt();
-                sqliteServiceLitologiaInterpretadaEnt.CreateDatabaseAsync();
+                await sqliteServiceLitologiaInterpretadaEnt.CreateDatabaseAsync();
                 await sqliteServiceLitologiaInterpretadaEnt.InsertAll(litologiaInterpretadaEnt);
             }
         }
@@ -224,7 +224,7 @@ namespace DrameVia.Common
             if (alteracionInterpretadaEnt != null)
             {
                 SqliteServiceAlteracionInterpretadaEnt sqliteServiceAlteracionInterpretadaEnt = new SqliteServiceAlteracionInterpretadaEnt();
-                sqliteServiceAlteracionInterpretadaEnt.CreateDatabaseAsync();
+                await sqliteServiceAlteracionInterpretadaEnt.CreateDatabaseAsync();
                 await sqliteServiceAlteracionInterpretadaEnt.InsertAll(alteracionInterpretadaEnt);
             }
         }
@@ -234,7 +234,7 @@ namespace DrameVia.Common
             if (zonaMineralizadaEnt != null)
             {
                 SqliteServiceZonaMineralizadaEnt sqliteServiceZonaMineralizadaEnt = new SqliteServiceZonaMineralizadaEnt();
-                sqliteServiceZonaMineralizadaEnt.CreateDatabaseAsync();
+                await sqliteServiceZonaMineralizadaEnt.CreateDatabaseAsync();
                 await sqliteServiceZonaMineralizadaEnt.InsertAll(zonaMineralizadaEnt);
             }
         }
@@ -244,7 +244,7 @@ namespace DrameVia.Common
             if (listLitologiaTexturaEnt != null)
             {
                 SqliteServiceLitologiaTexturaEnt sqliteServiceLitologiaTexturaEnt = new SqliteServiceLitologiaTexturaEnt();
-                sqliteServiceLitologiaTexturaEnt.CreateDatabaseAsync();
+                await sqliteServiceLitologiaTexturaEnt.CreateDatabaseAsync();
                 await sqliteServiceLitologiaTexturaEnt.InsertAll(listLitologiaTexturaEnt);
             }
         }
@@ -254,7 +254,7 @@ namespace DrameVia.Common
             if (listTamanoGranoEnt != null)
             {
                 SqliteServiceTamanoGranoEnt sqliteServiceTamanoGranoEnt = new SqliteServiceTamanoGranoEnt();
-                sqliteServiceTamanoGranoEnt.CreateDatabaseAsync();
+                await sqliteServiceTamanoGranoEnt.CreateDatabaseAsync();
                 await sqliteServiceTamanoGranoEnt.InsertAll(listTamanoGranoEnt);
             }
         }
@@ -264,7 +264,7 @@ namespace DrameVia.Common
             if (listLitologiaAmbienteEnt != null)
             {
                 SqliteServiceLitologiaAmbienteEnt sqliteServiceLitologiaAmbienteEnt = new SqliteServiceLitologiaAmbienteEnt();
-                sqliteServiceLitologiaAmbienteEnt.CreateDatabaseAsync();
+                await sqliteServiceLitologiaAmbienteEnt.CreateDatabaseAsync();
                 await sqliteServiceLitologiaAmbienteEnt.InsertAll(listLitologiaAmbienteEnt);
             }
         }
@@ -274,7 +274,7 @@ namespace DrameVia.Common
             if (listFormacionEnt != null)
             {
                 SqliteServiceFormacionEnt sqliteServiceFormacionEnt = new SqliteServiceFormacionEnt();
-                sqliteServiceFormacionEnt.CreateDatabaseAsync();
+                await sqliteServiceFormacionEnt.CreateDatabaseAsync();
                 await sqliteServiceFormacionEnt.InsertAll(listFormacionEnt);
             }
         }
@@ -284,7 +284,7 @@ namespace DrameVia.Common
             if (listLitologiaFormaEnt != null)
             {
                 SqliteServiceLitologiaFormaEnt sqliteServiceLitologiaFormaEnt = new SqliteServiceLitologiaFormaEnt();
-                sqliteServiceLitologiaFormaEnt.CreateDatabaseAsync();
+                await sqliteServiceLitologiaFormaEnt.CreateDatabaseAsync();
                 await sqliteServiceLitologiaFormaEnt.InsertAll(listLitologiaFormaEnt);
             }
         }
@@ -298,7 +298,7 @@ namespace DrameVia.Common
             if (all != null)
             {
                 SqliteServiceSistemaUsuarioOpcionesAccionesEnt sqliteServiceSistemaUsuarioOpcionesAccionesEnt = new SqliteServiceSistemaUsuarioOpcionesAccionesEnt();
-                sqliteServiceSistemaUsuarioOpcionesAccionesEnt.CreateDatabaseAsync();
+                await sqliteServiceSistemaUsuarioOpcionesAccionesEnt.CreateDatabaseAsync();
                 await sqliteServiceSistemaUsuarioOpcionesAccionesEnt.InsertAll(all);
             }
         }
@@ -308,7 +308,7 @@ namespace DrameVia.Common
             if (all != null)
             {
                 SqliteServiceSistemaOpcionesEnt sqliteServiceSistemaOpcionesEnt = new SqliteServiceSistemaOpcionesEnt();
-                sqliteServiceSistemaOpcionesEnt.CreateDatabaseAsync();
+                await sqliteServiceSistemaOpcionesEnt.CreateDatabaseAsync();
                 await sqliteServiceSistemaOpcionesEnt.InsertAll(all);
             }
         }
@@ -329,7 +329,7 @@ namespace DrameVia.Common
                     item.vUsuario = item.vUsuario.Trim();
                 }
                 SqliteServiceSistemaUsuarioEnt sqliteServiceSistemaUsuarioEnt = new SqliteServiceSistemaUsuarioEnt();
-                sqliteServiceSistemaUsuarioEnt.CreateDatabaseAsync();
+                await sqliteServiceSistemaUsuarioEnt.CreateDatabaseAsync();
                 await sqliteServiceSistemaUsuarioEnt.InsertAll(users);
             }
         }
@@ -338,7 +338,7 @@ namespace DrameVia.Common
             if (allSistemasPrefijo != null)
             {
                 SqliteServiceSistemaPrefijoEnt sqliteServiceSistemaPrefijoEnt = new SqliteServiceSistemaPrefijoEnt();
-                sqliteServiceSistemaPrefijoEnt.CreateDatabaseAsync();
+                await sqliteServiceSistemaPrefijoEnt.CreateDatabaseAsync();
                 await sqliteServiceSistemaPrefijoEnt.InsertAll(allSistemasPrefijo);
             }
         }
@@ -348,7 +348,7 @@ namespace DrameVia.Common
             if (allSistemaMensajes != null)
             {
                 SqliteServiceSistemaMensajesEnt sqliteServiceSistemaMensajesEnt = new SqliteServiceSistemaMensajesEnt();
-                sqliteServiceSistemaMensajesEnt.CreateDatabaseAsync();
+                await sqliteServiceSistemaMensajesEnt.CreateDatabaseAsync();
                 await sqliteServiceSistemaMensajesEnt.InsertAll(allSistemaMensajes);
             }
         }
@@ -360,7 +360,7 @@ namespace DrameVia.Common
                 // This service type name has a doubled "EntEnt" suffix. It is used exactly as it
                 // stands.
                 SqliteServiceMetodoPreparacionEntEnt service = new SqliteServiceMetodoPreparacionEntEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allMetodosPreparacion);
             }
         }
@@ -370,7 +370,7 @@ namespace DrameVia.Common
             if (allConjuntoAnalisis != null)
             {
                 SqliteServiceConjuntoAnalisisEnt service = new SqliteServiceConjuntoAnalisisEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allConjuntoAnalisis);
             }
         }
@@ -384,7 +384,7 @@ namespace DrameVia.Common
             if (allLboratios != null)
             {
                 SqliteServiceLaboratorioEnt sqliteService = new SqliteServiceLaboratorioEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allLboratios);
             }
         }
@@ -394,7 +394,7 @@ namespace DrameVia.Common
             if (allTiposMuestreos != null)
             {
                 SqliteServiceTipoMuestreoEnt sqliteServiceTipoMuestreoEnt = new SqliteServiceTipoMuestreoEnt();
-                sqliteServiceTipoMuestreoEnt.CreateDatabaseAsync();
+                await sqliteServiceTipoMuestreoEnt.CreateDatabaseAsync();
                 await sqliteServiceTipoMuestreoEnt.InsertAll(allTiposMuestreos);
             }
         }
@@ -404,7 +404,7 @@ namespace DrameVia.Common
             if (allProspectos != null)
             {
                 SqliteServiceProspectoEnt sqliteServiceProspectoEnt = new SqliteServiceProspectoEnt();
-                sqliteServiceProspectoEnt.CreateDatabaseAsync();
+                await sqliteServiceProspectoEnt.CreateDatabaseAsync();
                 await sqliteServiceProspectoEnt.InsertAll(allProspectos);
             }
         }
@@ -418,7 +418,7 @@ namespace DrameVia.Common
             if (allValor != null)
             {
                 SqliteServiceValorOrganizacionalEnt sqliteValorOrganizacional = new SqliteServiceValorOrganizacionalEnt();
-                sqliteValorOrganizacional.CreateDatabaseAsync();
+                await sqliteValorOrganizacional.CreateDatabaseAsync();
                 await sqliteValorOrganizacional.InsertAll(allValor);
             }
         }
@@ -428,7 +428,7 @@ namespace DrameVia.Common
             if (allProyectos != null)
             {
                 SqliteServiceProyectoEnt sqliteProyectos = new SqliteServiceProyectoEnt();
-                sqliteProyectos.CreateDatabaseAsync();
+                await sqliteProyectos.CreateDatabaseAsync();
                 await sqliteProyectos.InsertAll(allProyectos);
             }
         }
@@ -442,7 +442,7 @@ namespace DrameVia.Common
             if (allSubTipos != null)
             {
                 SqliteServiceSubTipoMuestraEnt sqliteService = new SqliteServiceSubTipoMuestraEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allSubTipos);
             }
         }
@@ -452,7 +452,7 @@ namespace DrameVia.Common
             if (allMuestras != null)
             {
                 SqliteServiceTipoMuestraEnt sqliteService = new SqliteServiceTipoMuestraEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allMuestras);
             }
         }
@@ -466,7 +466,7 @@ namespace DrameVia.Common
             if (allMetodos != null)
             {
                 SqliteServiceConjuntoAnalisisMetodoEnt sqliteService = new SqliteServiceConjuntoAnalisisMetodoEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allMetodos);
             }
         }
@@ -480,7 +480,7 @@ namespace DrameVia.Common
             if (allLitologias != null)
             {
                 SqliteServiceLitologiaEnt sqliteService = new SqliteServiceLitologiaEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allLitologias);
             }
         }
@@ -490,7 +490,7 @@ namespace DrameVia.Common
             if (allLitologiasSub != null)
             {
                 SqliteServiceLitologiaSubtipoEnt sqliteService = new SqliteServiceLitologiaSubtipoEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allLitologiasSub);
             }
         }
@@ -500,7 +500,7 @@ namespace DrameVia.Common
             if (allLitologiasComp != null)
             {
                 SqliteServiceLitologiaComposicionEnt sqliteService = new SqliteServiceLitologiaComposicionEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allLitologiasComp);
             }
         }
@@ -510,7 +510,7 @@ namespace DrameVia.Common
             if (allMetodoMuestreo != null)
             {
                 SqliteServiceMetodoMuestreoEnt sqliteService = new SqliteServiceMetodoMuestreoEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allMetodoMuestreo);
             }
         }
@@ -524,7 +524,7 @@ namespace DrameVia.Common
             if (allAlterations != null)
             {
                 SqliteServiceAlteracionEnt service = new SqliteServiceAlteracionEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allAlterations);
             }
         }
@@ -534,7 +534,7 @@ namespace DrameVia.Common
             if (allAlterationsInt != null)
             {
                 SqliteServiceAlteracionIntensidadEnt service = new SqliteServiceAlteracionIntensidadEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allAlterationsInt);
             }
         }
@@ -544,7 +544,7 @@ namespace DrameVia.Common
             if (allAlterationsEst != null)
             {
                 SqliteServiceAlteracionEstiloEnt service = new SqliteServiceAlteracionEstiloEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allAlterationsEst);
             }
         }
@@ -554,7 +554,7 @@ namespace DrameVia.Common
             if (allMinerals != null)
             {
                 SqliteServiceMineralEnt service = new SqliteServiceMineralEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allMinerals);
             }
         }
@@ -564,7 +564,7 @@ namespace DrameVia.Common
             if (allMineralsEst != null)
             {
                 SqliteServiceMineralEstiloEnt service = new SqliteServiceMineralEstiloEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allMineralsEst);
             }
         }
@@ -574,7 +574,7 @@ namespace DrameVia.Common
             if (allEstrucs != null)
             {
                 SqliteServiceEstructuraEnt service = new SqliteServiceEstructuraEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allEstrucs);
             }
         }
@@ -584,7 +584,7 @@ namespace DrameVia.Common
             if (allTiposRelleno != null)
             {
                 SqliteServiceTipoRellenoEnt service = new SqliteServiceTipoRellenoEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allTiposRelleno);
             }
         }
@@ -594,7 +594,7 @@ namespace DrameVia.Common
             if (allCompBrecha != null)
             {
                 SqliteServiceComposicionBrechaEnt service = new SqliteServiceComposicionBrechaEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allCompBrecha);
             }
         }
@@ -604,7 +604,7 @@ namespace DrameVia.Common
             if (allTextBrecha != null)
             {
                 SqliteServiceTexturaBrechaEnt service = new SqliteServiceTexturaBrechaEnt();
-                service.CreateDatabaseAsync();
+                await service.CreateDatabaseAsync();
                 await service.InsertAll(allTextBrecha);
             }
         }
@@ -617,7 +617,7 @@ namespace DrameVia.Common
             if (allProyectoDatum != null)
             {
                 SqliteServiceProyectoDatumEnt sqliteService = new SqliteServiceProyectoDatumEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allProyectoDatum);
             }
         }
@@ -627,7 +627,7 @@ namespace DrameVia.Common
             if (allDatum != null)
             {
                 SqliteServiceDatumEnt sqliteService = new SqliteServiceDatumEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allDatum);
             }
         }
@@ -637,7 +637,7 @@ namespace DrameVia.Common
             if (allNivel != null)
             {
                 SqliteServiceNivelEnt sqliteService = new SqliteServiceNivelEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allNivel);
             }
         }
@@ -647,7 +647,7 @@ namespace DrameVia.Common
             if (allLabor != null)
             {
                 SqliteServiceLaborEnt sqliteService = new SqliteServiceLaborEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allLabor);
             }
         }
@@ -657,7 +657,7 @@ namespace DrameVia.Common
             if (allMetodosCalc != null)
             {
                 SqliteServiceMetodoCalculoEnt sqliteService = new SqliteServiceMetodoCalculoEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allMetodosCalc);
             }
         }
@@ -670,7 +670,7 @@ namespace DrameVia.Common
             if (allCortes != null)
             {
                 SqliteServiceCorteEnt sqliteService = new SqliteServiceCorteEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allCortes);
             }
         }
@@ -680,7 +680,7 @@ namespace DrameVia.Common
             if (allMetodosLab != null)
             {
                 SqliteServiceMetodoLaboratorioEnt sqliteService = new SqliteServiceMetodoLaboratorioEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allMetodosLab);
             }
         }
@@ -690,7 +690,7 @@ namespace DrameVia.Common
             if (allZonaProyectos != null)
             {
                 SqliteServiceZonaProyectoEnt sqliteService = new SqliteServiceZonaProyectoEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allZonaProyectos);
             }
         }
@@ -704,7 +704,7 @@ namespace DrameVia.Common
             if (allCompaniaPerforadora != null)
             {
                 SqliteServiceCompaniaPerforadoraEnt sqliteService = new SqliteServiceCompaniaPerforadoraEnt();
-                sqliteService.CreateDatabaseAsync();
+                await sqliteService.CreateDatabaseAsync();
                 await sqliteService.InsertAll(allCompaniaPerforadora);
             }
         }

@@ -11,7 +11,7 @@ namespace DrameVia.Services.Sqlite
         Task<IList<T>> GetAll();
         Task Insert(T item);
         Task Remove(T item);
-        void CreateDatabaseAsync();
+        Task CreateDatabaseAsync();
         Task<T> Get(T item);
     }
 }

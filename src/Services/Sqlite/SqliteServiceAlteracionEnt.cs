@@ -18,7 +18,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(DependencyService.Get<IPathService>().GetDatabasePath());
         }
 
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

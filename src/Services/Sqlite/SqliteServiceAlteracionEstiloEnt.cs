@@ -23,11 +23,10 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it and any exception escapes to the
-        /// synchronization context. The drop runs first, so every row already stored is lost before
-        /// the empty table is created.
+        /// The drop runs first, so every row already stored is lost before the empty table is
+        /// created.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -22,10 +22,9 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLite.SQLiteAsyncConnection(databasePath, true);
         }
         /// <summary>
-        /// This is async void, so failures cannot be awaited. The table is dropped first, so all
-        /// existing rows are lost on each call.
+        /// The table is dropped first, so all existing rows are lost on each call.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -21,7 +21,7 @@ namespace DrameVia.Services.Sqlite
             var databasePath = pathService.GetDatabasePath();
             _sqlCon = new SQLite.SQLiteAsyncConnection(databasePath,true);
         }
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -32,11 +32,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(Configpath);
         }
 
-        /// <summary>
-        /// async void: callers cannot await table creation or catch its errors, so early reads may
-        /// run before the table exists.
-        /// </summary>
-        public async void CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalEstructuraEnt>().ConfigureAwait(false); } }
+        public async Task CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalEstructuraEnt>().ConfigureAwait(false); } }
 
         public async Task InsertAll(List<CanalEstructuraEnt> items)
         {

@@ -30,10 +30,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(Configpath);
         }
 
-        /// <summary>
-        /// async void: completion and failures of table creation cannot be observed by the caller.
-        /// </summary>
-        public async void CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalLitologiaBrechaEnt>().ConfigureAwait(false); } }
+        public async Task CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalLitologiaBrechaEnt>().ConfigureAwait(false); } }
 
         public async Task<IList<CanalLitologiaBrechaEnt>> GetAll()
         {

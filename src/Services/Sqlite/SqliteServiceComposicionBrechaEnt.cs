@@ -25,10 +25,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// Async void, so callers cannot await the reset and an exception here is not returned to
-        /// them. Dropping first means every stored composition is lost on each call.
+        /// Dropping first means every stored composition is lost on each call.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -24,10 +24,9 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(path);
         }
         /// <summary>
-        /// Async void: the reset cannot be awaited, and the drop wipes every analysis set before
-        /// the table is recreated.
+        /// The drop wipes every analysis set before the table is recreated.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -25,10 +25,9 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(path);
         }
         /// <summary>
-        /// Async void: completion and errors are invisible to the caller, and all methods are
-        /// dropped with the table.
+        /// All methods are dropped with the table.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -23,9 +23,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// Async void: callers cannot await the drop and recreate, and every stored cut is removed.
+        /// Drops and recreates the table, so every stored cut is removed.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -30,11 +30,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(sqliteFilename);
         }
 
-        /// <summary>
-        /// async void: callers cannot await completion or observe exceptions, so a following call
-        /// may run before the table exists.
-        /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (var releaser = await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -23,7 +23,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(sqliteFilename);
         }
 
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (var releaser = await Mutex.LockAsync().ConfigureAwait(false))
             {

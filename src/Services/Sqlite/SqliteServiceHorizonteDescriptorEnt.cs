@@ -33,9 +33,8 @@ namespace DrameVia.Services.Sqlite
 
         /// <summary>
         /// Drops the table before recreating it, so every stored descriptor is lost on each call.
-        /// Being async void, callers cannot await it or catch its errors.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

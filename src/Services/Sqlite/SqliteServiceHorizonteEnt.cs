@@ -30,10 +30,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// Dropping first discards all horizons already saved; as async void, completion and
-        /// failures cannot be observed by the caller.
+        /// Dropping first discards all horizons already saved.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -27,10 +27,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// Drops the table first, deleting every stored working; async void gives callers nothing
-        /// to await or catch.
+        /// Drops the table first, deleting every stored working.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

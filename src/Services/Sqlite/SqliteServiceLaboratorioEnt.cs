@@ -28,10 +28,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// Every call erases the laboratory table and creates it empty. Callers cannot await an
-        /// async void method or catch what it throws.
+        /// Every call erases the laboratory table and creates it empty.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -27,10 +27,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// The drop comes first, so all compositions saved before are erased. Because the method is
-        /// async void, callers can neither await it nor catch its errors.
+        /// The drop comes first, so all compositions saved before are erased.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

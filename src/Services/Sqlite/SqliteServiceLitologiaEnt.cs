@@ -28,7 +28,7 @@ namespace DrameVia.Services.Sqlite
         /// Drops and recreates the table, so every stored row is lost and the catalog must be
         /// reloaded with InsertAll afterwards.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -27,7 +27,7 @@ namespace DrameVia.Services.Sqlite
         /// Drops and recreates the table, so every stored row is lost and the catalog must be
         /// reloaded afterwards.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

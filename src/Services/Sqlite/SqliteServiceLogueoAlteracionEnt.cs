@@ -27,7 +27,7 @@ namespace DrameVia.Services.Sqlite
         /// Unlike the catalog services, this only creates the table, so rows that are already
         /// logged survive the call.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

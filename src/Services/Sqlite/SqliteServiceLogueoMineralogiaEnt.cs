@@ -28,7 +28,7 @@ namespace DrameVia.Services.Sqlite
             
         }
 
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
 
             using (await Mutex.LockAsync().ConfigureAwait(false))

@@ -30,9 +30,9 @@ namespace DrameVia.Services.Sqlite
 
         /// <summary>
         /// Drops before creating, so all rows are lost and the table takes the current model's
-        /// schema. It returns to the caller before the rebuild finishes.
+        /// schema.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

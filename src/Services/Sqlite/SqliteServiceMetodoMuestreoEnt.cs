@@ -30,9 +30,9 @@ namespace DrameVia.Services.Sqlite
 
         /// <summary>
         /// Drops before creating, so every stored row is lost and the table is rebuilt from the
-        /// current model. It returns to the caller before the rebuild finishes.
+        /// current model.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -25,11 +25,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(databasePath, storeDateTimeAsTicks: true);
         }
 
-        /// <summary>
-        /// Declared async void, so callers cannot await it or catch its exceptions; other calls may
-        /// start before the rebuild finishes.
-        /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (var releaser = await Mutex.LockAsync().ConfigureAwait(continueOnCapturedContext: false))
             {

@@ -23,10 +23,9 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(databasePath);
         }
         /// <summary>
-        /// Drops and recreates the table, so every stored project is lost. This is async void:
-        /// callers cannot await it, and an exception here is not returned to them.
+        /// Drops and recreates the table, so every stored project is lost.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

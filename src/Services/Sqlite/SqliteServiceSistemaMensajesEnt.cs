@@ -23,10 +23,9 @@ namespace DrameVia.Services.Sqlite
             }
 
             /// <summary>
-            /// Wipes the messages table and rebuilds it. Being async void, completion and failures
-            /// are not visible to the caller.
+            /// Wipes the messages table and rebuilds it.
             /// </summary>
-            public async void CreateDatabaseAsync()
+            public async Task CreateDatabaseAsync()
             {
 
                 using (await Mutex.LockAsync().ConfigureAwait(false))

@@ -23,10 +23,9 @@ namespace DrameVia.Services.Sqlite
         }
 
         /// <summary>
-        /// Drops and recreates the options table, discarding all rows; async void, so callers
-        /// cannot wait for it.
+        /// Drops and recreates the options table, discarding all rows.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
 
             using (await Mutex.LockAsync().ConfigureAwait(false))

@@ -21,10 +21,9 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(databasePath);
         }
         /// <summary>
-        /// Drops and recreates the prefix table, so all stored prefixes are lost; async void, so
-        /// errors are not returned to the caller.
+        /// Drops and recreates the prefix table, so all stored prefixes are lost.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -40,10 +40,9 @@ namespace DrameVia.Services.Sqlite
 
         #region Methods
         /// <summary>
-        /// Drops the table before creating it, so every stored user row is lost. Being async void,
-        /// callers cannot await completion or catch its exceptions.
+        /// Drops the table before creating it, so every stored user row is lost.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -40,10 +40,9 @@ namespace DrameVia.Services.Sqlite
 
         #region Methods
         /// <summary>
-        /// Destroys all stored option and action rows, then recreates an empty table. Callers
-        /// cannot await this async void method.
+        /// Destroys all stored option and action rows, then recreates an empty table.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -27,11 +27,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(dbPath);
         }
 
-        /// <summary>
-        /// Returns void, so callers cannot await it. The table may not exist yet when the next call
-        /// runs.
-        /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -28,10 +28,7 @@ namespace DrameVia.Services.Sqlite
         }
 
 
-        /// <summary>
-        /// This is async void, so callers cannot await it and do not see its exceptions.
-        /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

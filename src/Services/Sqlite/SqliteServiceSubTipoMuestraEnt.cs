@@ -34,7 +34,7 @@ namespace DrameVia.Services.Sqlite
         /// Drops the table before creating it, so any stored rows are lost; callers must refill it
         /// afterwards.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

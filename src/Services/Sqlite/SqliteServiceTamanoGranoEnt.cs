@@ -33,7 +33,7 @@ namespace DrameVia.Services.Sqlite
         /// <summary>
         /// Rebuild empties the table; data is only back after InsertAll or Insert runs.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

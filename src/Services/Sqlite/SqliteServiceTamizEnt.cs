@@ -30,7 +30,7 @@ namespace DrameVia.Services.Sqlite
         /// <summary>
         /// Dropping first loses all sieves until the table is filled again.
         /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

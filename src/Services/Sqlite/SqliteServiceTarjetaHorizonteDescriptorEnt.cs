@@ -25,11 +25,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(dbPath);
         }
 
-        /// <summary>
-        /// Async void: callers cannot await completion or observe failures, so the table may not
-        /// exist yet when the next call runs.
-        /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

@@ -27,11 +27,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(databasePath, true);
         }
 
-        /// <summary>
-        /// async void: callers cannot await it, so a query issued right after may run before the
-        /// table exists again.
-        /// </summary>
-        public async void CreateDatabaseAsync()
+        public async Task CreateDatabaseAsync()
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {

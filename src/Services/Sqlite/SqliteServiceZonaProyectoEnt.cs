@@ -43,7 +43,7 @@ namespace DrameVia.Services.Sqlite
         /// Drops the table before creating it, so all stored zone rows are lost and the table comes
         /// back empty, built from the current ZonaProyectoEnt shape.
         /// </summary>
-        public async void CreateDatabaseAsync ()
+        public async Task CreateDatabaseAsync ()
         {
             using (await Mutex.LockAsync().ConfigureAwait (false)) {
                 await _sqlCon.DropTableAsync<ZonaProyectoEnt> ();
