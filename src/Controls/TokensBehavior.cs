@@ -62,6 +62,7 @@ namespace DrameVia.Controls
 
         void UpdateTransfer(object tokens)
         {
+            acv.Tokens.CollectionChanged -= Tokens_CollectionChanged1;
             TokensBehavior.Transfer((ObservableCollection<object>)tokens, acv.Tokens);
             acv.Tokens.CollectionChanged += Tokens_CollectionChanged1;
         }
