@@ -47,8 +47,7 @@ namespace DrameVia.Helpers
                         }
                     }
 
-                    // The caller receives false on any exception, including an empty list or a
-                    // null value in a record.
+                    // The caller receives false on any exception, including an empty list.
                     util = await DependencyService.Get<IFileViewerService>().View(fileStream, resultFile);
                     }
             }
@@ -110,9 +109,9 @@ namespace DrameVia.Helpers
                         colsWidth[i] = Math.Max(colsWidth[i], p.Key.ToString().Length);
                     }
 
-                    // Widths are measured in characters of ToString(), so a null value throws
-                    // here.
-                    colsWidth[i] = Math.Max(colsWidth[i], p.Value.ToString().Length);
+                    // Widths are measured in characters of ToString(), and a null value counts
+                    // as empty.
+                    colsWidth[i] = Math.Max(colsWidth[i], (p.Value?.ToString() ?? "").Length);
 
                     i++;
 
@@ -239,8 +238,8 @@ namespace DrameVia.Helpers
 
                             // The exact runtime type is compared, so nullable wrappers, float,
                             // short and other types fall through to ToString(). A null value
-                            // throws here.
-                            var tipoPropiedad = p.Value.GetType();
+                            // is written as empty text.
+                            var tipoPropiedad = p.Value == null ? typeof(string) : p.Value.GetType();
 
                             if (compararTipos(tipoPropiedad, typeof(DateTime)))
                             {
@@ -273,7 +272,7 @@ namespace DrameVia.Helpers
                             }
                             else
                             {
-                                cellExporter.SetValue(p.Value.ToString());
+                                cellExporter.SetValue(p.Value?.ToString() ?? "");
                             }
 
                         }
