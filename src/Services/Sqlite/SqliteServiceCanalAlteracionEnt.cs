@@ -131,10 +131,9 @@ namespace DrameVia.Services.Sqlite
 
         public async Task DeleteByCanal(Guid value)
         {
-            // Only the first interval that matches is deleted, so a channel with several intervals
-            // keeps the rest. It also runs without the lock.
-            var delete = await _sqlCon.Table<CanalAlteracionEnt>().Where(x => x.iIdCanal == value).FirstOrDefaultAsync();
-            if (delete != null)
+            // Every interval that matches the channel is deleted. It also runs without the lock.
+            var deletes = await _sqlCon.Table<CanalAlteracionEnt>().Where(x => x.iIdCanal == value).ToListAsync();
+            foreach (var delete in deletes)
             {
                 await _sqlCon.DeleteAsync((object)delete).ConfigureAwait(false);
             }
