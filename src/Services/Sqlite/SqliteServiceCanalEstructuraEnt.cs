@@ -109,14 +109,14 @@ namespace DrameVia.Services.Sqlite
             }
         }
         /// <summary>
-        /// Removes only the first row found for the channel, not all of them, and takes no lock.
+        /// Removes every row found for the channel, and takes no lock.
         /// </summary>
         public async Task DeleteByCanal(Guid value)
         {
             var registro = await _sqlCon.Table<CanalEstructuraEnt>()
-                .Where(x => x.iIdCanal == value).FirstOrDefaultAsync();
+                .Where(x => x.iIdCanal == value).ToListAsync();
 
-            if (registro != null)await _sqlCon.DeleteAsync(registro).ConfigureAwait(false);
+            foreach (var fila in registro) await _sqlCon.DeleteAsync(fila).ConfigureAwait(false);
         }
 
         /// <summary>
