@@ -209,7 +209,7 @@ namespace DrameVia.ViewModels.Administracion
                     return;
                 }
                 this.successExport = false;
-                GenerateSpreadsheet(this);
+                await GenerateSpreadsheet(this);
 
                 if (this.successExport)
                 {
@@ -233,7 +233,12 @@ namespace DrameVia.ViewModels.Administracion
             return this.ListaResultado.Skip(skipLista).Take(takeItemsCount);
         }
 
-        async void GenerateSpreadsheet(object obj)
+        static List<string> GetColumnNames(IEnumerable<ExpandoObject> lista)
+        {
+            return lista.SelectMany(x => ((IDictionary<string, object>)x).Keys).Distinct().ToList();
+        }
+
+        async Task GenerateSpreadsheet(object obj)
         {
             bool success = false;
             string fileName = string.Format("RptEjecucionScript_{0}{1}{2}_{3}{4}{5}.xlsx",
@@ -275,14 +280,15 @@ namespace DrameVia.ViewModels.Administracion
 
         void ExportColumnWidths(IWorksheetExporter worksheetExporter)
         {
-            int[] columnWidths = new int[this.ListaResultado[0].Count()];
+            List<string> columnas = GetColumnNames(this.ListaResultado);
+            int[] columnWidths = new int[columnas.Count];
             int indice;
             foreach (ExpandoObject item in this.ListaResultado)
             {
                 indice = 0;
                 foreach (KeyValuePair<string, object> itemData in item)
                 {
-                    columnWidths[indice] = Math.Max(columnWidths[indice], itemData.Value.ToString().Length);
+                    columnWidths[columnas.IndexOf(itemData.Key)] = Math.Max(columnWidths[columnas.IndexOf(itemData.Key)], itemData.Value.ToString().Length);
                     indice++;
                 }
             }
@@ -293,7 +299,7 @@ namespace DrameVia.ViewModels.Administracion
                 if (indice != 0)
                     break;
 
-                foreach (KeyValuePair<string, object> itemData in item)
+                foreach (string columna in columnas)
                 {
                     using (IColumnExporter columnExporter = worksheetExporter.CreateColumnExporter())
                     {
@@ -322,11 +328,11 @@ namespace DrameVia.ViewModels.Administracion
                 {
                     if (indice == 0)
                     {
-                        foreach (KeyValuePair<string, object> itemData in item)
+                        foreach (string columna in GetColumnNames(ListaResultado))
                         {
                             using (ICellExporter cellExporter = rowExporter.CreateCellExporter())
                             {
-                                cellExporter.SetValue(itemData.Key);
+                                cellExporter.SetValue(columna);
                                 cellExporter.SetFormat(itemsHeaderFormat);
                             }
                         }
@@ -339,15 +345,17 @@ namespace DrameVia.ViewModels.Administracion
 
         void ExportData(IWorksheetExporter worksheetExporter)
         {
+            List<string> columnas = GetColumnNames(ListaResultado);
             foreach (IDictionary<string, object> item in ListaResultado)
             {
                 using (IRowExporter rowExporter = worksheetExporter.CreateRowExporter())
                 {
-                    foreach (KeyValuePair<string, object> itemData in item)
+                    foreach (string columna in columnas)
                     {
                         using (ICellExporter cellExporter = rowExporter.CreateCellExporter())
                         {
-                            cellExporter.SetValue(itemData.Value.ToString());
+                            object valor;
+                            cellExporter.SetValue(item.TryGetValue(columna, out valor) && valor != null ? valor.ToString() : string.Empty);
                         }
                     }
                 }
