@@ -320,11 +320,9 @@ namespace DrameVia.ViewModels.Administracion
 
                     successExport = false;
 
-                    // GenerateSpreadsheet is async void, so this call returns at its first await
-                    // and is not waited on. successExport is read right after, before the file
-                    // viewer reports back. Because of that, the success alert depends on timing
-                    // and not on the result.
-                    GenerateSpreadsheet(this);
+                    // The export is awaited, so successExport holds the file viewer's result when
+                    // read.
+                    await GenerateSpreadsheet(this);
 
                     if (successExport)
                     {
@@ -345,7 +343,7 @@ namespace DrameVia.ViewModels.Administracion
         }
         #endregion
         #region Métodos
-        private async void GenerateSpreadsheet(object obj)
+        private async Task GenerateSpreadsheet(object obj)
         {
             var success = false;
             // The file name is a local timestamp with zero-padded fields. For example, 5 March
