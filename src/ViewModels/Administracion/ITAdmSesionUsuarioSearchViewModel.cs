@@ -287,7 +287,7 @@ namespace DrameVia.ViewModels.Administracion
 
                 // Reset before each export so an earlier success is not reported again.
                 successExport = false;
-                GenerateSpreadsheet(this);
+                await GenerateSpreadsheetAsync(this);
 
                 if (successExport)
                 {
@@ -308,6 +308,11 @@ namespace DrameVia.ViewModels.Administracion
         }
 
         private async void GenerateSpreadsheet(object obj)
+        {
+            await GenerateSpreadsheetAsync(obj);
+        }
+
+        private async Task GenerateSpreadsheetAsync(object obj)
         {
             // The whole workbook is held in memory. The worksheet and workbook exporters are
             // disposed before the stream goes to the viewer, because the xlsx content is completed
