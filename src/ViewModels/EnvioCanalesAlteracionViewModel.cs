@@ -419,7 +419,7 @@ namespace DrameVia.ViewModels
 
         /// <summary>
         /// Returns true after a save and page pop. Returns false when a save is already running,
-        /// validation fails or an exception is shown. EnEjecucion blocks a second tap until finally
+        /// validation fails, the server replies with an error or an exception is shown. EnEjecucion blocks a second tap until finally
         /// clears it.
         /// </summary>
         public async Task<bool> SaveCommandExecute()
@@ -502,10 +502,12 @@ namespace DrameVia.ViewModels
                         {
                             string[] resMsg = responseJson.Split('|');
                             await page.DisplayAlert(Idiomas.TitPelbefenError, resMsg[1], Idiomas.MsgOk);
+                            return false;
                         }
                         else
                         {
                             await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                            return false;
                         }
                     }
                     await page.Navigation.PopAsync();
