@@ -109,8 +109,8 @@ namespace DrameVia.ViewModels
         private async Task<bool> ValidateMuestraControlEstandar()
         {
             // Any exception in the checks below, including a server call or offline lookup that
-            // fails, ends in a plain false with no alert shown, so the save simply does not go
-            // ahead.
+            // fails, clears the busy popup, shows the error message and ends in false, so the
+            // save does not go ahead.
             try
             {
                 int value;
@@ -342,8 +342,10 @@ namespace DrameVia.ViewModels
                     return true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                IsBusyPopUp = false;
+                await page.DisplayAlert(Idiomas.TitPelbefenValidacion, ex.Message, Idiomas.MsgOk);
                 return false;
             }
         }
