@@ -85,8 +85,7 @@ namespace DrameVia.ViewModels
 
                                         // Replace-by-id: the old entry is removed and the new one
                                         // appended, so its position in the list changes. If no
-                                        // entry matches, the list is left unchanged and the sample
-                                        // is not added.
+                                        // entry matches, the sample is appended to the list.
                                         for (int izx = 0; izx < detallePerforacionDatosEnt.CanalesAssay.Count; izx++)
                                         {
                                             if (detallePerforacionDatosEnt.CanalesAssay[izx].iIdMuestra == muestra.iIdMuestra)
@@ -96,6 +95,8 @@ namespace DrameVia.ViewModels
                                                 break;
                                             }
                                         }
+                                        if (!detallePerforacionDatosEnt.CanalesAssay.Any(a => a.iIdMuestra == muestra.iIdMuestra))
+                                            detallePerforacionDatosEnt.CanalesAssay.Add(muestra);
                                     }
                                     else
                                     {
