@@ -302,6 +302,8 @@ namespace DrameVia.ViewModels
                         if (kk == "true")
                         {
                             await page.DisplayAlert(Idiomas.TitPelbefenRegistro, String.Format(Idiomas.MsgGuardarRegistroTipoOk, Idiomas.TitCanal, Idiomas.TitBrecha), Idiomas.MsgOk);
+                            await page.Navigation.PopAsync();
+                            return true;
                         }
                         else if (kk.Substring(0, 2) == "-1")
                         {
@@ -311,8 +313,7 @@ namespace DrameVia.ViewModels
                         else
                             await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
                     }
-                    await page.Navigation.PopAsync();
-                    return true;
+                    return false;
                 }
                 else
                 {
@@ -506,6 +507,13 @@ namespace DrameVia.ViewModels
                     MsgValidacionTramos = String.Format(Idiomas.MsgValidacionCruceTramos, obj.fDesde, obj.fHasta);
                     break;
                 }
+                // The new interval fully contains the existing one.
+                else if ((obj.fDesde >= desde) && (obj.fHasta <= hasta) && (obj.iIdComponente == iIdComponente))
+                {
+                    validacion = true;
+                    MsgValidacionTramos = String.Format(Idiomas.MsgValidacionCruceTramos, obj.fDesde, obj.fHasta);
+                    break;
+                }
             }
             return validacion;
         }
@@ -612,7 +620,8 @@ namespace DrameVia.ViewModels
                         CanalLitologia = await _sqliteServiceCanalLitologiaEnt.GetByCanalAndMuestra(CurrentCanal.iIdCanal, muestra.iIdMuestra);
                     }
                     // When the sample has no lithology row, or its lithology is not found, this
-                    // block is skipped and CurrentMuestra keeps its previous value.
+                    // block is skipped and the interval is rejected below.
+                    CurrentMuestra = null;
                     if (CanalLitologia != null)
                     {
                         LitologiaEnt litologia = null;
@@ -641,6 +650,12 @@ namespace DrameVia.ViewModels
                                 return false;
                             }
                         }
+                    }
+                    if (CurrentMuestra == null)
+                    {
+                        IsBusyPopUp = false;
+                        await page.DisplayAlert(Idiomas.TitPelbefenValidacion, String.Format(Idiomas.MsgTramoSinMuestraTipoBrecha, result1, result2), Idiomas.MsgOk);
+                        return false;
                     }
                 }
 
