@@ -357,6 +357,8 @@ namespace DrameVia.ViewModels
                             { await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk); }
 
                         }
+                        if (sentReadeOk != "true")
+                            return false;
                         await page.Navigation.PopAsync();
                         return true;
                     }
@@ -526,7 +528,7 @@ namespace DrameVia.ViewModels
                 }
                 if (item.fDesde < hasta)
                 {
-                    if (item.fHasta > hasta)
+                    if (item.fHasta > desde)
                     {
                         rango = true;
                         MsgValidacionTramos = string.Format(Idiomas.MsgValidacionCruceTramos, item.fDesde, item.fHasta);
