@@ -542,7 +542,7 @@ namespace DrameVia.ViewModels
                         // The length check keeps Substring(0, 2) from throwing. A reply of "true"
                         // means saved. A reply starting with "-1" carries the error text after the
                         // first '|'. Any other reply of two or more characters gets the generic
-                        // error alert, and a shorter reply gets no alert at all.
+                        // error alert, and a shorter reply gets the generic error alert below.
                         if (serviceCanal.Length >= 2 &&
                             serviceCanal != string.Empty)
                         {
@@ -565,8 +565,19 @@ namespace DrameVia.ViewModels
                                                         Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError,
                                                         Idiomas.MsgOk);
                         }
-                        // The page closes and true is returned whatever the reply was, including
-                        // an error reply.
+                        // The page closes and true is returned only when the reply is "true". Any
+                        // other reply keeps the page open and returns false.
+                        if (serviceCanal != "true")
+                        {
+                            if (serviceCanal.Length < 2)
+                            {
+                                IsBusyPopUp = false;
+                                await page.DisplayAlert(
+                                                        Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError,
+                                                        Idiomas.MsgOk);
+                            }
+                            return false;
+                        }
                         await page.Navigation.PopAsync();
                         return true;
                     }
