@@ -292,7 +292,7 @@ namespace DrameVia.ViewModels
                             var result = await sync.ServiceSendDataCanalGetString(sendEnviar);
 
                             // Substring(0, 2) below needs at least two characters. A shorter
-                            // result shows no message, but the page is still popped.
+                            // result shows no message, and the page stays open.
                             if (result.Length >= 2)
                             {
                                 IsBusyPopUp = false;
@@ -316,10 +316,13 @@ namespace DrameVia.ViewModels
                                 }
                             }
 
-                            // The page is popped whatever the server answered, once no exception
-                            // was thrown.
-                            await page.Navigation.PopAsync();
-                            return true;
+                            // The page is popped only when the server confirmed the save; otherwise
+                            // it stays open with the entered values.
+                            if (result == "true")
+                            {
+                                await page.Navigation.PopAsync();
+                                return true;
+                            }
                         }
                         else
                         {                            
