@@ -538,16 +538,18 @@ namespace DrameVia.ViewModels
                 {
                     #region MODO OFFLINE
 
-                    // Offline delete unlinks every sample and control sample of the whole
-                    // shipment, not only those in this range. Then it removes the range row.
+                    // Offline delete unlinks the samples and control samples of the shipment whose
+                    // numbers fall inside this range. Then it removes the range row.
                     List<MuestraEnt> listMuestraEnt = await _sqliteServiceMuestraEnt.GetByIdDespacho(currentDespacho.iIdDespacho.Value);
                     foreach (MuestraEnt ent in listMuestraEnt)
                     {
+                        if (!long.TryParse(ent.vMuestra, out long nMuestra) || nMuestra < currentDespachoTramo.iDesde || nMuestra > currentDespachoTramo.iHasta) continue;
                         await _sqliteServiceMuestraEnt.DesasociarDespacho(ent);
                     }
                     var listMuestra = await _sqliteServiceMuestraControlEnt.GetAllByDespacho((Guid)currentDespacho.iIdDespacho);
                     foreach (MuestraControlEnt ctrol in listMuestra)
                     {
+                        if (!long.TryParse(ctrol.vMuestraControl, out long nControl) || nControl < currentDespachoTramo.iDesde || nControl > currentDespachoTramo.iHasta) continue;
                         await _sqliteServiceMuestraControlEnt.DesasociarDespacho(ctrol);
                     }
                     await _sqliteServiceDespachoTramoEnt.Remove(currentDespachoTramo);
