@@ -505,7 +505,7 @@ namespace DrameVia.ViewModels
                             // Option 1 is used when none exists.
                             onOptionsMenu?.Invoke(2);
 
-                            return true;
+                            return newRegister;
                         }
                         else
                         {
