@@ -68,7 +68,7 @@ namespace DrameVia.ViewModels
 
         /// <summary>
         /// option is the iIdSistemaPrefijo of the chosen entry; unknown values do nothing. Any
-        /// exception is swallowed, so a failed task shows no message at all.
+        /// exception is reported to the user with an error alert.
         /// </summary>
         public async Task OptionsConfiguration(int option)
         {
@@ -132,9 +132,9 @@ namespace DrameVia.ViewModels
                     await page.DisplayAlert(Idiomas.TitPelbefenConfiguracion, Idiomas.MsgDescargarBDLocalOk, "Ok");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, "Ok");
             }
 
 
