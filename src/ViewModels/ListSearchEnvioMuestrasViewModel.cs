@@ -329,8 +329,8 @@ namespace DrameVia.ViewModels
 			Items = new ObservableCollection<DespachoEnt>();
 			Proyectos = new ObservableCollection<ProyectoEnt>();
 
-			TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha);
-			TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha);
+			TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+			TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
 			TargetGroup = new ObservableCollection<string>()
 			{
 				Idiomas.TitNroEnvio,
