@@ -157,9 +157,9 @@ namespace DrameVia.ViewModels
                             Items.Clear();
 
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-
+                            await Page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
                         }
                     }
                     else if (typeSearch == TypeSearchSondaje.Muestra)
@@ -462,6 +462,7 @@ namespace DrameVia.ViewModels
 
                 if (Variables.OnLine)
                 {
+                    IsBusy = false;
                     await SearchCommandExecute();
                 }
                 else
