@@ -276,7 +276,7 @@ namespace DrameVia.ViewModels
                 String verApp;
                 using (WebClient client = new WebClient())
                 {
-                    vFile = client.DownloadString(sUrl);
+                    vFile = await client.DownloadStringTaskAsync(sUrl);
                 }
 
                 int ini = vFile.IndexOf(inicio);
@@ -439,7 +439,7 @@ namespace DrameVia.ViewModels
                                 foreach (var it in sedesPermitidas)
                                 {
                                     var proyectos = it.vValor.Split(',');
-                                    if (!string.IsNullOrEmpty(proyectos[2]))
+                                    if (proyectos.Length > 2 && !string.IsNullOrEmpty(proyectos[2]))
                                     {
                                         if (proyectos[2] == "*")
                                         {
@@ -507,7 +507,7 @@ namespace DrameVia.ViewModels
                         foreach (Models.Seguridad.SistemaUsuarioValorOrganizacionalEnt it in valoresOrganizacionales)
                         {
                             var proyectos = it.vValor.Split(',');
-                            if (!string.IsNullOrEmpty(proyectos[2]))
+                            if (proyectos.Length > 2 && !string.IsNullOrEmpty(proyectos[2]))
                             {
 
                                 if (proyectos[2] == "*")
