@@ -129,9 +129,8 @@ namespace DrameVia.ViewModels.Sondajes
                     auxDesde = Desde;
                     auxHasta = Hasta;
 
-                    // The match trims and upper-cases the list entry but only upper-cases the
-                    // stored name.
-                    SelectedGeologo = geologos.Where(x => x.vUsuario.Trim().ToUpper() == CurrentSondajeTramoLogueado.vGeologo.ToUpper()).FirstOrDefault();
+                    // The match trims and upper-cases both the list entry and the stored name.
+                    SelectedGeologo = geologos.Where(x => x.vUsuario.Trim().ToUpper() == CurrentSondajeTramoLogueado.vGeologo.Trim().ToUpper()).FirstOrDefault();
 
                     Observacion = CurrentSondajeTramoLogueado.vObservacion;
 
@@ -427,6 +426,12 @@ namespace DrameVia.ViewModels.Sondajes
 
                             bool resultDataService = await service.ServiceSendDataSondajeVersion(enviarSondajesEnt);
                             enviarSondajesEnt = null;
+
+                            if (!resultDataService)
+                            {
+                                await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                                return;
+                            }
                         }
                         else
                         {
