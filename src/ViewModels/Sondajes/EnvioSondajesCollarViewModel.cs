@@ -406,8 +406,13 @@ namespace DrameVia.ViewModels.Sondajes
                             }
 
                             SynchronizationViewModel syncViewModel = new SynchronizationViewModel(null);
-                            await syncViewModel.ServiceSendDataSondajeVersion(enviarSondajesEnt);
+                            bool synced = await syncViewModel.ServiceSendDataSondajeVersion(enviarSondajesEnt);
                             enviarSondajesEnt = null;
+                            if (!synced)
+                            {
+                                await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                                return;
+                            }
                         }
                         else
                         {
