@@ -358,9 +358,9 @@ namespace DrameVia.ViewModels.Sondajes
                     Opciones = new General().obtenerOpcionesSondajeLogueo(this.Prefijos, this.SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
                     if (auxTipo != null)
                     {
-                        // This compares by reference, so a different instance with the same prefix
-                        // id also counts as a change.
-                        if (auxTipo != SelectedTiposRegistro)
+                        // This compares by prefix id, so a different instance with the same prefix
+                        // id does not count as a change.
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         {
                             SelectedOpcion = Opciones.FirstOrDefault();
                         }
@@ -1402,7 +1402,7 @@ namespace DrameVia.ViewModels.Sondajes
                             IsBusyPopUp = false;
 
                             // The alert depends on the send result. The navigation below and the
-                            // true return value happen in both cases.
+                            // true return value happen only after a successful send.
                             if (sendDataSondaje)
                             {
 
@@ -1414,6 +1414,7 @@ namespace DrameVia.ViewModels.Sondajes
                             else
                             {
                                 await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                                return false;
                             }
                             // The return target is chosen by the string in PreviusPage. Any other
                             // value, including null, opens the graphic log. A new page is pushed
