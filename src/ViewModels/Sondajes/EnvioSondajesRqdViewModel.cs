@@ -1342,8 +1342,8 @@ namespace DrameVia.ViewModels.Sondajes
         /// <summary>
         /// Checks the form in this order: number format, Hasta greater than Desde, overlap with
         /// other intervals, number format of recovery and RQD, then both percentages within 0–100.
-        /// It shows an alert and returns false at the first failure. Any exception, such as a
-        /// non-numeric percentage text, returns false without an alert.
+        /// It shows an alert and returns false at the first failure. Any exception returns false
+        /// without an alert.
         /// </summary>
         private async Task<Boolean> ValidateSondajeRqd()
         {
@@ -1415,9 +1415,10 @@ namespace DrameVia.ViewModels.Sondajes
                     return false;
                 }
 
-                // These read the percentage last computed by the setters or loaded from the
-                // record, not a fresh calculation.
-                if (double.Parse(PorcentajeRecuperacion) < 0 || double.Parse(PorcentajeRecuperacion) > 100)
+                // These recompute the percentages from the current interval, as FillSondajeRqd
+                // does before saving.
+                double porcentajeRecuperacionValue = Math.Round((recuperacionValue / (hastaValue - desdeValue)) * 100, 2);
+                if (porcentajeRecuperacionValue < 0 || porcentajeRecuperacionValue > 100)
                 {
                     IsBusyPopUp = false;
                     await page.DisplayAlert(Idiomas.TitPelbefenValidacion,
@@ -1426,7 +1427,8 @@ namespace DrameVia.ViewModels.Sondajes
                     return false;
                 }
 
-                if (double.Parse(PorcentajeRQD) < 0 || double.Parse(PorcentajeRQD) > 100)
+                double porcentajeRqdValue = Math.Round((rqdValue / (hastaValue - desdeValue)) * 100, 2);
+                if (porcentajeRqdValue < 0 || porcentajeRqdValue > 100)
                 {
                     IsBusyPopUp = false;
                     await page.DisplayAlert(Idiomas.TitPelbefenValidacion,
@@ -1481,10 +1483,10 @@ namespace DrameVia.ViewModels.Sondajes
             Rellenos = Prefijos.Where(x => x.iIdSistemaEntidad == 47).OrderBy(e => e.vAbreviatura).ToObservableCollection();
 
             Prefijos.Add(new SistemaPrefijoEnt { vDescripcion = Idiomas.MsgInitPicker, bActivo = true, iIdSistemaEntidad = 42 });
-            Aguas = Prefijos.Where(x => x.iIdSistemaEntidad == 42).OrderBy(e => e.vAbreviatura).ToObservableCollection();
+            Alteraciones = Prefijos.Where(x => x.iIdSistemaEntidad == 42).OrderBy(e => e.vAbreviatura).ToObservableCollection();
 
             Prefijos.Add(new SistemaPrefijoEnt { vDescripcion = Idiomas.MsgInitPicker, bActivo = true, iIdSistemaEntidad = 43 });
-            Alteraciones = Prefijos.Where(x => x.iIdSistemaEntidad == 43).OrderBy(e => e.vAbreviatura).ToObservableCollection();
+            Aguas = Prefijos.Where(x => x.iIdSistemaEntidad == 43).OrderBy(e => e.vAbreviatura).ToObservableCollection();
 
             Prefijos.Add(new SistemaPrefijoEnt { vDescripcion = Idiomas.MsgInitPicker, bActivo = true, iIdSistemaEntidad = 49 });
             RQDS = Prefijos.Where(x => x.iIdSistemaEntidad == 49).OrderBy(e => e.vAbreviatura).ToObservableCollection();
