@@ -512,7 +512,13 @@ namespace DrameVia.ViewModels.Sondajes
                                 }
                             }
                             SynchronizationViewModel sync = new SynchronizationViewModel(null);
-                            await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje);
+                            if (!await sync.ServiceSendDataSondajeVersion(sendEnviarSondaje))
+                            {
+                                await page.DisplayAlert(Idiomas.TitPelbefenError,
+                                    Idiomas.MsgOcurrioError,
+                                    Idiomas.MsgOk);
+                                return;
+                            }
                         }
                         else
                         {
@@ -643,7 +649,12 @@ namespace DrameVia.ViewModels.Sondajes
                 
                 return true;
             }
-            catch (Exception) { return false; }
+            catch (Exception ex)
+            {
+                IsBusyPopUp = false;
+                await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
+                return false;
+            }
         }
 
         private async Task FillTiposRegistro()
