@@ -64,6 +64,8 @@ namespace DrameVia.ViewModels.Sondajes
         private async void OnloadLoadPreferencesCommandExecuted(object obj)
         {
             List<ReporteUsuarioEnt> listaPreferenciasUsuario = new List<ReporteUsuarioEnt>();
+            try
+            {
             listaPreferenciasUsuario = await processDataServer.GetListPreferenceFiltresByUser(Variables.CurrentSede, "40", Variables.CurrentUsuario.vUsuario);
             // Because this is async void, exceptions here are not caught by the caller's try
             // block.
@@ -89,6 +91,11 @@ namespace DrameVia.ViewModels.Sondajes
                         }
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                await page.DisplayAlert(Idiomas.TitPelbefenError, ex.Message, Idiomas.MsgOk);
             }
         }
 
@@ -546,10 +553,10 @@ namespace DrameVia.ViewModels.Sondajes
                 var listaLogueoLitologia = await _SqliteServiceLogueoLitologia.GetBySondaje(iIdSondaje);
                 if (listaLogueoLitologia != null)
                 {
-                    // Litology intervals are taken for every version of the hole. The other four
-                    // sources are filtered to CurrentSondaje.fVersion.
-                    listaValores.AddRange(listaLogueoLitologia.Select(x => x.fDesde));
-                    listaValores.AddRange(listaLogueoLitologia.Select(x => x.fHasta));
+                    // Litology intervals are filtered to CurrentSondaje.fVersion, like the other
+                    // four sources.
+                    listaValores.AddRange(listaLogueoLitologia.FindAll(x => x.fVersion == CurrentSondaje.fVersion).Select(x => x.fDesde));
+                    listaValores.AddRange(listaLogueoLitologia.FindAll(x => x.fVersion == CurrentSondaje.fVersion).Select(x => x.fHasta));
                 }
 
                 var listaLogueoAlteracion = await _SqliteServiceLogueoAlteracion.GetBySondaje(iIdSondaje);
