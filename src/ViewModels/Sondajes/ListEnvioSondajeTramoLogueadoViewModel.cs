@@ -241,7 +241,7 @@ namespace DrameVia.ViewModels.Sondajes
                         // The first option is auto-selected only when the type differs from the
                         // one chosen on load; setting that option then navigates through
                         // SelectedOpcion.
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         {
                             SelectedOpcion = Opciones.FirstOrDefault();
                         }
