@@ -244,7 +244,7 @@ namespace DrameVia.ViewModels.Sondajes
                     Opciones = Prefijos.Where(x => x.iIdSistemaPrefijoPadre == SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
                     // A real change of record type away from auxTipo selects the first option of
                     // the new type; through SelectedOpcion this navigates straight away.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }
