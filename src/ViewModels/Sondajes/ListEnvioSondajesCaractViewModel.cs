@@ -278,7 +278,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // option, and SelectedOpcion then navigates for it.
                     if (auxTipo != null)
                     {
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                             SelectedOpcion = opciones.FirstOrDefault();
                     }
                 }
