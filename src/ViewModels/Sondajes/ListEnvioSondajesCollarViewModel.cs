@@ -216,7 +216,7 @@ namespace DrameVia.ViewModels.Sondajes
                     {
                         // Choosing a type other than the one loaded selects its first option,
                         // which in turn navigates through SelectedOpcion.
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         {
                             SelectedOpcion = Opciones.FirstOrDefault();
                         }
