@@ -199,7 +199,7 @@ namespace DrameVia.ViewModels.Sondajes
 
                     // When the user picks a different type, the first option is chosen, which goes
                     // through SelectedOpcion and can navigate away.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }
