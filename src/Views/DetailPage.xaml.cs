@@ -19,6 +19,7 @@ namespace DrameVia.Views
             stack2.IsVisible = false;
             stack3.IsVisible = true;
             stack4.IsVisible = false;
+            stack5.IsVisible = false;
             DrameVia.Services.Sqlite.SqliteServiceSistemaUsuarioOpcionesAccionesEnt BLTransacción = new Services.Sqlite.SqliteServiceSistemaUsuarioOpcionesAccionesEnt();
             Models.Seguridad.SistemaUsuarioOpcionesAccionesEnt BEClientes = new Models.Seguridad.SistemaUsuarioOpcionesAccionesEnt();
             BEClientes.vUsuario = DrameVia.Common.Variables.CurrentUsuario.vUsuario;            
@@ -40,6 +41,10 @@ namespace DrameVia.Views
                 {
                     stack4.IsVisible = true;
                 }
+                if (ListaUsuario.Where(x => x.iIdOpcion == 14).FirstOrDefault() != null)
+                {
+                    stack5.IsVisible = true;
+                }
             }
             // Gesture handlers are attached even to hidden tiles; a hidden layout takes no taps,
             // so visibility alone controls access.
@@ -58,8 +63,7 @@ namespace DrameVia.Views
                     Navigation.PushAsync(new SynchronizationPage());
                 })
             });
-            // stack5 never has its visibility changed here, so the cards tile shows for every
-            // user.
+            // stack5 starts hidden and the cards tile shows only when option 14 is present.
             stack5.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(() =>
