@@ -85,7 +85,8 @@ namespace DrameVia.Views
                 var item = envioSondaje.SondajesLogueoAlteracion.Where(x => x.iIdLogueoAlteracion == iIdLogueoAlteracion).FirstOrDefault();
 
                 sondaje.PreviusPage = nameof(ListEnvioSondajesAlteracionDigitalPage);
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesAlteracionDigitalViewModel.EscalaText);
+                if (double.TryParse(ListEnvioSondajesAlteracionDigitalViewModel.EscalaText, out double escalaTap))
+                    sondaje.EscalaText = escalaTap;
 
                 Navigation.PushAsync(new EnvioSondajesAlteracionPage(sondaje, item, envioSondaje));
             };
