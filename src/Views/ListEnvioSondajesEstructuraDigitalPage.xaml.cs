@@ -64,8 +64,8 @@ namespace DrameVia.Views
             };
             // Only labels that carry a structure id as AutomationId get this recognizer, so
             // Guid.Parse receives that id. FirstOrDefault yields null when the id is not in
-            // SondajesLogueoEstructura, and that null is what the edit page receives. double.Parse
-            // needs EscalaText to be numeric.
+            // SondajesLogueoEstructura, and that null is what the edit page receives. EscalaText
+            // is copied only when it is numeric.
             tglr_Lbl.Tapped += (s, e) =>
             {
                 Label lbl = (Label)s;
@@ -73,7 +73,9 @@ namespace DrameVia.Views
                 LogueoEstructuraEnt LogueoEstructura = envioSondaje.SondajesLogueoEstructura.Where(x => x.iIdLogueoEstructura == iIdLogueoEstructura).FirstOrDefault();
 
                 sondaje.PreviusPage = "ListEnvioSondajesEstructuraDigitalPage";
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesEstructuraDigitalViewModel.EscalaText);
+                double escalaTap;
+                if (double.TryParse(ListEnvioSondajesEstructuraDigitalViewModel.EscalaText, out escalaTap))
+                    sondaje.EscalaText = escalaTap;
                 Navigation.PushAsync(new EnvioSondajesEstructuraPage(sondaje, LogueoEstructura, envioSondaje));
             };
 
@@ -335,7 +337,7 @@ namespace DrameVia.Views
                     // between consecutive entries. This sort runs only when SondajeFoto has
                     // entries.
                     envioSondaje.SondajeFotoParticion.Sort((x, y) => x.fDesde.CompareTo(y.fDesde));
-                    if (envioSondaje.SondajesLogueoEstructura.Count > 0)
+                    if (envioSondaje.SondajesLogueoEstructura.Count > 0 && envioSondaje.SondajeFotoParticion.Count > 0)
                     {
                         _hastaTramoD = new hastaTramo();
                         _hastaTramoD.hasta = envioSondaje.SondajesLogueoEstructura[0].fDesde;
