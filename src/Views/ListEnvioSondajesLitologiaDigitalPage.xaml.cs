@@ -86,7 +86,10 @@ namespace DrameVia.Views
                 var iIdLogueoLitologia = Guid.Parse(t.AutomationId);
                 var logueoLitologia = envioSondaje.SondajesLogueoLitologia.Where(x => x.iIdLogueoLitologia == iIdLogueoLitologia).FirstOrDefault();
                 sondaje.PreviusPage = "ListEnvioSondajesLitologiaDigitalPage";
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesLitologiaDigitalViewModel.EscalaText);
+                if (double.TryParse(ListEnvioSondajesLitologiaDigitalViewModel.EscalaText, out double escalaLbl))
+                {
+                    sondaje.EscalaText = escalaLbl;
+                }
                 Navigation.PushAsync(new EnvioSondajesLitologiaPage(sondaje, logueoLitologia,envioSondaje));
             };
 
