@@ -366,7 +366,7 @@ namespace DrameVia.ViewModels.Administracion
                 // successExport is reset before each export so the result of an earlier export is
                 // never reported again.
                 successExport = false;
-                GenerateSpreadsheet(this);
+                await GenerateSpreadsheet(this);
 
                 if (successExport)
                 {
@@ -385,7 +385,7 @@ namespace DrameVia.ViewModels.Administracion
             }
         }
 
-        async void GenerateSpreadsheet(object obj)
+        async Task GenerateSpreadsheet(object obj)
         {
             bool success = false;
 

@@ -323,11 +323,9 @@ namespace DrameVia.ViewModels.Administracion
                 }
 
                 successExport = false;
-                // GenerateSpreadsheet is async void and is not awaited, so it returns at its first
-                // real await, the file viewer. successExport is usually still false at that point,
-                // and the success alert below may not be shown. Failures are reported by
-                // GenerateSpreadsheet itself.
-                GenerateSpreadsheet(this);
+                // The export is awaited, so successExport holds the file viewer's result. Failures
+                // are reported by GenerateSpreadsheet itself.
+                await GenerateSpreadsheet(this);
 
                 if (successExport)
                 {
@@ -348,7 +346,7 @@ namespace DrameVia.ViewModels.Administracion
             }
         }
 
-        private async void GenerateSpreadsheet(object obj)
+        private async Task GenerateSpreadsheet(object obj)
         {
             bool success = false;
 
