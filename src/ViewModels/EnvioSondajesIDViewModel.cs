@@ -143,8 +143,8 @@ namespace DrameVia.ViewModels
             Objetivo = new ObservableCollection<SistemaPrefijoEnt>();
             CiaPerforadora = new ObservableCollection<CompaniaPerforadoraEnt>();
             Prefijos = new List<SistemaPrefijoEnt>();
-            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha);
-            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha);
+            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -458,8 +458,8 @@ namespace DrameVia.ViewModels
                     ProfundidadPlaneada = CurrentSondaje.fProfundidadPlaneada.ToString();
                     // Both dates of a stored hole must have values. Each setter also parses the
                     // text back into its DateTime field.
-                    TextDateInit = CurrentSondaje.dFechaInicio.Value.ToString(Idiomas.FormatoFecha);
-                    TextDateEnd = CurrentSondaje.dFechaFin.Value.ToString(Idiomas.FormatoFecha);
+                    TextDateInit = CurrentSondaje.dFechaInicio.Value.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+                    TextDateEnd = CurrentSondaje.dFechaFin.Value.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
                     Orientado = CurrentSondaje.bOrientado;
                     Comment = CurrentSondaje.vObservacion;
 

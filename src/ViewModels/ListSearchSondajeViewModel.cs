@@ -78,8 +78,8 @@ namespace DrameVia.ViewModels
             _sqliteServiceMuestraEnt = new SqliteServiceMuestraEnt();
             _sqliteServiceMuestraControlEnt = new SqliteServiceMuestraControlEnt();
 
-            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha);
-            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha);
+            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
 
             Items = new ObservableCollection<SondajeEnt>();
 

@@ -142,8 +142,8 @@ namespace DrameVia.ViewModels
             _sqliteServiceCanalEstructuraEnt = new SqliteServiceCanalEstructuraEnt();
             _sqliteServiceCanalLitologiaBrechaEnt = new SqliteServiceCanalLitologiaBrechaEnt();
 
-            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha);
-            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha);
+            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             Items = new ObservableCollection<MuestraEnt>();
             Proyectos = new ObservableCollection<ProyectoEnt>
             {

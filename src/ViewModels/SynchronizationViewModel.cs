@@ -180,8 +180,8 @@ namespace DrameVia.ViewModels
                 new SistemaPrefijoEnt { iIdSistemaPrefijo = OpcionServidorLocal, vDescripcion = Idiomas.TitServidorLocal, bActivo = true },
             };
 
-            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha);
-            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha);
+            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         #region Envío al servidor (POST)

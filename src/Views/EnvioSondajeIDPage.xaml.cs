@@ -144,7 +144,7 @@ namespace DrameVia.Views
         void PickerDate_DateSelected_Init(object sender, DateChangedEventArgs e)
         {
             // Date.Date drops the time part before the date is formatted for display.
-            _envioSondajeViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha);
+            _envioSondajeViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         void TapGestureRecognizer_Tapped_End(object sender, System.EventArgs e)
@@ -154,7 +154,7 @@ namespace DrameVia.Views
 
         void PickerDate_DateSelected_End(object sender, DateChangedEventArgs e)
         {
-            _envioSondajeViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha);
+            _envioSondajeViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         void Switch_ToggledOnOfOnline(object sender, ToggledEventArgs e)

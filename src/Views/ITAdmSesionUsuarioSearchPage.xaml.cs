@@ -68,7 +68,7 @@ namespace DrameVia.Views
         private void PickerDate_DateSelected_Init(object sender, DateChangedEventArgs e)
         {
             // The label shows this text, not the picker's XAML Format. .Date drops the time part.
-            _ITAdmSesionUsuarioSearchViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha);
+            _ITAdmSesionUsuarioSearchViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
         private void TapGestureRecognizer_Tapped_End(object sender, EventArgs e)
         {
@@ -76,7 +76,7 @@ namespace DrameVia.Views
         }
         private void PickerDate_DateSelected_End(object sender, DateChangedEventArgs e)
         {
-            _ITAdmSesionUsuarioSearchViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha);
+            _ITAdmSesionUsuarioSearchViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
         private void ddlAutoCompleteView_ItemSelected(object sender, SuggestionItemSelectedEventArgs e)
         {

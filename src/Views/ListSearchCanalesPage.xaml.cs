@@ -41,7 +41,7 @@ namespace DrameVia.Views
         {
             // The picker stays hidden, so the bound label shows this text instead of the picker's
             // Format.
-            listCanalesViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha);
+            listCanalesViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await listCanalesViewModel.SearchCommandExecute();
         }
 
@@ -52,7 +52,7 @@ namespace DrameVia.Views
 
         private async void PickerDate_DateSelected_End(object sender, DateChangedEventArgs e)
         {
-            listCanalesViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha);
+            listCanalesViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await listCanalesViewModel.SearchCommandExecute();
         }
 

@@ -47,7 +47,7 @@ namespace DrameVia.Views
         private async void PickerDate_DateSelected_Init(object sender, DateChangedEventArgs e)
         {
             // Set the text before searching so the search uses the new date.
-            _listEnvioMuestrasViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha);
+            _listEnvioMuestrasViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await _listEnvioMuestrasViewModel.SearchCommandExecute();
         }
 
@@ -58,7 +58,7 @@ namespace DrameVia.Views
 
         private async void PickerDate_DateSelected_End(object sender, DateChangedEventArgs e)
         {
-            _listEnvioMuestrasViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha);
+            _listEnvioMuestrasViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await _listEnvioMuestrasViewModel.SearchCommandExecute();
         }
         #endregion

@@ -38,7 +38,7 @@ namespace DrameVia.Views
 
         async void PickerDate_DateSelected_Init(System.Object sender, Xamarin.Forms.DateChangedEventArgs e)
         {
-            listSondajeViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Helpers.Idiomas.FormatoFecha);
+            listSondajeViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Helpers.Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await listSondajeViewModel.SearchCommandExecute();
         }
 
@@ -49,7 +49,7 @@ namespace DrameVia.Views
 
         async void PickerDate_DateSelected_End(System.Object sender, Xamarin.Forms.DateChangedEventArgs e)
         {
-            listSondajeViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Helpers.Idiomas.FormatoFecha);
+            listSondajeViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Helpers.Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await listSondajeViewModel.SearchCommandExecute();
         }
         

@@ -39,7 +39,7 @@ namespace DrameVia.Views
         private async void PickerDate_DateSelected_Init(object sender, DateChangedEventArgs e)
         {
             // The label text uses Idiomas.FormatoFecha, not the picker's Format.
-            _listSearchTarjetasViewModel.TextDateInit = this.PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha);
+            _listSearchTarjetasViewModel.TextDateInit = this.PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await _listSearchTarjetasViewModel.SearchCommandExecute();
         }
 
@@ -51,7 +51,7 @@ namespace DrameVia.Views
 
         private async void PickerDate_DateSelected_End(object sender, DateChangedEventArgs e)
         {
-            _listSearchTarjetasViewModel.TextDateEnd = this.PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha);
+            _listSearchTarjetasViewModel.TextDateEnd = this.PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
             await _listSearchTarjetasViewModel.SearchCommandExecute();
         }
 

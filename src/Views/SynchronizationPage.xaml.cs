@@ -401,7 +401,7 @@ namespace DrameVia.Views
         {
             // Date.Date drops the time part, so only the day is formatted with the localized date
             // format.
-            _synchronizationViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha);
+            _synchronizationViewModel.TextDateInit = PickerDateInit.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         void TapGestureRecognizer_Tapped_End(object sender, EventArgs e)
@@ -410,7 +410,7 @@ namespace DrameVia.Views
         }
         async void PickerDate_DateSelected_End(object sender, DateChangedEventArgs e)
         {
-            _synchronizationViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha);
+            _synchronizationViewModel.TextDateEnd = PickerDateEnd.Date.Date.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         void CheckBox_Checked(object sender, EventArgs e)

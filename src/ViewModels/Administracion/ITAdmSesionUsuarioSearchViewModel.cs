@@ -49,10 +49,10 @@ namespace DrameVia.ViewModels.Administracion
             // Moves today back to the first day of the current month, so the default range runs
             // from the 1st up to today. For example, on the 17th it adds 1 - 17 = -16 days.
             dateStart = dateStart.AddDays((1 - DateTime.Now.Day));
-            TextDateInit = dateStart.ToString(Idiomas.FormatoFecha);
+            TextDateInit = dateStart.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
 
             dateStart = DateTime.Now;            
-            TextDateEnd = dateStart.ToString(Idiomas.FormatoFecha);
+            TextDateEnd = dateStart.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
 
             GenerateSpreadsheetCommand = new Command(GenerateSpreadsheet);
             GoBackCommand = new Command(GoBack);
