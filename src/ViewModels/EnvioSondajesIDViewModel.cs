@@ -1245,7 +1245,7 @@ namespace DrameVia.ViewModels
                         .ToObservableCollection();
                     if (auxTipo != null)
                     {
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         {
                             SelectedOpcion = Opciones.FirstOrDefault();
                         }

@@ -713,7 +713,7 @@ namespace DrameVia.ViewModels.Sondajes
 
                     // The option is reset to the first child only when the type differs from the
                     // one chosen at load.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         SelectedOpcion = opciones.FirstOrDefault();
                 }
             }

@@ -146,7 +146,7 @@ namespace DrameVia.ViewModels.Sondajes
                     Opciones = Helpers.Extensions.ToObservableCollection(new General().obtenerOpcionesSondajeLogueo(Prefijos, SelectedTiposRegistro.iIdSistemaPrefijo));
                     // The option is reset to the first entry only after the initial type has been
                     // recorded in auxTipo, and only when the type actually changes.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = Opciones.FirstOrDefault();
                     }

@@ -466,7 +466,7 @@ _finishCommand ?? (_finishCommand = new Command(async () => await page.Navigatio
                     // auto-selected only when auxTipo is set and differs from the new type, and
                     // that selection navigates through SelectedOpcion.
                     Opciones = Prefijos.Where(x => x.iIdSistemaPrefijoPadre == SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }

@@ -699,7 +699,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // Options are rebuilt from Prefijos on every type change; a real change from
                     // auxTipo resets the option, which navigates.
                     Opciones = new General().obtenerOpcionesSondajeLogueo(Prefijos, SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }

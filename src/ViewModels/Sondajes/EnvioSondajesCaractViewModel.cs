@@ -749,7 +749,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // The first option is selected only when the user changes the type away from
                     // the one remembered at load. Through the SelectedOpcion setter, that opens
                     // the matching page.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         this.SelectedOpcion = this.opciones.FirstOrDefault();
 
                 }

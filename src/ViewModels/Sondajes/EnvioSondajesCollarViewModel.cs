@@ -750,7 +750,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // The selection resets to the first option only when the user picks a
                     // different record type after the initial load.
                     if (auxTipo != null)
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                             SelectedOpcion = opciones.FirstOrDefault();
                 }
             }

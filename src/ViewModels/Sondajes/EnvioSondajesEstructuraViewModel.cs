@@ -175,7 +175,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // After loading, picking a registry type other than the one chosen on load
                     // selects that type's first option, which can navigate through the
                     // SelectedOpcion setter.
-                    if (auxTipo != null && (auxTipo != SelectedTiposRegistro))
+                    if (auxTipo != null && (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo))
                     {
                         SelectedOpcion = Opciones.FirstOrDefault();
                     }

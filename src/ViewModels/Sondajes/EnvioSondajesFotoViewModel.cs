@@ -586,7 +586,7 @@ namespace DrameVia.ViewModels.Sondajes
                 if (SelectedTiposRegistro != null)
                 {
                     Opciones = Prefijos.Where(x => x.iIdSistemaPrefijoPadre == SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         SelectedOpcion = opciones.FirstOrDefault();
                 }
             }

@@ -2309,7 +2309,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // SelectedOpcion to the first option of the new list, which in turn navigates
                     // through the SelectedOpcion setter. During load auxTipo is still null at this
                     // point, so the initial type does not reset the option.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = Opciones.FirstOrDefault();
                     }

@@ -110,7 +110,7 @@ namespace DrameVia.ViewModels.Sondajes
                 if (SelectedTiposRegistro != null) {
                     Opciones = new ObservableCollection<SistemaPrefijoEnt>(Prefijos.Where(x => x.iIdSistemaPrefijoPadre == SelectedTiposRegistro.iIdSistemaPrefijo).ToList());
                     if (auxTipo != null) {
-                        if (auxTipo != SelectedTiposRegistro) {
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo) {
                             SelectedOpcion = opciones.FirstOrDefault();
                         }
                     }

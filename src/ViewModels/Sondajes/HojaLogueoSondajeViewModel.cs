@@ -424,7 +424,7 @@ namespace DrameVia.ViewModels.Sondajes
                     Opciones = new General().obtenerOpcionesSondajeLogueo(Prefijos, SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
                     // Choosing a different record type resets the option to the first one, which
                     // can navigate through the SelectedOpcion setter.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = Opciones.FirstOrDefault();
                     }

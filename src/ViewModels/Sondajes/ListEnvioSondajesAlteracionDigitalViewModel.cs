@@ -327,7 +327,7 @@ namespace DrameVia.ViewModels.Sondajes
                     Opciones = new General().obtenerOpcionesSondajeLogueo(Prefijos, SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
                     // Selecting the first option navigates through the SelectedOpcion setter,
                     // because it differs from aux.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro) SelectedOpcion = opciones.FirstOrDefault();
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo) SelectedOpcion = opciones.FirstOrDefault();
                 }
             }
         }

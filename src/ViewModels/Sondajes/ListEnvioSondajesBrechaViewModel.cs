@@ -243,7 +243,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // The option is reset only on a real change from the type remembered in
                     // auxTipo. Setting it to the first option navigates through the SelectedOpcion
                     // setter.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }

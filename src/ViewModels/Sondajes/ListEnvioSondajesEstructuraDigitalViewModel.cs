@@ -391,7 +391,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // The option list is rebuilt for every record type. The first option is forced
                     // only when the type differs from auxTipo, and that forced selection navigates
                     // through the SelectedOpcion setter.
-                    if(auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if(auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }

@@ -237,7 +237,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // goes through SelectedOpcion and can navigate.
                     if (auxTipo != null)
                     {
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                         {
                             SelectedOpcion = opciones.FirstOrDefault();
                         }

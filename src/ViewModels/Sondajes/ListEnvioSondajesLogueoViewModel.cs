@@ -351,7 +351,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // Options are rebuilt from Prefijos on every type change. The option is reset
                     // only on a real change from the type remembered in auxTipo.
                     Opciones = new General().obtenerOpcionesSondajeLogueo(Prefijos, SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }

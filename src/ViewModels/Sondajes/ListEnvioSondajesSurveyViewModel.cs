@@ -263,7 +263,7 @@ namespace DrameVia.ViewModels.Sondajes
                     Opciones = Prefijos.Where(x => x.iIdSistemaPrefijoPadre == SelectedTiposRegistro.iIdSistemaPrefijo).ToObservableCollection();
                     // A change away from the default type resets the option to the first child of
                     // the new type, and the SelectedOpcion setter then navigates to it.
-                    if (auxTipo != null && auxTipo != SelectedTiposRegistro)
+                    if (auxTipo != null && auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                     {
                         SelectedOpcion = opciones.FirstOrDefault();
                     }
