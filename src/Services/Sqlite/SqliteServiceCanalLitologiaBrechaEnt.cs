@@ -109,15 +109,14 @@ namespace DrameVia.Services.Sqlite
             }
         }
         /// <summary>
-        /// Deletes just one row of the channel per call; repeat it to empty a channel. Runs outside
-        /// the lock.
+        /// Deletes every row of the channel. Runs outside the lock.
         /// </summary>
         public async Task DeleteByCanal(Guid value)
         {
             var registro = await _sqlCon.Table<CanalLitologiaBrechaEnt>()
-                .Where(x => x.iIdCanal == value).FirstOrDefaultAsync();
+                .Where(x => x.iIdCanal == value).ToListAsync();
 
-            if (registro != null)await _sqlCon.DeleteAsync(registro).ConfigureAwait(false);
+            foreach (var fila in registro) await _sqlCon.DeleteAsync(fila).ConfigureAwait(false);
         }
         /// <summary>
         /// A null id matches nothing, so the call then deletes nothing.
