@@ -68,10 +68,10 @@ namespace DrameVia.Views
                 var item = envioSondaje.SondajesLogueoAlteracion.Where(x => x.iIdLogueoAlteracion == iIdLogueoAlteracion).FirstOrDefault();
 
                 sondaje.PreviusPage = nameof(ListEnvioSondajesAlteracionDigitalPage);
-                // The current scale is stored on the sondaje that goes to the edit page.
-                // EscalaText must hold a number here, because double.Parse throws otherwise and
-                // this handler has no catch.
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesAlteracionDigitalViewModel.EscalaText);
+                // The current scale is stored on the sondaje that goes to the edit page, when
+                // EscalaText holds a number.
+                if (double.TryParse(ListEnvioSondajesAlteracionDigitalViewModel.EscalaText, out double escalaImg))
+                    sondaje.EscalaText = escalaImg;
 
                 Navigation.PushAsync(new EnvioSondajesAlteracionPage(sondaje, item, envioSondaje));
             };

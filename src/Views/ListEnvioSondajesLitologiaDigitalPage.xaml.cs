@@ -69,10 +69,10 @@ namespace DrameVia.Views
                 // on to EnvioSondajesLitologiaPage.
                 var logueoLitologia = envioSondaje.SondajesLogueoLitologia.Where(x => x.iIdLogueoLitologia == iIdLogueoLitologia).FirstOrDefault();
                 sondaje.PreviusPage = "ListEnvioSondajesLitologiaDigitalPage";
-                // EscalaText must hold a number in the current culture here; double.Parse throws
-                // on anything else, including an empty field. The current scale is copied onto the
-                // sondaje handed to the edit page.
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesLitologiaDigitalViewModel.EscalaText);
+                // The current scale is copied onto the sondaje handed to the edit page, when
+                // EscalaText holds a number in the current culture.
+                if (double.TryParse(ListEnvioSondajesLitologiaDigitalViewModel.EscalaText, out double escalaImg))
+                    sondaje.EscalaText = escalaImg;
                 Navigation.PushAsync(new EnvioSondajesLitologiaPage(sondaje, logueoLitologia,envioSondaje));
             };
 

@@ -79,7 +79,8 @@ namespace DrameVia.Views
                 var iIdLogueoMineralogia = Guid.Parse(zdj.AutomationId);
                 var LogueoMineCab = envioSondaje.SondajesLogueoMineralogia.Where(x => x.iIdLogueoMineralogia == iIdLogueoMineralogia).FirstOrDefault();
                 sondaje.PreviusPage = "ListEnvioSondajesMineralogiaDigitalPage";
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesMineralogiaDigitalViewModel.EscalaText);
+                if (double.TryParse(ListEnvioSondajesMineralogiaDigitalViewModel.EscalaText, out double escalaImg))
+                    sondaje.EscalaText = escalaImg;
                 Navigation.PushAsync(new EnvioSondajesMineralogiaPage(sondaje, LogueoMineCab, envioSondaje));
             };
 
@@ -99,9 +100,10 @@ namespace DrameVia.Views
                 var LogueoMineCab = envioSondaje.SondajesLogueoMineralogia.Where(x => x.iIdLogueoMineralogia == iIdLogueoMineralogia).FirstOrDefault();
                 sondaje.PreviusPage = "ListEnvioSondajesMineralogiaDigitalPage";
                 // The current zoom text and this page's name are stored on the hole before the
-                // edit page opens. double.Parse uses the current culture and throws on text that
-                // is not a number.
-                sondaje.EscalaText = double.Parse(ListEnvioSondajesMineralogiaDigitalViewModel.EscalaText);
+                // edit page opens. The zoom is copied only when it is a number in the current
+                // culture.
+                if (double.TryParse(ListEnvioSondajesMineralogiaDigitalViewModel.EscalaText, out double escalaLbl))
+                    sondaje.EscalaText = escalaLbl;
                 Navigation.PushAsync(new EnvioSondajesMineralogiaPage(sondaje, LogueoMineCab, envioSondaje));
             };
 
