@@ -1078,7 +1078,7 @@ namespace DrameVia.ViewModels
 
                 foreach (var tramo in De(tramos, x => x.iIdDespacho == id))
                 {
-                    if (await _sqliteServiceDespachoTramoEnt.Get(tramo) == null)
+                    if (!(await _sqliteServiceDespachoTramoEnt.GetByDespacho(id)).Any(x => x.iIdDespachoTramo == tramo.iIdDespachoTramo))
                         await _sqliteServiceDespachoTramoEnt.Insert(tramo);
                     else
                         await _sqliteServiceDespachoTramoEnt.Update(tramo);
