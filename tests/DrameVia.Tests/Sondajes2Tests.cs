@@ -205,6 +205,10 @@ namespace DrameVia.Tests
             Assert.Contains(string.Format(Idiomas.MsgValidaCampoNumerico, Idiomas.TitRecuperacion),
                 D(e + " = 0", (e + 1) + " = 3", (e + 2) + " = abc", (e + 4) + " = 2", "tap Guardar"));
             D("Ok");
+            // 8 m recovered over 10 m is 80 %; shortened to 3 m it is over 100 % and refused.
+            Assert.Contains(string.Format(Idiomas.MsgValidaCampoRangoPermitido, "% " + Idiomas.TitRecuperacion, 0, 100),
+                D((e + 1) + " = 10", (e + 2) + " = 8", (e + 1) + " = 3", "tap Guardar"));
+            D("Ok");
             Assert.Contains(string.Format(Idiomas.MsgGuardarSondajeRegistroOk, Idiomas.TitRQD), D((e + 2) + " = 2.5", "select ddlResistencia Clase 2", "tap Guardar"));
             Assert.Contains("0 | 3", D("Ok"));
             var rows = Stored(online, s => s.GetAllSondajeRQD(Variables.CurrentSede, hole.iIdSondaje.ToString()),
