@@ -200,6 +200,18 @@ namespace DrameVia.Tests
         }
 
         [Fact]
+        public void DeletingABagRangeOfflineUnlinksOnlyItsSamples()
+        {
+            int b = OpenBagRanges(online: false);
+            AddRange(b, b + 1, 1);
+            AddRange(b + 5, b + 6, 2);
+            Do("select " + N("grid") + " 1", "tap Eliminar", "Si");
+            DrameVia.Models.Geologia.MuestraEnt Stored(int n) => ConsolePlatform.Run(() => new SqliteServiceMuestraEnt().Get(new DrameVia.Models.Geologia.MuestraEnt { vMuestra = n.ToString() }));
+            Assert.NotNull(Stored(b + 1).iIdDespacho);
+            Assert.Null(Stored(b + 6).iIdDespacho);
+        }
+
+        [Fact]
         public void ASecondBagRangeKeepsTheFirstRangesSamplesOnline()
         {
             int b = OpenBagRanges(online: true);
