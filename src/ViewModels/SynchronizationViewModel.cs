@@ -180,8 +180,8 @@ namespace DrameVia.ViewModels
                 new SistemaPrefijoEnt { iIdSistemaPrefijo = OpcionServidorLocal, vDescripcion = Idiomas.TitServidorLocal, bActivo = true },
             };
 
-            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha);
-            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha);
+            TextDateInit = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
+            TextDateEnd = DateTime.Now.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         #region Envío al servidor (POST)
@@ -1078,7 +1078,7 @@ namespace DrameVia.ViewModels
 
                 foreach (var tramo in De(tramos, x => x.iIdDespacho == id))
                 {
-                    if (await _sqliteServiceDespachoTramoEnt.Get(tramo) == null)
+                    if (!(await _sqliteServiceDespachoTramoEnt.GetByDespacho(id)).Any(x => x.iIdDespachoTramo == tramo.iIdDespachoTramo))
                         await _sqliteServiceDespachoTramoEnt.Insert(tramo);
                     else
                         await _sqliteServiceDespachoTramoEnt.Update(tramo);

@@ -32,11 +32,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(Configpath);
         }
 
-        /// <summary>
-        /// async void: callers cannot await table creation or catch its errors, so early reads may
-        /// run before the table exists.
-        /// </summary>
-        public async void CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalEstructuraEnt>().ConfigureAwait(false); } }
+        public async Task CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalEstructuraEnt>().ConfigureAwait(false); } }
 
         public async Task InsertAll(List<CanalEstructuraEnt> items)
         {
@@ -113,14 +109,14 @@ namespace DrameVia.Services.Sqlite
             }
         }
         /// <summary>
-        /// Removes only the first row found for the channel, not all of them, and takes no lock.
+        /// Removes every row found for the channel, and takes no lock.
         /// </summary>
         public async Task DeleteByCanal(Guid value)
         {
             var registro = await _sqlCon.Table<CanalEstructuraEnt>()
-                .Where(x => x.iIdCanal == value).FirstOrDefaultAsync();
+                .Where(x => x.iIdCanal == value).ToListAsync();
 
-            if (registro != null)await _sqlCon.DeleteAsync(registro).ConfigureAwait(false);
+            foreach (var fila in registro) await _sqlCon.DeleteAsync(fila).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -30,10 +30,7 @@ namespace DrameVia.Services.Sqlite
             _sqlCon = new SQLiteAsyncConnection(Configpath);
         }
 
-        /// <summary>
-        /// async void: completion and failures of table creation cannot be observed by the caller.
-        /// </summary>
-        public async void CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalLitologiaBrechaEnt>().ConfigureAwait(false); } }
+        public async Task CreateDatabaseAsync() { using (await Mutex.LockAsync().ConfigureAwait(false)) { await _sqlCon.CreateTableAsync<CanalLitologiaBrechaEnt>().ConfigureAwait(false); } }
 
         public async Task<IList<CanalLitologiaBrechaEnt>> GetAll()
         {
@@ -112,15 +109,14 @@ namespace DrameVia.Services.Sqlite
             }
         }
         /// <summary>
-        /// Deletes just one row of the channel per call; repeat it to empty a channel. Runs outside
-        /// the lock.
+        /// Deletes every row of the channel. Runs outside the lock.
         /// </summary>
         public async Task DeleteByCanal(Guid value)
         {
             var registro = await _sqlCon.Table<CanalLitologiaBrechaEnt>()
-                .Where(x => x.iIdCanal == value).FirstOrDefaultAsync();
+                .Where(x => x.iIdCanal == value).ToListAsync();
 
-            if (registro != null)await _sqlCon.DeleteAsync(registro).ConfigureAwait(false);
+            foreach (var fila in registro) await _sqlCon.DeleteAsync(fila).ConfigureAwait(false);
         }
         /// <summary>
         /// A null id matches nothing, so the call then deletes nothing.

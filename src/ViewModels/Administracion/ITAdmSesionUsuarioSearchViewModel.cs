@@ -49,10 +49,10 @@ namespace DrameVia.ViewModels.Administracion
             // Moves today back to the first day of the current month, so the default range runs
             // from the 1st up to today. For example, on the 17th it adds 1 - 17 = -16 days.
             dateStart = dateStart.AddDays((1 - DateTime.Now.Day));
-            TextDateInit = dateStart.ToString(Idiomas.FormatoFecha);
+            TextDateInit = dateStart.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
 
             dateStart = DateTime.Now;            
-            TextDateEnd = dateStart.ToString(Idiomas.FormatoFecha);
+            TextDateEnd = dateStart.ToString(Idiomas.FormatoFecha, System.Globalization.CultureInfo.InvariantCulture);
 
             GenerateSpreadsheetCommand = new Command(GenerateSpreadsheet);
             GoBackCommand = new Command(GoBack);
@@ -287,7 +287,7 @@ namespace DrameVia.ViewModels.Administracion
 
                 // Reset before each export so an earlier success is not reported again.
                 successExport = false;
-                GenerateSpreadsheet(this);
+                await GenerateSpreadsheetAsync(this);
 
                 if (successExport)
                 {
@@ -308,6 +308,11 @@ namespace DrameVia.ViewModels.Administracion
         }
 
         private async void GenerateSpreadsheet(object obj)
+        {
+            await GenerateSpreadsheetAsync(obj);
+        }
+
+        private async Task GenerateSpreadsheetAsync(object obj)
         {
             // The whole workbook is held in memory. The worksheet and workbook exporters are
             // disposed before the stream goes to the viewer, because the xlsx content is completed

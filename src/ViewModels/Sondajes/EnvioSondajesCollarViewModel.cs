@@ -406,8 +406,13 @@ namespace DrameVia.ViewModels.Sondajes
                             }
 
                             SynchronizationViewModel syncViewModel = new SynchronizationViewModel(null);
-                            await syncViewModel.ServiceSendDataSondajeVersion(enviarSondajesEnt);
+                            bool synced = await syncViewModel.ServiceSendDataSondajeVersion(enviarSondajesEnt);
                             enviarSondajesEnt = null;
+                            if (!synced)
+                            {
+                                await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                                return;
+                            }
                         }
                         else
                         {
@@ -745,7 +750,7 @@ namespace DrameVia.ViewModels.Sondajes
                     // The selection resets to the first option only when the user picks a
                     // different record type after the initial load.
                     if (auxTipo != null)
-                        if (auxTipo != SelectedTiposRegistro)
+                        if (auxTipo.iIdSistemaPrefijo != SelectedTiposRegistro.iIdSistemaPrefijo)
                             SelectedOpcion = opciones.FirstOrDefault();
                 }
             }
