@@ -3,7 +3,7 @@
 //   EnumTipoMuestra.Muestra = 6             TipoMuestra row: duplicate of a sample (ingreso 71)
 //   EnumTipoMuestra.Canaleta = 7            TipoMuestra row: duplicate of a channel sample (ingreso 71)
 //   EnumTipoMuestra.Duplicado = 8           TipoMuestra row: field duplicate (ingreso 71)
-//   (EnvioCanalesAssayViewModel.4.cs shows 6, 7 and 8 are the three duplicate types of ingreso 71; only which name gets which of them is chosen here.)
+//   (EnvioCanalesAssayViewModel.Properties.cs shows 6, 7 and 8 are the three duplicate types of ingreso 71; only which name gets which of them is chosen here.)
 //
 // Every other value below is the literal that sibling code writes for the same thing; the comment
 // on each type names where it comes from. SendTask values: 1 new, -2 changed (the parent is posted
@@ -36,7 +36,7 @@ namespace DrameVia.Helpers
 
     /// <summary>
     /// TipoMuestra id of a channel sample (type 2, as FillMuestra saves it); type 5 is a dispatch
-    /// number not yet taken (EnvioCanalesAssayViewModel.5.cs).
+    /// number not yet taken (EnvioCanalesAssayViewModel.Save.cs).
     /// </summary>
     public enum SampleTypeEnt
     {
@@ -77,7 +77,7 @@ namespace DrameVia.Helpers
 
     /// <summary>
     /// TipoMuestra ids of the drill-hole assay checks: 5 is no conflict, 2 is reported with its
-    /// channel and 3 with its hole (EnvioSondajesAssayViewModel.5.cs).
+    /// channel and 3 with its hole (EnvioSondajesAssayViewModel.StandardValidation.cs).
     /// </summary>
     public enum EnmTipoMuestra
     {
@@ -125,7 +125,7 @@ namespace DrameVia.Helpers
     }
 
     /// <summary>
-    /// SendTask value of a drill-hole send whose assay list changed (-2, as EnvioSondajesAssayViewModel.6.cs).
+    /// SendTask value of a drill-hole send whose assay list changed (-2, as EnvioSondajesAssayViewModel.Save.cs).
     /// </summary>
     public enum EnumSendTask
     {
