@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Channel samples (jobs 32-39): the Canal button's search, header, survey, samples and interval screens, online and offline.</summary>
+    /// <summary>Channel samples: the Canal button's search, header, survey, samples and interval screens, online and offline.</summary>
     public class CanalesTests : UiTest
     {
         static readonly Random random = new Random();

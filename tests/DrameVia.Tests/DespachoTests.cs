@@ -11,7 +11,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Sample dispatch (jobs 47-52) driven through the pages App shows, online and offline.</summary>
+    /// <summary>Sample dispatch driven through the pages App shows, online and offline.</summary>
     public class DespachoTests : UiTest
     {
         readonly Random random = new Random();

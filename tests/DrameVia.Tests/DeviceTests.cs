@@ -12,7 +12,7 @@ using ZXing.Common;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Device jobs 61-62: the Lector switch's scanner page (an image file of a code) and the GPS of channel and card headers.</summary>
+    /// <summary>Device: the Lector switch's scanner page (an image file of a code) and the GPS of channel and card headers.</summary>
     public class DeviceTests : UiTest
     {
         public DeviceTests() : base(MasterTables.BeforeEachTest, startSession: false)

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>IT admin (jobs 55-60): each screen opened from the home page's IT Admin button while online, searched and exported.</summary>
+    /// <summary>IT admin: each screen opened from the home page's IT Admin button while online, searched and exported.</summary>
     public class ITAdminTests : UiTest
     {
         public override void Dispose()

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Drill holes III: the hole's samples (assay, job 27) and core photos (job 30), online and offline.</summary>
+    /// <summary>Drill holes III: the hole's samples (assay) and core photos, online and offline.</summary>
     public class Sondajes3Tests : UiTest
     {
         static readonly Guid Proyecto = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");

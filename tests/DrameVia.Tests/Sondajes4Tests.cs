@@ -17,7 +17,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Drill holes IV: the log sheet PDF (job 31), online and offline.</summary>
+    /// <summary>Drill holes IV: the log sheet PDF, online and offline.</summary>
     public class Sondajes4Tests : UiTest
     {
         static readonly Guid Proyecto = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Sincronización (jobs 53-54): local → server upload and server → local download.</summary>
+    /// <summary>Sincronización: local → server upload and server → local download.</summary>
     public class SyncTests : UiTest
     {
         static readonly Guid NorteUno = Guid.Parse("94365ad7-e1de-5332-97a6-27609180ce92");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DrameVia.Tests
 {
-    /// <summary>Surface-sample cards (jobs 40-46): the Tarjetas button's search, card header and its lithology, alteration, mineralogy, structure and breccia screens, online and offline.</summary>
+    /// <summary>Surface-sample cards: the Tarjetas button's search, card header and its lithology, alteration, mineralogy, structure and breccia screens, online and offline.</summary>
     public class TarjetasTests : UiTest
     {
         static readonly Random random = new Random();
