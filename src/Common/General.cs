@@ -176,7 +176,7 @@ namespace DrameVia.Common
             {
                 //Obtenemos las versiones de servidor
                 ProcessAllDataServer service = new ProcessAllDataServer();
-                lstSondajes = (List<SondajeEnt>)await service.GetAllSondajeVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), "es-PE");
+                lstSondajes = await service.GetAllSondajeVersion(Variables.CurrentSede, CurrentSondaje.iIdSondaje.ToString(), "es-PE");
             }
             else
             {

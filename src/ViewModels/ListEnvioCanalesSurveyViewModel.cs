@@ -221,8 +221,8 @@ namespace DrameVia.ViewModels
 
                 // aux holds the default record type picked on load, so assigning that same
                 // instance back does not navigate; only a different type the user picks opens that
-                // type's page. The cast to object makes this a reference comparison.
-                if ((object)aux != (object)SelectedTiposRegistro)
+                // type's page.
+                if (aux != SelectedTiposRegistro)
                 {
                     if (SelectedTiposRegistro != null && CurrentCanal != null)
                     {

@@ -187,7 +187,7 @@ namespace DrameVia.ViewModels
                 // record type navigates to that type's record page. Keeping aux and
                 // SelectedTiposRegistro pointing at the same object is what stops the initial
                 // selection from navigating away.
-                if ((object)aux != (object)SelectedTiposRegistro)
+                if (aux != SelectedTiposRegistro)
                     if (SelectedTiposRegistro != null && CurrentMuestra != null)
                         NavigateTo.ToTarjetaPage(page, SelectedTiposRegistro, CurrentMuestra);
             }

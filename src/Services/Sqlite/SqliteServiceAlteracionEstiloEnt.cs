@@ -70,8 +70,7 @@ namespace DrameVia.Services.Sqlite
             {
                 using (await Mutex.LockAsync().ConfigureAwait(false))
                 {
-                    // The cast to object makes SQLite-net map the runtime type of the item.
-                    await _sqlCon.InsertAsync((object)item).ConfigureAwait(false);
+                    await _sqlCon.InsertAsync(item).ConfigureAwait(false);
                 }
             }
             catch (Exception)

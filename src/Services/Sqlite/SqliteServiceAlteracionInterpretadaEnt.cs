@@ -70,7 +70,7 @@ namespace DrameVia.Services.Sqlite
                     var Fm = await _sqlCon.Table<AlteracionInterpretadaEnt>().Where(x => x.iIdAlteracionInterpretada == item.iIdAlteracionInterpretada).FirstOrDefaultAsync();
                     if (Fm == null)
                     {
-                        await _sqlCon.InsertAsync((object)item).ConfigureAwait(false);
+                        await _sqlCon.InsertAsync(item).ConfigureAwait(false);
                     }
                     else
                     {

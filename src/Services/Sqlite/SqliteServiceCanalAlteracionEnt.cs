@@ -59,7 +59,7 @@ namespace DrameVia.Services.Sqlite
 
                 using (await Mutex.LockAsync().ConfigureAwait(false))
                 {                        
-                    await _sqlCon.InsertAsync((object)item).ConfigureAwait(false);
+                    await _sqlCon.InsertAsync(item).ConfigureAwait(false);
                 }            
         }
 
@@ -71,7 +71,7 @@ namespace DrameVia.Services.Sqlite
             CanalAlteracionEnt result = await _sqlCon.Table<CanalAlteracionEnt>().Where(x => x.iIdCanalAlteracion == item.iIdCanalAlteracion).FirstOrDefaultAsync();
             if (result != null)
             {
-                await _sqlCon.DeleteAsync((object)result).ConfigureAwait(false);
+                await _sqlCon.DeleteAsync(result).ConfigureAwait(false);
             }
         }
 
@@ -135,7 +135,7 @@ namespace DrameVia.Services.Sqlite
             var deletes = await _sqlCon.Table<CanalAlteracionEnt>().Where(x => x.iIdCanal == value).ToListAsync();
             foreach (var delete in deletes)
             {
-                await _sqlCon.DeleteAsync((object)delete).ConfigureAwait(false);
+                await _sqlCon.DeleteAsync(delete).ConfigureAwait(false);
             }
         }
 

@@ -231,7 +231,7 @@ namespace DrameVia.ViewModels.Administracion
                 SetProperty(ref selectedOpciones, value);
                 // Navigation needs both a previous and a new selection that differ by reference
                 // and by iIdSistemaPrefijo, so reassigning the same option stays on this page.
-                if (SelectedOpciones != null && auxOpcion != null && (object)auxOpcion != (object)SelectedOpciones && auxOpcion.iIdSistemaPrefijo != SelectedOpciones.iIdSistemaPrefijo)
+                if (SelectedOpciones != null && auxOpcion != null && auxOpcion != SelectedOpciones && auxOpcion.iIdSistemaPrefijo != SelectedOpciones.iIdSistemaPrefijo)
                     NavigateTo.ToITAdminPage(page, SelectedOpciones);
             }
         }

@@ -247,7 +247,7 @@ namespace DrameVia.ViewModels.Canales
 
                 // Reference comparison: only an object other than the one stored in aux counts as
                 // a change of record type. Null or a missing CurrentCanal does nothing.
-                if ((object)aux != (object)SelectedTiposRegistro)
+                if (aux != SelectedTiposRegistro)
                 {
                     if (SelectedTiposRegistro != null)
                     {
