@@ -4,7 +4,7 @@ namespace DrameVia.Views
 {
     public partial class EnvioTarjetasCollarPage : Controls.CommonToolbarPage
     {
-        private sealed partial class jj
+        private sealed partial class DescripcionListTemplate1
         {
             /// <summary>
             /// Builds the row shown for each entry of one pick list: a ViewCell holding a
@@ -36,7 +36,7 @@ namespace DrameVia.Views
             }
         }
 
-        private sealed class jk
+        private sealed class DescripcionListTemplate2
         {
             internal object[] parentValues;
 
@@ -65,7 +65,7 @@ namespace DrameVia.Views
             }
         }
 
-        private sealed class jl
+        private sealed class DescripcionListTemplate3
         {
             internal object[] parentValues;
 
@@ -89,7 +89,7 @@ namespace DrameVia.Views
             }
         }
 
-        private sealed class jm
+        private sealed class DescripcionListTemplate4
         {
             internal object[] parentValues;
 
@@ -113,7 +113,7 @@ namespace DrameVia.Views
             }
         }
 
-        private sealed class jn
+        private sealed class DescripcionListTemplate5
         {
             internal object[] parentValues;
 
@@ -137,7 +137,7 @@ namespace DrameVia.Views
             }
         }
 
-        private sealed partial class jo
+        private sealed partial class DescripcionListTemplate6
         {
             internal object[] parentValues;
 
