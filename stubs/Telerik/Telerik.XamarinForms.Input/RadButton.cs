@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for Xamarin's RadButton and RadSwitch (Telerik.XamarinForms.Input), written from the app's callers.
+// Stand-in for Telerik UI for Xamarin's RadButton (Telerik.XamarinForms.Input), written from the app's callers.
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Input
@@ -11,10 +11,5 @@ namespace Telerik.XamarinForms.Input
 
         /// <summary>Stored only: Xamarin.Forms buttons always centre their content.</summary>
         public TextAlignment HorizontalContentAlignment { get => (TextAlignment)GetValue(HorizontalContentAlignmentProperty); set => SetValue(HorizontalContentAlignmentProperty, value); }
-    }
-
-    /// <summary>A Switch (IsToggled, Toggled are Xamarin.Forms').</summary>
-    public class RadSwitch : Switch
-    {
     }
 }
