@@ -24,10 +24,10 @@ namespace DrameVia.ViewModels
             Guid? tamiz;
             Guid? tipoSuperficie;
             double? ph;
-            // Only prefix 79 reads the soil entries (Ph, SelectedTipoSuperficie, SelectedTamiz);
+            // Only soil cards read the soil entries (Ph, SelectedTipoSuperficie, SelectedTamiz);
             // SelectedTipoTarjeta must not be null here, because it is dereferenced without a null
             // check.
-            if (SelectedTipoTarjeta.iIdSistemaPrefijo == 79)
+            if (SelectedTipoTarjeta.iIdSistemaPrefijo == TipoTarjetaSuelo)
             {
                 // An empty pH is stored as null, while non-empty text that does not parse throws
                 // FormatException and no record is built.
@@ -35,9 +35,9 @@ namespace DrameVia.ViewModels
                 tipoSuperficie = SelectedTipoSuperficie?.iIdTipoSuperficie;
                 tamiz = SelectedTamiz?.iIdTamiz;
             }
-            else if(SelectedTipoTarjeta.iIdSistemaPrefijo == 80)
+            else if(SelectedTipoTarjeta.iIdSistemaPrefijo == TipoTarjetaSedimento)
             {
-                // Prefix 80 reads the sediment-specific selections, which are kept apart from the
+                // Sediment cards read the sediment-specific selections, which are kept apart from the
                 // soil ones so that both forms can hold values at once.
                 tipoSuperficie = SelectedTipoSuperficieSedimento?.iIdTipoSuperficie;
                 tamiz = SelectedTamizSedimento?.iIdTamiz;

@@ -353,8 +353,8 @@ namespace DrameVia.ViewModels
         private async Task FillTiposRegistro()
         {
             var query_result = await _sqliteServiceSistemaPrefijoEnt.GetAll();
-            // Only prefix rows with system entity 81 are offered as record types.
-            query_result = query_result.Where(x => x.iIdSistemaEntidad == 81).ToList();
+            // Only prefix rows of the channel assay entity are offered as record types.
+            query_result = query_result.Where(x => x.iIdSistemaEntidad == (int)SistemEntities.Muestra_Canal_Assay).ToList();
 
             TiposRegistro = query_result.ToObservableCollection();
         }
@@ -372,10 +372,10 @@ namespace DrameVia.ViewModels
         private async Task FillDestinosAndVeta()
         {
             var query_result = await _sqliteServiceSistemaPrefijoEnt.GetAll();
-            // One query fills both lists. Entity 1 rows become prospects and entity 2 rows become
-            // destinations, and each list keeps only active rows sorted by description.
-            Prospectos = query_result.Where(x => x.bActivo && x.iIdSistemaEntidad == 1).OrderBy(e => e.vDescripcion).ToObservableCollection();
-            Destinos = query_result.Where(x => x.bActivo && x.iIdSistemaEntidad == 2).OrderBy(e => e.vDescripcion).ToObservableCollection();
+            // One query fills both lists, the prospects and the destinations, and each list keeps
+            // only active rows sorted by description.
+            Prospectos = query_result.Where(x => x.bActivo && x.iIdSistemaEntidad == (int)SistemEntities.Prospecto).OrderBy(e => e.vDescripcion).ToObservableCollection();
+            Destinos = query_result.Where(x => x.bActivo && x.iIdSistemaEntidad == (int)SistemEntities.Destino).OrderBy(e => e.vDescripcion).ToObservableCollection();
         }
 
         private async Task FillLitologiaComposicion()

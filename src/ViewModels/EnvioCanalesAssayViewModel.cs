@@ -69,8 +69,8 @@ namespace DrameVia.ViewModels
                     await Task.Delay(500);
 
                     // If no record type has this id, both aux and the selection become null.
-                    aux = TiposRegistro.Where(x => x.iIdSistemaPrefijo == 2667).FirstOrDefault();
-                    SelectedTiposRegistro = TiposRegistro.Where(x => x.iIdSistemaPrefijo == 2667).FirstOrDefault();
+                    aux = TiposRegistro.Where(x => x.iIdSistemaPrefijo == (int)SystemPrefixEnt.MuestraAssay).FirstOrDefault();
+                    SelectedTiposRegistro = TiposRegistro.Where(x => x.iIdSistemaPrefijo == (int)SystemPrefixEnt.MuestraAssay).FirstOrDefault();
 
                     // Entries are appended in this order, and the list keeps that order.
                     var tiposMuestra = new List<TipoMuestraEnt>();
@@ -237,8 +237,6 @@ namespace DrameVia.ViewModels
                     // methods, in this order, before the sample fields are set.
                     await FillTiposRegistro();
 
-                    // The offline path selects the record type through
-                    // SystemPrefixEnt.MuestraAssay rather than a literal id.
                     aux = TiposRegistro.Where(x => x.iIdSistemaPrefijo == (int)SystemPrefixEnt.MuestraAssay).FirstOrDefault();
                     SelectedTiposRegistro = TiposRegistro.Where(x => x.iIdSistemaPrefijo == (int)SystemPrefixEnt.MuestraAssay).FirstOrDefault();
 

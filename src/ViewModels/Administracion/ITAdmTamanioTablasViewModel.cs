@@ -122,20 +122,20 @@ namespace DrameVia.ViewModels.Administracion
                         // cancelling the token makes it throw instead of returning rows.
                         Task.Delay(500, CancelationToken).Wait();
 
-                        var elements = this.GetItemsTablaSistema(this.skipLista, 10);
-                        this.skipLista += 10;
+                        var elements = this.GetItemsTablaSistema(this.skipLista, TakeItemsCount);
+                        this.skipLista += SkipItemsStep;
                         return elements;
                     });
 
                     // The first page is added by hand and skipLista advanced to 10 afterwards, so
                     // the loader's first call picks up from row 10.
-                    var primerosItems = this.GetItemsTablaSistema(this.skipLista, 10);
+                    var primerosItems = this.GetItemsTablaSistema(this.skipLista, TakeItemsCount);
                     foreach (var item in primerosItems)
                     {
                         this.ListaTablaSistemaOnDemmand.Add(item);
                     }
 
-                    this.skipLista += 10;
+                    this.skipLista += SkipItemsStep;
                 }
             }
             catch (Exception ex)
