@@ -540,16 +540,17 @@ namespace DrameVia.ViewModels
 
                     // Offline delete unlinks the samples and control samples of the shipment whose
                     // numbers fall inside this range. Then it removes the range row.
+                    var rango = new List<DespachoTramoEnt> { currentDespachoTramo };
                     List<MuestraEnt> listMuestraEnt = await _sqliteServiceMuestraEnt.GetByIdDespacho(currentDespacho.iIdDespacho.Value);
                     foreach (MuestraEnt ent in listMuestraEnt)
                     {
-                        if (!long.TryParse(ent.vMuestra, out long nMuestra) || nMuestra < currentDespachoTramo.iDesde || nMuestra > currentDespachoTramo.iHasta) continue;
+                        if (!long.TryParse(ent.vMuestra, out long nMuestra) || !Validation.OnValidaRangos(nMuestra, rango)) continue;
                         await _sqliteServiceMuestraEnt.DesasociarDespacho(ent);
                     }
                     var listMuestra = await _sqliteServiceMuestraControlEnt.GetAllByDespacho((Guid)currentDespacho.iIdDespacho);
                     foreach (MuestraControlEnt ctrol in listMuestra)
                     {
-                        if (!long.TryParse(ctrol.vMuestraControl, out long nControl) || nControl < currentDespachoTramo.iDesde || nControl > currentDespachoTramo.iHasta) continue;
+                        if (!long.TryParse(ctrol.vMuestraControl, out long nControl) || !Validation.OnValidaRangos(nControl, rango)) continue;
                         await _sqliteServiceMuestraControlEnt.DesasociarDespacho(ctrol);
                     }
                     await _sqliteServiceDespachoTramoEnt.Remove(currentDespachoTramo);

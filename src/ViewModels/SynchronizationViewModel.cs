@@ -1076,9 +1076,10 @@ namespace DrameVia.ViewModels
                 else
                     await _sqliteServiceDespachoEnt.Update(despacho);
 
+                var tramosLocales = await _sqliteServiceDespachoTramoEnt.GetByDespacho(id);
                 foreach (var tramo in De(tramos, x => x.iIdDespacho == id))
                 {
-                    if (!(await _sqliteServiceDespachoTramoEnt.GetByDespacho(id)).Any(x => x.iIdDespachoTramo == tramo.iIdDespachoTramo))
+                    if (!tramosLocales.Any(x => x.iIdDespachoTramo == tramo.iIdDespachoTramo))
                         await _sqliteServiceDespachoTramoEnt.Insert(tramo);
                     else
                         await _sqliteServiceDespachoTramoEnt.Update(tramo);

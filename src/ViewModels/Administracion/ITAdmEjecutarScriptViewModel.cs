@@ -285,11 +285,10 @@ namespace DrameVia.ViewModels.Administracion
             int indice;
             foreach (ExpandoObject item in this.ListaResultado)
             {
-                indice = 0;
                 foreach (KeyValuePair<string, object> itemData in item)
                 {
-                    columnWidths[columnas.IndexOf(itemData.Key)] = Math.Max(columnWidths[columnas.IndexOf(itemData.Key)], itemData.Value.ToString().Length);
-                    indice++;
+                    int columna = columnas.IndexOf(itemData.Key);
+                    columnWidths[columna] = Math.Max(columnWidths[columna], itemData.Value.ToString().Length);
                 }
             }
 
