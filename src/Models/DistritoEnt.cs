@@ -6,24 +6,20 @@ namespace DrameVia.Models
     [Table("Distrito")]
     public class DistritoEnt
     {
-        /// <summary>
-        /// A private field, not a property. The members below are private properties, so none of
-        /// them is visible outside the class.
-        /// </summary>
-        Int64? iIdDistrito;
+        public Int64? iIdDistrito { get; set; }
         /// <summary>
         /// Holds a ProvinciaEnt object, not an id value.
         /// </summary>
-        private ProvinciaEnt iIdProvincia { get; set; }
-        private String vAbreviatura { get; set; }
-        private String vDescripcion { get; set; }
-        private String vUbigeo { get; set; }
-        private String vObservacion { get; set; }
-        private Boolean bExportado { get; set; }
-        private Boolean bActivo { get; set; }
-        private String vUsuarioCreacion { get; set; }
-        private DateTime dFechaCreacion { get; set; }
-        private String vUsuarioModificacion { get; set; }
-        private DateTime? dFechaModificacion { get; set; }
+        public ProvinciaEnt iIdProvincia { get; set; }
+        public String vAbreviatura { get; set; }
+        public String vDescripcion { get; set; }
+        public String vUbigeo { get; set; }
+        public String vObservacion { get; set; }
+        public Boolean bExportado { get; set; }
+        public Boolean bActivo { get; set; }
+        public String vUsuarioCreacion { get; set; }
+        public DateTime dFechaCreacion { get; set; }
+        public String vUsuarioModificacion { get; set; }
+        public DateTime? dFechaModificacion { get; set; }
     }
 }

@@ -4,26 +4,22 @@ using System;
 namespace DrameVia.Models
 {
     /// <summary>
-    /// Maps to the Provincia table, but every member is private, so SQLite-net and JSON serializers
-    /// see none of them.
+    /// Maps to the Provincia table.
     /// </summary>
     [Table("Provincia")]
     public class ProvinciaEnt
     {
-        Int64? iIdProvincia;
-        DepartamentoEnt iIdDepartamento { get; set; }
-        string vAbreviatura { get; set; }
-        string vDescripcion { get; set; }
-        /// <summary>
-        /// vUbigeo and iIdProvincia are fields, not properties.
-        /// </summary>
-        string vUbigeo = string.Empty;
-        string vObservacion { get; set; }
-        bool bExportado { get; set; }
-        bool bActivo { get; set; }
-        string vUsuarioCreacion { get; set; }
-        DateTime dFechaCreacion { get; set; }
-        string vUsuarioModificacion { get; set; }
-        DateTime? dFechaModificacion { get; set; }
+        public Int64? iIdProvincia { get; set; }
+        public DepartamentoEnt iIdDepartamento { get; set; }
+        public string vAbreviatura { get; set; }
+        public string vDescripcion { get; set; }
+        public string vUbigeo { get; set; } = string.Empty;
+        public string vObservacion { get; set; }
+        public bool bExportado { get; set; }
+        public bool bActivo { get; set; }
+        public string vUsuarioCreacion { get; set; }
+        public DateTime dFechaCreacion { get; set; }
+        public string vUsuarioModificacion { get; set; }
+        public DateTime? dFechaModificacion { get; set; }
     }
 }

@@ -39,6 +39,8 @@ namespace DrameVia.Tests
             Assert.IsType<DrameVia.Views.LoginPage>(session.CurrentPage);
             var users = ConsolePlatform.Run(() => new SqliteServiceSistemaUsuarioEnt().GetAll());
             Assert.Contains(users, u => u.vUsuario == "consulta1");
+            var valores = ConsolePlatform.Run(() => new SQLite.SQLiteAsyncConnection(Xamarin.Forms.DependencyService.Get<IPathService>().GetDatabasePath()).Table<DrameVia.Models.Seguridad.SistemaUsuarioValorOrganizacionalEnt>().ToListAsync());
+            Assert.Contains(valores, v => v.vUsuario == "consulta1" && v.dFechaModificacion == new DateTime(2024, 6, 1, 8, 0, 0));
         }
 
         [Fact]

@@ -7,18 +7,18 @@ namespace DrameVia.Models.Administracion
     public class SistemaEntidadEnt
     {
         [PrimaryKey]
-        long iIdSistemaEntidad { get; set; }
-        string vAbreviatura { get; set; }
-        string vDescripcion { get; set; }
-        string vDescripcionIdioma1 { get; set; }
-        Nullable<int> iTipoEntidad { get; set; }
-        string vCodigoSistema { get; set; }
-        bool bExportado { get; set; }
-        bool bActivo { get; set; }
-        string vUsuarioCreacion { get; set; }
-        DateTime dFechaCreacion { get; set; }
-        string vUsuarioModificacion { get; set; }
-        Nullable<System.DateTime> dFechaModificacion { get; set; }
+        public long iIdSistemaEntidad { get; set; }
+        public string vAbreviatura { get; set; }
+        public string vDescripcion { get; set; }
+        public string vDescripcionIdioma1 { get; set; }
+        public Nullable<int> iTipoEntidad { get; set; }
+        public string vCodigoSistema { get; set; }
+        public bool bExportado { get; set; }
+        public bool bActivo { get; set; }
+        public string vUsuarioCreacion { get; set; }
+        public DateTime dFechaCreacion { get; set; }
+        public string vUsuarioModificacion { get; set; }
+        public Nullable<System.DateTime> dFechaModificacion { get; set; }
 
         /// <summary>
         /// SistemaEntidad ids loaded by the drill-hole alteration screen: 59 record types,

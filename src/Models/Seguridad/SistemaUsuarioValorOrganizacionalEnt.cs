@@ -19,10 +19,6 @@ namespace DrameVia.Models.Seguridad
         public string vUsuarioCreacion { get; set; }
         public DateTime dFechaCreacion { get; set; }
         public string vUsuarioModificacion { get; set; }
-        /// <summary>
-        /// This property is private, so SQLite-net and Newtonsoft.Json skip it by default. Without
-        /// extra configuration the modification date is never stored or serialised.
-        /// </summary>
-        private DateTime? dFechaModificacion { get; set; }
+        public DateTime? dFechaModificacion { get; set; }
     }
 }
