@@ -41,7 +41,7 @@ namespace DrameVia.ViewModels.Administracion
         private bool successExport;
         private SistemaPrefijoEnt selectedOpciones;
         private ObservableCollection<SistemaPrefijoEnt> opcionesITAdmin;
-        private ObservableCollection<ProyectoEnt> proyectos;
+        private ObservableCollection<ProyectoEnt> proyectos = new ObservableCollection<ProyectoEnt>();
         private ProyectoEnt selectedProyecto;
         private ObservableCollection<OverlapEnt> listaOverlaps;
         private LoadOnDemandCollection<OverlapEnt> listaOverlapsOnDemand;
@@ -195,8 +195,8 @@ namespace DrameVia.ViewModels.Administracion
                     if (lProyecto != null)
                         Proyectos = lProyecto.Where(x => x.bActivo == true).OrderBy(x => x.vDescripcion).ToObservableCollection();
                     // The "all" entry is inserted at index 0 with no vAbreviatura, so choosing it
-                    // sends a null project filter to the search. This line relies on proyectos
-                    // already holding a collection when lProyecto is null.
+                    // sends a null project filter to the search. When lProyecto is null it goes
+                    // into the collection proyectos starts with.
                     proyectos.Insert(0, new ProyectoEnt { vDescripcion = Idiomas.MsgInitPickerAll, bActivo = true });
                     if (selectedProyecto != null)
                     {
