@@ -212,9 +212,8 @@ namespace DrameVia.ViewModels
                     _MetodosLaboratorio = await processDataServer.GetAllMetodoLaboratorio(Common.Variables.CurrentSede, "es-PE");
 
                     var vAbreviatura = string.Empty;
-                    // The code prefix comes from the first project in the list, which need not be
-                    // SelectedProyectos.
-                    vAbreviatura = this.proyectos.FirstOrDefault().vAbreviatura;
+                    // The code prefix comes from the selected project.
+                    vAbreviatura = SelectedProyectos.vAbreviatura;
                     vAbreviatura = await getCodigoEnvioMovil(vAbreviatura, Variables.language.Av);
                     VDespacho = vAbreviatura;
 
@@ -333,7 +332,7 @@ namespace DrameVia.ViewModels
                     await FillMetodosLaboratorio();
 
                     string vAbreviatura = string.Empty;
-                    vAbreviatura = this.proyectos.FirstOrDefault().vAbreviatura;
+                    vAbreviatura = SelectedProyectos.vAbreviatura;
                     vAbreviatura = await getCodigoEnvioMovil(vAbreviatura, Variables.language.Av);
                     VDespacho = vAbreviatura;
 
