@@ -433,9 +433,11 @@ namespace DrameVia.ViewModels
                 SelectedIndexSearch = TypeSearchTarjetas.Fecha;
                 if (Variables.OnLine)
                 {
-                    // Runs while IsBusy is already true, so SearchCommandExecute returns at once
-                    // without searching.
+                    // SearchCommandExecute returns at once while IsBusy is set, so the flag is
+                    // released for it and taken again for the project setup below.
+                    IsBusy = false;
                     await SearchCommandExecute();
+                    IsBusy = true;
                 }
                 else
                 {
