@@ -158,6 +158,30 @@ namespace DrameVia.Tests
         }
 
         [Fact]
+        public void DigitalLogsChangeVersionWhileTheScaleHoldsText()
+        {
+            SignIn(online: false);
+            var hole = NewHole(false, (0, 12.5, Andesita));
+            ConsolePlatform.Run(() => new SqliteServiceLogueoLitologiaEnt().Insert(new LogueoLitologiaEnt { iIdLogueoLitologia = Guid.NewGuid(), iIdSondaje = hole.iIdSondaje.Value, fDesde = 0, fHasta = 4, iIdLitologia = Andesita, fVersion = 2, bActivo = true, vUsuarioCreacion = "geologo1", dFechaCreacion = DateTime.Now }));
+            foreach (var lista in new Func<SondajeEnt, Page>[] { h => new ListEnvioSondajesLitologiaPage(h), h => new ListEnvioSondajesAlteracionPage(h), h => new ListEnvioSondajesMineralogiaPage(h), h => new ListEnvioSondajesEstructuraPage(h) })
+            {
+                hole.fVersion = 1;
+                Variables.CurrentPage = string.Empty;
+                Open(() => lista(hole));
+                Do(System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\{0 Manual").Groups[1].Value + " = Digital", "wait 3");
+                var strip = session.CurrentPage;
+                var escala = System.Text.RegularExpressions.Regex.Match(session.Screen, @"Escala:\n\[(\d+)\] entry:").Groups[1].Value;
+                var version = System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\(Seleccione versión\)").Groups[1].Value;
+                // the scale typed as text is left aside, and the strip of version 2 is shown
+                Do(escala + " = abc", version + " = 2", "wait 3");
+                Assert.NotSame(strip, session.CurrentPage);
+                Assert.Contains("picker: \"2\" (Seleccione versión)", session.Screen);
+                ConsolePlatform.Invoke(() => session.CurrentPage.Navigation.PopToRootAsync());
+                Do("wait 1");
+            }
+        }
+
+        [Fact]
         public void LogSheetPdfOnlineHoldsTheIntervalsAndChecksTheElementCount()
         {
             SignIn(online: true);

@@ -53,8 +53,8 @@ namespace DrameVia.ViewModels.Sondajes
         {
             base.OnAppearing(navigationContext);
             // A repeat appearance of this page is skipped unless iFlagReload was raised, so
-            // returning from an edit page does not refetch everything. GenerarEscalaCommandExecute
-            // and a version change are the paths that force a reload.
+            // returning from an edit page does not refetch everything. GenerarEscalaCommandExecute,
+            // a picked scale and a version change are the paths that force a reload.
             if (Variables.CurrentPage == "ListEnvioSondajesAlteracionDigitalViewModel" && CurrentSondaje.iFlagReload == 0) return;
             Variables.CurrentPage = "ListEnvioSondajesAlteracionDigitalViewModel";
             // The flag is reset here so that only one reload follows each raise.
@@ -294,6 +294,8 @@ namespace DrameVia.ViewModels.Sondajes
                     // catch block.
                     double vEscalaText = double.Parse(SelectedItemTipoEscala.vValor1);
                     CurrentSondaje.iIdEscala = SelectedItemTipoEscala.iIdSistemaPrefijo.Value;
+                    // The raised flag makes the pushed page load instead of taking its early return.
+                    CurrentSondaje.iFlagReload++;
                     page.Navigation.PushAsync(new ListEnvioSondajesAlteracionDigitalPage(CurrentSondaje, CurrentEnvioSondaje, vEscalaText));
                 }
             }
@@ -516,8 +518,8 @@ namespace DrameVia.ViewModels.Sondajes
             if (SelectedItemTipoEscala != null)
             {
                 double vEscalaText = double.Parse(SelectedItemTipoEscala.vValor1);
-                // A typed scale value overrides the picker's vValor1, and both must be numeric.
-                if (!string.IsNullOrEmpty(escalaText)) vEscalaText = double.Parse(escalaText);
+                // A typed scale value overrides the picker's vValor1 when it is a number.
+                if (double.TryParse(escalaText, out double escalaEscrita)) vEscalaText = escalaEscrita;
 
                 CurrentSondaje.iIdEscala = SelectedItemTipoEscala.iIdSistemaPrefijo.Value;
                 await page.Navigation.PushAsync(new ListEnvioSondajesAlteracionDigitalPage(CurrentSondaje, CurrentEnvioSondaje, vEscalaText));

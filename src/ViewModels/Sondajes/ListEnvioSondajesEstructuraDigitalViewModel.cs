@@ -353,6 +353,8 @@ namespace DrameVia.ViewModels.Sondajes
                         // The chosen scale id is stored on the drill hole before pushing, so the
                         // new page and later reloads see it.
                         CurrentSondaje.iIdEscala = SelectedItemTipoEscala.iIdSistemaPrefijo.Value;
+                        // The raised flag makes the pushed page load instead of taking its early return.
+                        CurrentSondaje.iFlagReload++;
                         page.Navigation.PushAsync(new ListEnvioSondajesEstructuraDigitalPage(CurrentSondaje, CurrentEnvioSondaje, escala));
                     }
                 }
@@ -588,12 +590,12 @@ namespace DrameVia.ViewModels.Sondajes
 
             if (SelectedItemTipoEscala != null)
             {
-                // The typed scale text takes priority over the prefix's vValor1. Both must parse
-                // as doubles.
+                // The typed scale text takes priority over the prefix's vValor1 when it is a
+                // number.
                 var scale = double.Parse(SelectedItemTipoEscala.vValor1);
-                if (!string.IsNullOrEmpty(escalaText))
+                if (double.TryParse(escalaText, out double escalaEscrita))
                 {
-                    scale = double.Parse(escalaText);
+                    scale = escalaEscrita;
                 }
                 CurrentSondaje.iIdEscala = SelectedItemTipoEscala.iIdSistemaPrefijo.Value;
                 await page.Navigation.PushAsync(new ListEnvioSondajesEstructuraDigitalPage(CurrentSondaje, CurrentEnvioSondaje, scale));

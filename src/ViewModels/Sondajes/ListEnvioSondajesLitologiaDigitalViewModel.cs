@@ -428,6 +428,8 @@ namespace DrameVia.ViewModels.Sondajes
                         var scale = double.Parse(SelectedItemTipoEscala.vValor1);
 
                         CurrentSondaje.iIdEscala = (long)SelectedItemTipoEscala.iIdSistemaPrefijo;
+                        // The raised flag makes the pushed page load instead of taking its early return.
+                        CurrentSondaje.iFlagReload++;
                         page.Navigation.PushAsync(new ListEnvioSondajesLitologiaDigitalPage(CurrentSondaje, CurrentEnvioSondaje, scale));
                     }
                 }
@@ -769,12 +771,12 @@ namespace DrameVia.ViewModels.Sondajes
 
             if (SelectedItemTipoEscala != null)
             {
-                // The typed scale takes precedence over the prefix value when it is not empty,
+                // The typed scale takes precedence over the prefix value when it is a number,
                 // e.g. a prefix of 500 with "250" typed gives 250.
                 var scale = double.Parse(SelectedItemTipoEscala.vValor1);
-                if (!string.IsNullOrEmpty(escalaText))
+                if (double.TryParse(escalaText, out double escalaEscrita))
                 {
-                    scale = double.Parse(escalaText);
+                    scale = escalaEscrita;
                 }
                 CurrentSondaje.iIdEscala = (long)SelectedItemTipoEscala.iIdSistemaPrefijo;
                 await page.Navigation.PushAsync(new ListEnvioSondajesLitologiaDigitalPage(CurrentSondaje, CurrentEnvioSondaje, scale));

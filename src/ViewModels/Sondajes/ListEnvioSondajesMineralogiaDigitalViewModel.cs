@@ -74,7 +74,8 @@ namespace DrameVia.ViewModels.Sondajes
             base.OnAppearing(navigationContext);
 
             // Returning to this page from a child page must not reload. A reload only happens when
-            // the page marker differs or when GenerarEscalaCommandExecute has bumped iFlagReload.
+            // the page marker differs or when GenerarEscalaCommandExecute or a picked scale has
+            // bumped iFlagReload.
             // CurrentSondaje must be set before the first appearance, because it is read here
             // before any null check.
             if (Variables.CurrentPage == "ListEnvioSondajesMineralogiaDigitalViewModel" && CurrentSondaje.iFlagReload == 0) return;
@@ -327,6 +328,8 @@ namespace DrameVia.ViewModels.Sondajes
                 {
                     double escale = double.Parse(SelectedItemTipoEscala.vValor1);
                     CurrentSondaje.iIdEscala = SelectedItemTipoEscala.iIdSistemaPrefijo.Value;
+                    // The raised flag makes the pushed page load instead of taking its early return.
+                    CurrentSondaje.iFlagReload++;
                     page.Navigation.PushAsync(new ListEnvioSondajesMineralogiaDigitalPage(CurrentSondaje, CurrentEnvioSondaje, escale));
                 }
             }
@@ -635,13 +638,13 @@ namespace DrameVia.ViewModels.Sondajes
             CurrentEnvioSondaje.SondajesLogueoMineralogia = listaLogueoMineralogia;
             if (SelectedItemTipoEscala != null)
             {
-                // The selected scale's vValor1 is the base. Non-empty typed text overrides it, so
-                // a typed 500 wins over the option value.
+                // The selected scale's vValor1 is the base. Typed text that is a number overrides
+                // it, so a typed 500 wins over the option value.
                 double escale = double.Parse(SelectedItemTipoEscala.vValor1);
 
-                if (!string.IsNullOrEmpty(escalaText))
+                if (double.TryParse(escalaText, out double escalaEscrita))
                 {
-                    escale = double.Parse(escalaText);
+                    escale = escalaEscrita;
                 }
 
                 CurrentSondaje.iIdEscala = SelectedItemTipoEscala.iIdSistemaPrefijo.Value;
