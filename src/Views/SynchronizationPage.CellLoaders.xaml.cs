@@ -34,10 +34,6 @@ namespace DrameVia.Views
         {
             var switchEstatus = new Switch { Margin = new Thickness(0, 5, 0, 5), VerticalOptions = LayoutOptions.Start };
             switchEstatus.SetBinding(Switch.IsToggledProperty, "Status");
-            // The same Status value drives both the toggle and IsEnabled, so a record shows as on
-            // and usable only when Status is true; once off, the switch is disabled and cannot be
-            // turned back on from the cell.
-            switchEstatus.SetBinding(VisualElement.IsEnabledProperty, "Status");
 
             return switchEstatus;
         }

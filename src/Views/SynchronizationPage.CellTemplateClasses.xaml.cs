@@ -76,9 +76,6 @@
                 Switch statusSwitch = new Switch();
                 statusSwitch.SetBinding(Switch.IsToggledProperty, "Status");
                 statusSwitch.Margin = new Thickness(0, 5, 0, 5);
-                // Enabled state is bound to the same value as the toggle, so once a row's switch
-                // is off the user cannot turn it back on from the grid.
-                statusSwitch.SetBinding(VisualElement.IsEnabledProperty, "Status");
                 return statusSwitch;
             }
         }

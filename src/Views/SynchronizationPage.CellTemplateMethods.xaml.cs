@@ -27,9 +27,6 @@ namespace DrameVia.Views
                     Margin = new Thickness(0, 5, 0, 5)
                 };
                 statusSwitch.SetBinding(Switch.IsToggledProperty, "Status");
-                // Binding IsEnabled to the same Status value means the switch can only be used
-                // while Status is true. It stays read-only once Status is false.
-                statusSwitch.SetBinding(VisualElement.IsEnabledProperty, "Status");
                 return statusSwitch;
             });
         }

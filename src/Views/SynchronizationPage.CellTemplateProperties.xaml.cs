@@ -52,9 +52,6 @@ namespace DrameVia.Views
             var statusSwitch = new Xamarin.Forms.Switch();
             statusSwitch.SetBinding(Xamarin.Forms.Switch.IsToggledProperty, "Status");
             statusSwitch.Margin = new Thickness(0, 5, 0, 5);
-            // The switch's IsEnabled is bound to the same Status value as IsToggled, so a switch
-            // that is off is also disabled and cannot be turned back on from the grid.
-            statusSwitch.SetBinding(VisualElement.IsEnabledProperty, "Status");
             return statusSwitch;
         }
 
