@@ -91,6 +91,14 @@ namespace DrameVia.Tests
         /// <summary>Heights of the depth-scaled rows drawn on the page.</summary>
         static List<double> Rows(Page page) => Descendants(page).OfType<Grid>().SelectMany(g => g.RowDefinitions).Where(r => r.Height.IsAbsolute).Select(r => r.Height.Value).ToList();
 
+        /// <summary>Opens a topic's table list and picks its Digital type, as the user does.</summary>
+        void OpenDigital(Func<Page> lista)
+        {
+            Variables.CurrentPage = string.Empty;
+            Open(lista);
+            Do(System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\{0 Manual").Groups[1].Value + " = Digital", "wait 3");
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -136,9 +144,7 @@ namespace DrameVia.Tests
             foreach (var (lista, nombre, metros) in temas)
             {
                 hole.EscalaText = 200;
-                Variables.CurrentPage = string.Empty;
-                Open(() => lista(hole));
-                Do(System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\{0 Manual").Groups[1].Value + " = Digital", "wait 3");
+                OpenDigital(() => lista(hole));
                 var screen = session.Screen;
                 Assert.Contains("picker: \"Digital\"", screen);
                 Assert.Contains("picker: \"1\" (Seleccione versión)", screen);
@@ -166,9 +172,7 @@ namespace DrameVia.Tests
             foreach (var lista in new Func<SondajeEnt, Page>[] { h => new ListEnvioSondajesLitologiaPage(h), h => new ListEnvioSondajesAlteracionPage(h), h => new ListEnvioSondajesMineralogiaPage(h), h => new ListEnvioSondajesEstructuraPage(h) })
             {
                 hole.fVersion = 1;
-                Variables.CurrentPage = string.Empty;
-                Open(() => lista(hole));
-                Do(System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\{0 Manual").Groups[1].Value + " = Digital", "wait 3");
+                OpenDigital(() => lista(hole));
                 var strip = session.CurrentPage;
                 var escala = System.Text.RegularExpressions.Regex.Match(session.Screen, @"Escala:\n\[(\d+)\] entry:").Groups[1].Value;
                 var version = System.Text.RegularExpressions.Regex.Match(session.Screen, @"\[(\d+)\] picker: [^\n]*\(Seleccione versión\)").Groups[1].Value;
