@@ -4,8 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DrameVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class EnvioCanalesSurveyPage : ContentPage
+    public partial class EnvioCanalesSurveyPage : DrameVia.Controls.CommonToolbarPage
     {
         EnvioCanalesSurveyViewModel vm; 
         public EnvioCanalesSurveyPage()
