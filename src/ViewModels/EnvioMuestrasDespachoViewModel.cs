@@ -898,8 +898,8 @@ namespace DrameVia.ViewModels
         }
 
         /// <summary>
-        /// Returns false when another save or report is running, when validation fails, or on an
-        /// exception. Otherwise it returns true.
+        /// Returns false when another save or report is running, when validation fails, when the
+        /// server refuses the shipment, or on an exception. Otherwise it returns true.
         /// </summary>
         public async Task<bool> SaveCommandExecute()
         {
@@ -932,7 +932,6 @@ namespace DrameVia.ViewModels
                                 var xDespacho = FillDespacho(Guid.NewGuid(), Common.Variables.CurrentUsuario.vUsuario, new DrameVia.Common.General().GetCurrentDate(), null, null);
                                 xDespacho.Status = true;
                                 xDespacho.SendTask =(int)EnumsRegisterTask.New;
-                                currentDespacho = xDespacho;
 
                                 sendEnviar.Despacho = xDespacho;
                             }
@@ -954,10 +953,6 @@ namespace DrameVia.ViewModels
                                 var xDespacho = FillDespacho((Guid)currentDespacho.iIdDespacho, currentDespacho.vUsuarioCreacion, (DateTime)currentDespacho.dFechaCreacion, Common.Variables.CurrentUsuario.vUsuario, new DrameVia.Common.General().GetCurrentDate());
                                 xDespacho.Status = true;
                                 xDespacho.SendTask = (int)EnumsRegisterTask.Modifiy;
-                                // currentDespacho is replaced before sending, so after this point
-                                // the view model treats the shipment as existing even if the send
-                                // fails.
-                                currentDespacho = xDespacho;
 
                                 sendEnviar.Despacho = xDespacho;
                             }
@@ -972,16 +967,18 @@ namespace DrameVia.ViewModels
 
                             if (isSend)
                             {
+                                // Only a shipment the server took becomes current, so a refused
+                                // new one is sent as new again on the next save.
+                                currentDespacho = sendEnviar.Despacho;
                                 await page.DisplayAlert(Idiomas.TitPelbefenRegistro, string.Format(Idiomas.MsgGuardarRegistroTipoOk, Idiomas.TitDespacho, Idiomas.TitPrincipal), Idiomas.MsgOk);
 
                             }
                             else
                             {
                                 await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                                return false;
                             }
 
-                            // The menu switches to the edit options and true is returned whether
-                            // or not isSend succeeded.
                             onOptionsMenu?.Invoke(2);
                             return true;
                         }

@@ -768,9 +768,8 @@ namespace DrameVia.ViewModels
         }
 
         /// <summary>
-        /// Returns false when a save is already running, when validation fails, or on an exception.
-        /// Online it returns true after the send even when the server reports failure; only the
-        /// alert differs.
+        /// Returns false when a save is already running, when validation fails, when the server
+        /// refuses the hole, or on an exception.
         /// </summary>
         public async Task<bool> SaveCommandExecute()
         {
@@ -826,11 +825,6 @@ namespace DrameVia.ViewModels
                             }
                             sondaje.Status = true;
                             send.Sondaje = sondaje;
-                            // CurrentSondaje is replaced before the send, so the screen switches
-                            // to edit mode even if the send fails. The next save then goes out as
-                            // an update.
-                            CurrentSondaje = sondaje;
-                            VSondaje = CurrentSondaje.vSondaje;
 
                             Boolean result = await synchronizationViewModel.ServiceSendDataSondajeVersion(send);
 
@@ -838,11 +832,16 @@ namespace DrameVia.ViewModels
 
                             if (result)
                             {
+                                // Only a hole the server took becomes current, so the screen
+                                // switches to edit mode and later saves go out as updates.
+                                CurrentSondaje = sondaje;
+                                VSondaje = CurrentSondaje.vSondaje;
                                 await page.DisplayAlert(Idiomas.TitPelbefenRegistro, Idiomas.MsgSondajeIDGuardarOk, Idiomas.MsgOk);
                             }
                             else
                             {
                                 await page.DisplayAlert(Idiomas.TitPelbefenError, Idiomas.MsgOcurrioError, Idiomas.MsgOk);
+                                return false;
                             }
 
                             onOptionsMenu?.Invoke(2);
