@@ -489,10 +489,15 @@ namespace DrameVia.Views
                     Matrix matrix = new Matrix();
                     matrix.PostRotate(90f);
 
+                    // The decoded and the rotated bitmap are recycled once the copy is encoded, so a
+                    // hole with many photo intervals does not run out of native memory.
+                    Bitmap original = bitmap;
                     bitmap = Android.Graphics.Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
+                    original.Recycle();
 
                     MemoryStream memoryStreamRotate = new MemoryStream();
                     bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, memoryStreamRotate);
+                    bitmap.Recycle();
                     fotoRotate = memoryStreamRotate.ToArray();
 
 

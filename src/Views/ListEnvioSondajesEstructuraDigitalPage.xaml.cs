@@ -490,9 +490,14 @@ namespace DrameVia.Views
                     Bitmap bmp = BitmapFactory.DecodeByteArray(fotoRotate, 0, fotoRotate.Length);
                     Matrix matriz = new Matrix();
                     matriz.PostRotate(90);
+                    // The decoded and the rotated bitmap are recycled once the copy is encoded, so a
+                    // hole with many photo intervals does not run out of native memory.
+                    Bitmap original = bmp;
                     bmp = Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matriz, true);
+                    original.Recycle();
                     MemoryStream imageStream = new MemoryStream();
                     bmp.Compress(Bitmap.CompressFormat.Jpeg, 100, imageStream);
+                    bmp.Recycle();
                     fotoRotate = imageStream.ToArray();
 
                     // Aspect.Fill stretches the photo to the row, so its on-screen length follows

@@ -526,11 +526,16 @@ namespace DrameVia.Views
                     // PostRotate(90) turns the photo a quarter turn clockwise before it is placed
                     // in the column.
                     matrix.PostRotate(90);
+                    // The decoded and the rotated bitmap are recycled once the copy is encoded, so a
+                    // hole with many photo intervals does not run out of native memory.
+                    Android.Graphics.Bitmap original = bmp;
                     bmp = Android.Graphics.Bitmap.CreateBitmap(bmp, 0, 0, bmp.Width, bmp.Height, matrix, true);
+                    original.Recycle();
                     var ms = new MemoryStream();
                     // Re-encodes the rotated bitmap as a JPEG at quality 100 so it can be supplied
                     // as a byte stream.
                     bmp.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, ms);
+                    bmp.Recycle();
                     fotoRotate = ms.ToArray();
 
                     // fotoRotate is declared inside the loop, so each closure keeps this photo's

@@ -641,11 +641,16 @@ namespace DrameVia.Views
                         // and height swap. The result is re-encoded as JPEG at quality 100 before
                         // display.
                         matrix.PostRotate(90);
+                        // The decoded and the rotated bitmap are recycled once the copy is encoded, so a
+                        // hole with many photo intervals does not run out of native memory.
+                        Android.Graphics.Bitmap original = Pdf1;
                         Pdf1 = Android.Graphics.Bitmap.CreateBitmap(Pdf1, 0, 0, Pdf1.Width, Pdf1.Height, matrix, true);
+                        original.Recycle();
 
                         //Creando la imagen rotada
                         MemoryStream ms = new MemoryStream();
                         Pdf1.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, ms);
+                        Pdf1.Recycle();
                         fotoRotate = ms.ToArray();
                        
                         // Aspect.Fill stretches the picture to the row, so its height follows the

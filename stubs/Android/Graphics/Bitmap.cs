@@ -1,4 +1,4 @@
-// Stand-in for Android.Graphics.Bitmap: Width, Height, Bitmap.CreateBitmap(source, x, y, w, h, matrix, filter) and Compress(Jpeg, quality, stream) as the ListEnvioSondajes*DigitalPage views use them to rotate core photos, drawn for real with SkiaSharp.
+// Stand-in for Android.Graphics.Bitmap: Width, Height, Bitmap.CreateBitmap(source, x, y, w, h, matrix, filter), Compress(Jpeg, quality, stream) and Recycle() as the ListEnvioSondajes*DigitalPage views use them to rotate core photos, drawn for real with SkiaSharp.
 using System;
 using System.IO;
 using SkiaSharp;
@@ -83,5 +83,8 @@ namespace Android.Graphics
                 return true;
             }
         }
+
+        /// <summary>Frees the pixels; the bitmap is not used afterwards.</summary>
+        public void Recycle() => Pixels.Dispose();
     }
 }
